@@ -1,0 +1,15 @@
+using ValsaVex.Security.Exception;
+
+namespace ValsaVex.External
+{
+	/// <summary>
+	/// Raised when the gateway URL or branch credentials are missing.
+	/// </summary>
+	public class EpayException:CpException
+    {
+		public EpayException(string message)
+			: base(message)
+			{
+			}
+    }
+}

@@ -1,0 +1,8 @@
+namespace ValsaVex.Tool.Import
+{
+  public  class ProductPlanCodeCombination
+    {
+        public string ProductCode { get; set; }        
+        public string PlanTemplateCode { get; set; }
+    }
+}
