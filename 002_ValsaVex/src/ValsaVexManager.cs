@@ -5,10 +5,8 @@ using System.Linq;
 using System.Transactions;
 using ValsaVex.Data;
 using ValsaVex.Db;
-using ValsaVex.InventoryAdjustments;
 using ValsaVex.Security;
 using ValsaVex.Security.Data;
-using ValsaVex.Utilities;
 using ValsaVex.Sales.Data;
 
 

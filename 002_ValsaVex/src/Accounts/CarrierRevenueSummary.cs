@@ -10,7 +10,6 @@ using ValsaVex.Linq;
 using ValsaVex.Maintenance;
 using ValsaVex.Sales;
 using ValsaVex.Sales.Data;
-using ValsaVex.Uam;
 using ValsaVex.Security;
 
 #endregion

@@ -5,11 +5,8 @@ using System.Transactions;
 
 using ValsaVex.Accounts;
 using ValsaVex.CardFile;
-using ValsaVex.BankFile;
 using ValsaVex.Sales;
-using ValsaVex.Purchases;
 using ValsaVex.Sales.Data;
-using ValsaVex.Purchases.Data;
 using ValsaVex.Db;
 using ValsaVex.Security;
 using ValsaVex.Linq;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValsaVex.Sales;
-using ValsaVex.Purchases;
-using ValsaVex.Purchases.Data;
 using System.Transactions;
 
 namespace ValsaVex.Accounts

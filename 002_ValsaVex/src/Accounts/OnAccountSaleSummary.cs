@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValsaVex.Sales;
-using ValsaVex.Purchases;
 using ValsaVex.Sales.Data;
-using ValsaVex.Purchases.Data;
 using System.Transactions;
 using ValsaVex.Linq;
 

@@ -11,7 +11,6 @@ using ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.Publicmodels.PublicModelInformation;
 using ValsaVex.Maintenance;
 using ValsaVex.Maintenance.Data;
-using ValsaVex.Booking.QueryInf;
 
 
 namespace ValsaVex.Booking

@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
-using ValsaVex.Core.Utilities;
 using ValsaVex.Inventory.Data;
 using System.Collections.Generic;
 

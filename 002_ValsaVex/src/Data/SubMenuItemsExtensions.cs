@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using ValsaVex.Data;
-using ValsaVex.Core.Utilities;
 
 namespace ValsaVex.Data
 {

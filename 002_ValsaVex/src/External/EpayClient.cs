@@ -10,7 +10,6 @@ using ValsaVex.External.Epay.Entity;
 using ValsaVex.Maintenance.Data;
 using ValsaVex.Sales;
 using ValsaVex.Security;
-using ValsaVex.Security.Exception;
 using System.Configuration;
 
 namespace ValsaVex.External

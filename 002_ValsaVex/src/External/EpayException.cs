@@ -1,4 +1,3 @@
-using ValsaVex.Security.Exception;
 
 namespace ValsaVex.External
 {

@@ -4,7 +4,6 @@ using ValsaVex.External.XeroNew;
 using ValsaVex.Linq;
 using ValsaVex.Maintenance;
 using ValsaVex.Maintenance.Data;
-using ValsaVex.Messages;
 using ValsaVex.Security;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using ValsaVex.Db;
 using ValsaVex.Inventory.Data;
 using Datatable = System.Data.DataTable;
 using ValsaVex.Publicmodels.PublicModelInformation;
-using ValsaVex.SqlData;
 
 
 namespace ValsaVex.Inventory

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Linq;
 using ValsaVex.Publicmodels;
-using ValsaVex.Redemption.Data;
 using ValsaVex.Publicmodels.PublicModelInformation;
 using ValsaVex.Inventory.Data;
-using ValsaVex.Utilities; 
 
 namespace ValsaVex.Inventory
 {

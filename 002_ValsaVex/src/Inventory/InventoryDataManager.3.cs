@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValsaVex.Inventory.Data;
-using ValsaVex.Inventory.Utility;
 using LinqKit;
 using System.Web.Security;
 using System.Linq.Expressions;

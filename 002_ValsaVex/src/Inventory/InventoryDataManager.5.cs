@@ -1,4 +1,3 @@
-using ValsaVex.Core;
 using ValsaVex.Db;
 using ValsaVex.Inventory.Data;
 using ValsaVex.Maintenance.Data;

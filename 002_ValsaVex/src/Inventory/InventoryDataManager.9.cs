@@ -3,27 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 
 using ValsaVex.Db;
-using ValsaVex.HelperContext;
 
 using System.Security.Cryptography;
-using ValsaVex.Account.Data;
 using ValsaVex.Publicmodels.PublicModelInformation;
-using ValsaVex.Net.AgentShipping.Model;
-using ValsaVex.Lorlaza.Common;
-using System.Data.Entity;
-using ValsaVex.Accounting.Data;
-using ValsaVex.Common.Data;
-using ValsaVex.Common.Models;
-using ValsaVex.Inventory.Models;
-using ValsaVex.POS.Data;
-using ValsaVex.Account.Models;
-using ValsaVex.Auth;
-using ValsaVex.DataTransferObject.Common;
-using ValsaVex.DataTransferObject.Inventory;
 
-using ValsaVex.Accounting.Models;
 using ValsaVex.Inventory.Data;
-using ValsaVex.Inventory.ViewModels;
 
 
 namespace ValsaVex.Inventory

@@ -7,12 +7,10 @@ using System.Web;
 using System.Web.Script.Serialization;
 using ValsaVex.Db;
 using ValsaVex.CardFile.Data;
-using ValsaVex.CardFile.Data.Table;
 using ValsaVex.Inventory.Data;
 using ValsaVex.Maintenance.Data;
 using ValsaVex.Sales.Data;
 using ValsaVex.TextResource;
-using ValsaVex.Inventory.Data.Table;
 
 namespace ValsaVex.Inventory
 {

@@ -1,14 +1,10 @@
 using System;
 
-using ValsaVex.Communication;
 
-using ValsaVex.Database;
 
-using ValsaVex.Communication.Serialization;
 
 using ValsaVex.Inventory.Data;
 
-using ValsaVex.Stores;
 
 namespace ValsaVex.Inventory
 {

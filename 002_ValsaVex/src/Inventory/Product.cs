@@ -2,7 +2,6 @@ namespace ValsaVex.Inventory
 {
     using ValsaVex.Inventory.Data;
     using ValsaVex.Ui;
-    using ValsaVex.Util;
 
     /// <summary>
     /// The constructors always create a Category, so CategoryName and MasterCategoryName have an

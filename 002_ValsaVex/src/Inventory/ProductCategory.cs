@@ -6,7 +6,6 @@ using ValsaVex.Inventory.Data;
 
 using ValsaVex.Ui;
 
-using ValsaVex.Utilities;
 
 namespace ValsaVex.Inventory
 {

@@ -6,7 +6,6 @@ namespace ValsaVex.Inventory
     using System.Linq;
     using Db;
     using Sales;
-    using Util;
     using ValsaVex.Inventory.Data;
 
     /// <summary>

@@ -2,7 +2,6 @@ namespace ValsaVex.Inventory
 {
 	using System.Collections.Generic;
 	using System.Linq;
-	using ValsaVex.Util;
 	using System;
 
 	public static class ProductExtensionMethods

@@ -7,7 +7,6 @@ namespace ValsaVex.Inventory
     using Db;
     using ValsaVex.Inventory.Data;
     using ValsaVex.Sales;
-    using ValsaVex.Util;
 
     /// <summary>
     /// Looks up products through the AccTypeList repository, which is built on this instance's data

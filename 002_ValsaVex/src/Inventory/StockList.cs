@@ -6,7 +6,6 @@ namespace ValsaVex.Inventory
     using System.Linq;
     using ValsaVex.Db;
     using ValsaVex.Inventory.Data;
-    using ValsaVex.Util;
 
     /// <summary>
     /// Searches stock rows. The constructor creates its own client context, and ShareClientContext

@@ -1,10 +1,7 @@
-using ValsaVex.Core;
 using ValsaVex.LogActivities;
 using ValsaVex.Maintenance.Data;
 using ValsaVex.Maintenance.Entity;
-using ValsaVex.Maintenance.Extension;
 using ValsaVex.Publicmodels.PublicModelInformation;
-using ValsaVex.Publicmodels.StockTakemodels;
 using ValsaVex.Security;
 using ValsaVex.Security.Data;
 using ValsaVex.Tool.GlobalEnumeration;

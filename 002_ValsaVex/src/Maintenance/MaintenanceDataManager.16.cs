@@ -8,7 +8,6 @@ using ValsaVex.Db;
 using ValsaVex.Maintenance.Data;
 using System.Data.OleDb;
 using System.Web.Configuration;
-using ValsaVex.Db.SysModules;
 using System.Data.SqlTypes;
 using System.Xml.Serialization;
 using ValsaVex.Publicmodels.PublicModelInformation;

@@ -8,16 +8,12 @@ using ValsaVex.Db;
 using ValsaVex.Inventory.Data;
 using ValsaVex.Maintenance.Data;
 using System.Data.Linq;
-using System.Data.Objects;
 using ValsaVex.Publicmodels.PublicModelInformation;
 using ValsaVex.Security;
 using ValsaVex.Security.Data;
 using ValsaVex.Sales.Data;
-using ValsaVex.Security.Business;
 using ValsaVex.LogActivities;
 using ValsaVex.Tool.GlobalEnumeration;
-using Db.CP1;
-using ValsaVex.Admin.Data;
 using System.Data;
 using System.Data.SqlClient;
 #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Transactions;
-using ValsaVex.Globalization;
 using ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.Inventory.Data;
 using ValsaVex.Maintenance.Data;

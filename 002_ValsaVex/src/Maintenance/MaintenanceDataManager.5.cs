@@ -1,15 +1,10 @@
 using ValsaVex.Booking;
 using ValsaVex.LogActivities;
-using ValsaVex.Publicmodels.Booking.Entity;
-using ValsaVex.Publicmodels.GenerateData;
 using ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.Booking.Data;
-using ValsaVex.Db.PetaPoco;
-using ValsaVex.DTO.Helper;
 using ValsaVex.Inventory.Data;
 using ValsaVex.Maintenance.Data;
 using ValsaVex.Maintenance.Entity;
-using ValsaVex.Publicmodels.GenerateData.ProductVariant;
 using ValsaVex.Security;
 using ValsaVex.Security.Data;
 using System;
@@ -17,12 +12,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Transactions;
-using ValsaVex.Publicmodels.Vouchers.Entity;
-using ValsaVex.Pawn.Data;
-using ValsaVex.Pawn.Entity;
 using ValsaVex.Publicmodels.PublicModelInformation;
 using ValsaVex.Db;
-using ValsaVex.Publicmodels.Floor;
 
 namespace ValsaVex.Maintenance
 {

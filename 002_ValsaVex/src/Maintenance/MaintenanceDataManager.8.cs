@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ValsaVex.BuyPhone;
-using ValsaVex.BuyPhone.Data;
 using ValsaVex.Data;
 using ValsaVex.Db;
 using ValsaVex.Inventory.Data;

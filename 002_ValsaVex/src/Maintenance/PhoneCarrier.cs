@@ -1,4 +1,3 @@
-using ValsaVex.Accounting;
 using System;
 
 namespace ValsaVex.Maintenance

@@ -4,14 +4,12 @@ using System.Data.Linq;
 using System.Linq;
 using System.Text;
 using ValsaVex.CardFile.Data;
-using ValsaVex.Common;
 using ValsaVex.Data;
 using ValsaVex.Db;
 using ValsaVex.LogActivities;
 using ValsaVex.LogError;
 using ValsaVex.Maintenance.Data;
 using ValsaVex.Publicmodels.PublicModelInformation;
-using ValsaVex.SetupItem.Data;
 using ValsaVex.Tool.GlobalEnumeration;
 
 namespace ValsaVex.Maintenance

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValsaVex.Tool.Import;
-using ValsaVex.Tool.Util;
 using System.Text.RegularExpressions;
 using System.Reflection;
 using System.ComponentModel;

@@ -6,7 +6,7 @@ using ValsaVex.Maintenance.Data;
 
 namespace ValsaVex.Publicmodels
 {
-   public class PublicModelInformation
+   namespace PublicModelInformation
     {
        /// <summary>
        /// Identifies an invoice and the items on it that are being refunded or cancelled.

@@ -16,8 +16,6 @@ using ValsaVex.Sales;
 using ValsaVex.Sales.Data;
 using ValsaVex.Security;
 using ValsaVex.Purchasing.Data;
-using ValsaVex.Purchasing.Extract;
-using ValsaVex.Purchasing.Statistics;
 
 namespace ValsaVex.Purchasing
 {

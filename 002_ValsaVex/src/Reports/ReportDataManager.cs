@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using ValsaVex.DataUsage;
 using ValsaVex.Db;
 using ValsaVex.Reports.Data;
 namespace ValsaVex.Reports

@@ -1,5 +1,4 @@
 using ValsaVex.Reports.Data;
-using ValsaVex.Reports.Entities;
 using System.Collections.Generic;
 namespace ValsaVex.Reports
 {

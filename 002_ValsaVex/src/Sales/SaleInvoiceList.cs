@@ -12,7 +12,6 @@ using System.Data.Linq;
 
 namespace ValsaVex.Sales
 {
-    using Util;
 
     public partial class SaleInvoiceList
     {

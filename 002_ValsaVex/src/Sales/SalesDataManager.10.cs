@@ -11,24 +11,12 @@ using ValsaVex.Db;
 using QRCoder;
 using System.Drawing.Imaging;
 using ValsaVex.Tool;
-using ValsaVex.Policy;
-using ValsaVex.Sales.Handler;
-using ValsaVex.Tool.Api;
-using ValsaVex.H4H;
 using ValsaVex.Tool.Helper;
-using ValsaVex.Tool.ExternalPayment;
-using ValsaVex.Payment;
-using ValsaVex.H4H.Data;
 using ValsaVex.CardFile.Data;
 using ValsaVex.CardFile;
-using ValsaVex.Tool.DisplayMsg;
 using ValsaVex.LogActivities;
 using ValsaVex.Security;
 using System.Data.SqlClient;
-using ValsaVex.Security.IntegratedAuthenticationLogging;
-using ValsaVex.Tool.eWAY;
-using ValsaVex.InvoiceNumber;
-using ValsaVex.ProductStore;
 using LinqKit;
 
 namespace ValsaVex.Sales

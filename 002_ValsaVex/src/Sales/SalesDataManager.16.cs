@@ -4,31 +4,22 @@ using System.Linq;
 using System.Web;
 using ValsaVex.Sales.Entity;
 using ValsaVex.Sales.Data;
-using ValsaVex.Rewards.Data;
 using ValsaVex.Db;
 using ValsaVex.CardFile.Data;
 using System.Transactions;
 using ValsaVex.CardFile.Entity;
-using ValsaVex.Sales.Entity.SalesMergeEntity;
-using ValsaVex.Rewards.Entity;
 using ValsaVex.Security;
 using ValsaVex.Security.Data;
 using ValsaVex.LogActivities;
 using ValsaVex.Tool.GlobalEnumeration;
-using ValsaVex.Tool.GlobalDBNames;
-using ValsaVex.Tool.EFTPOS;
-using ValsaVex.Payment.Data;
 using System.Data.Linq;
 using System.Data.SqlClient;
 using System.Linq.Expressions;
 using Ionic.Zip;
-using ValsaVex.Report.Entity;
 using System.Data;
 using ValsaVex.Booking.Data;
 using ValsaVex.Booking;
-using ValsaVex.MasterFile.Entity.Branches;
 using ValsaVex.Publicmodels.PublicModelInformation;
-using REZ.Api.Entity.Manage.Ticket;
 
 namespace ValsaVex.Sales
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using ValsaVex.Db;
-using ValsaVex.Models;
 using ValsaVex.Sales.Data;
 using ValsaVex.Tool;
 using ValsaVex.Tool.Helper;

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Transactions;
-using ValsaVex.Helper.Linq;
 using ValsaVex.Sales.Entity;
 using ValsaVex.Sales.Data;
 using ValsaVex.Sales.Helpers;
-using ValsaVex.Sales.Enums;
-using ValsaVex.Utilities;
 
 
 namespace ValsaVex.Sales

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Web;
 using ValsaVex.Sales.Data;
 using ValsaVex.Sales.Entity;
-using ValsaVex.SystemOperations.Data;
-using ValsaVex.SystemOperations.Entity;
 using System.Data.Linq;
 using System.Linq.Expressions;
 #endregion

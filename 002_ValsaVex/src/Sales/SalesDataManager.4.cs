@@ -4,10 +4,7 @@ using System.Linq;
 using ValsaVex.Sales.Data;
 using ValsaVex.Sales.Entity;
 using System.Data.Linq;
-using System.Data.Entity;
 using ValsaVex.Db;
-using ValsaVex.Sales.Entity.Common;
-using ValsaVex.Europa.Entity;
 
 namespace ValsaVex.Sales
 {

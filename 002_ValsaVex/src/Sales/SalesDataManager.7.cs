@@ -1,30 +1,13 @@
 namespace ValsaVex.Sales
 {
-    using ValsaVex.Acc;
     using ValsaVex.CardFile;
-    using ValsaVex.CardFile.DataManager;
-    using ValsaVex.Common;
-    using ValsaVex.Constants;
     using ValsaVex.Db;
-    using ValsaVex.GiftVoucher.DataManager;
-    using ValsaVex.Helpers;
     using ValsaVex.Inventory;
-    using ValsaVex.Inventory.DataManager;
     using ValsaVex.Inventory.Entity;
-    using ValsaVex.Publicmodels.PublicModels;
-    using ValsaVex.Publicmodels.PublicResults;
     using ValsaVex.Publicmodels.PublicModelInformation;
-    using ValsaVex.PurchaseOrder.DataManagers;
-    using ValsaVex.Sales.CustomerInvoice;
     using ValsaVex.Sales.Data;
     using ValsaVex.Sales.Entity;
-    using ValsaVex.Sales.Entity.SalePlanTable;
     using ValsaVex.Sales.Helpers;
-    using ValsaVex.Sales.PosUtility;
-    using ValsaVex.Utilities;
-    using ValsaVex.Utilities.AppDbChanges;
-    using ValsaVexService.Job.Base;
-    using ValsaVexService.Model.Misc;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -9,10 +9,7 @@ using ValsaVex.Booking.Data;
 using System.Web.UI;
 using ValsaVex.Sales.Entity;
 using ValsaVex.Sales.Data;
-using ValsaVex.Core;
 using ValsaVex.Db;
-using ValsaVex.Sales.Export.Entity;
-using ValsaVex.Products.Entity;
 
 namespace ValsaVex.Sales
 {

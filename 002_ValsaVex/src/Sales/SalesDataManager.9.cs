@@ -13,7 +13,6 @@ using ValsaVex.Security.Data;
 using ValsaVex.Security.Entity;
 using ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.Tool.Helper;
-using ValsaVex.Tool.Service;
 using LinqKit;
 using System;
 using System.Collections.Generic;

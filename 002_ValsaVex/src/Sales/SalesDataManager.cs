@@ -6,7 +6,6 @@ using ValsaVex.Db;
 using ValsaVex.Sales.Data;
 using System.Transactions;
 using ValsaVex.Publicmodels.PublicModelInformation;
-using ValsaVex.ValsaVexEmailManager;
 using ValsaVex.LogActivities;
 using ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.Security;

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using ValsaVex.Models.Dao;
-using ValsaVex.Models;
-using ValsaVex.Util;
 using ValsaVex.Inventory;
 
 namespace ValsaVex.Sales

@@ -1,7 +1,6 @@
 using System;
 using ValsaVex.Db;
 using ValsaVex.Tool.Helper;
-using System.Data.Entity.Core;
 using ValsaVex.Security.Data;
 
 namespace ValsaVex.Security

@@ -23,8 +23,6 @@ using ValsaVex.Timesheet.Data;
 using ValsaVex.Publicmodels.PublicModelInformation;
 using System.Security.Cryptography;
 using ValsaVex.Net;
-using ValsaVex.Tool.StringManipulationHelper;
-using ValsaVex.CustomerView;
 using ValsaVex.Tool.Helper;
 using System.Web.Hosting;
 using System.Net.Mail;

@@ -6,7 +6,6 @@ using Xero.Api.Payroll.Australia.Model;
 using ValsaVex.External.Xero;
 using ValsaVex.External.XeroNew.Data;
 using ValsaVex.Security;
-using ValsaVex.Payroll.Model.Settings;
 
 namespace ValsaVex.Timesheet
 {

@@ -5,11 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using ValsaVex.Db;
 using ValsaVex.Publicmodels.PublicModelInformation;
-using ValsaVex.RazorScannedTimeSheetTemplate;
 using ValsaVex.Security.Data;
 using ValsaVex.Timesheet.Data;
 using ValsaVex.Tool.Helper;
-using ValsaVex.Biz;
 #endregion
 namespace ValsaVex.Timesheet
 {

@@ -3,12 +3,9 @@ using ValsaVex.Timesheet.Entity;
 using System;
 using System.Collections.Generic;
 using System.Data.Linq.SqlClient;
-using ValsaVex.DataUsage;
 using ValsaVex.Db;
 using System.Data.SqlClient;
 using ValsaVex.Publicmodels;
-using ValsaVex.Model;
-using ValsaVex.Emailer.Scheduling.Email;
 
 namespace ValsaVex.Timesheet
 {

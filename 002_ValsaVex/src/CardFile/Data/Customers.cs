@@ -7,8 +7,6 @@ using System.Data.Linq.Mapping;
 using System.Data.OleDb;
 using System.Data;
 using ValsaVex.Db;
-using ValsaVex.Db.Entity;
-using ValsaVex.Templates;
 
 namespace ValsaVex.CardFile.Data
 {

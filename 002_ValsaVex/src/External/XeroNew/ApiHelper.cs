@@ -3,7 +3,6 @@ using Xero.Api.Example.Applications.Public;
 using Xero.Api.Payroll;
 using Xero.Api.Example.Applications.Partner;
 using Xero.Api.Core;
-using ValsaVex.Parsers;
 using Xero.Api.Core.Model;
 using Xero.Api.Infrastructure.Model;
 using Xero.Api.Infrastructure.OAuth;
@@ -11,10 +10,6 @@ using Xero.Api.Serialization;
 using Consumer = Xero.Api.Infrastructure.OAuth.Consumer;
 using Xero.Api.Infrastructure.Interfaces;
 using System.Dynamic;
-using core.dotnet.BranchAccountingService;
-using model.dotnet.Xero;
-using model.dotnet.WebCallService;
-using core.dotnet.WebCallService;
 
 namespace ValsaVex.External.XeroNew
 {

@@ -1,6 +1,4 @@
 using System.Configuration;
-using ValsaVex.Parsers;
-using ValsaVex.Service;
 
 using Xero.Api.Example.Applications.Partner;
 using Xero.Api.Infrastructure.Interfaces;

@@ -10,7 +10,6 @@ using System.Configuration;
 using ValsaVex.External.Xero;
 using Xero.Api.Core.Model;
 using Xero.Api.Infrastructure.Model;
-using ValsaVex.Parsers;
 using System;
 using System.Security.Cryptography.X509Certificates;
 using Xero.Api.Payroll.Api;

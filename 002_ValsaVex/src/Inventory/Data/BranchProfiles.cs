@@ -3,8 +3,6 @@ using System.Data.Linq;
 using References = ValsaVex.Maintenance.Data.References_RefProdGroup;
 using System.Linq.Expressions;
 using QueryType = ValsaVex.Inventory.Data.QueryType;
-using ValsaVex.Core.Bundle;
-using ValsaVex.DataLayer.Customer;
 
 namespace ValsaVex.Inventory.Data
 {	

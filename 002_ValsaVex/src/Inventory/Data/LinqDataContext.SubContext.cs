@@ -3,7 +3,6 @@ using System.Data.Linq;
 using References = ValsaVex.Maintenance.Data.References_RefProdGroup;
 using System.Linq.Expressions;
 using ValsaVex.Maintenance.Data;
-using ValsaVex.Core.Bundle;
 
 namespace ValsaVex.Inventory.Data
 {

@@ -1,4 +1,3 @@
-using ValsaVex.Maintenance.Data.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

@@ -1,7 +1,6 @@
 namespace ValsaVex.Sales.Data
 {
     using System;
-    using ValsaVex.Extraction.Xero;
     using ValsaVex.CardFile;
 
     public class SaleControlSelector

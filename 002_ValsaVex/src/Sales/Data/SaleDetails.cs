@@ -5,7 +5,6 @@ using System.Data.Linq.Mapping;
 using System.Linq;
 using System.Linq.Expressions;
 using ValsaVex.Inventory.Data;
-using ValsaVex.Utilities;
 
 
 namespace ValsaVex.Sales.Data

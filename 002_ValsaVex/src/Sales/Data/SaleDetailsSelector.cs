@@ -4,7 +4,6 @@ namespace ValsaVex.Sales.Data
     using System.Linq.Expressions;
     using ValsaVex.Inventory;
     using ValsaVex.Maintenance;
-    using Extraction.Xero;
 
     public class SaleDetailsSelector
     {

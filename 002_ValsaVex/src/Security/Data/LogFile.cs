@@ -1,6 +1,5 @@
 using System;
 using System.Data.Linq.Mapping;
-using System.Data.Entity;
 
 namespace ValsaVex.Security.Data
 { 

@@ -1,6 +1,5 @@
 using System;
 using System.Data.Linq.Mapping;
-using System.Data.Entity;
 using System.Linq.Expressions;
 
 namespace ValsaVex.Security.Data

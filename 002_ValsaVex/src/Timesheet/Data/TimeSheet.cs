@@ -2,7 +2,6 @@ using System;
 using System.Data.Linq.Mapping;
 using System.Data.Linq.SqlClient;
 using System.Data.SqlClient;
-using ValsaVex.DataUsage;
 using ValsaVex.Timesheet.Entity;
 using LinqKit;
 using System.Data.Linq;

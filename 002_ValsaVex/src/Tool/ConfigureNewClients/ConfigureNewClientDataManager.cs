@@ -1,11 +1,9 @@
 using ValsaVex.Db;
 using ValsaVex.Net;
 using ValsaVex.Security.Data;
-using ValsaVex.Sys.Data;
 using ValsaVex.Tool.ConfigureNewClients.Data;
 using ValsaVex.Tool.ConfigureNewClients.Email;
 using ValsaVex.Tool.CompanyRegistration.Entity;
-using ValsaVex.Tool.ExtensionLibrary;
 using ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.Tool.Helper;
 using Ionic.Zip;

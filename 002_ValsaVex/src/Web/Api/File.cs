@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.IO;
 
-using ValsaVex.Web.Api.EntityMapper;
 
 namespace ValsaVex.Web.Api
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 
-using ValsaVex.DropBox;
 
 namespace ValsaVex.Web.Api
 {

@@ -21,7 +21,6 @@ using ValsaVex.External.Xero;
 using ValsaVex.Accounts.Data;
 using ValsaVex.Security;
 using System.Reflection;
-using ValsaVex.Utility;
 using MYOB.AccountRight.SDK.Services.GeneralLedger;
 using MYOB.AccountRight.SDK.Services.Sale;
 using MYOB.AccountRight.SDK.Services.Purchase;

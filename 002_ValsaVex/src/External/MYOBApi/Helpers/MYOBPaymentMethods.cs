@@ -1,7 +1,6 @@
 using MYOB.AccountRight.SDK;
 using MYOB.AccountRight.SDK.Contracts;
 using MYOB.AccountRight.SDK.Contracts.Version2;
-using ValsaVex.AccountingGroup.Data;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ValsaVex.External.MYOBApi.Helpers

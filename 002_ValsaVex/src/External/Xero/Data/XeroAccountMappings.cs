@@ -1,7 +1,4 @@
 using System.Data.Linq.Mapping;
-using ValsaVex.Parsers;
-using model.dotnet.Parsers;
-using core.dotnet.FormService;
 
 namespace ValsaVex.External.Xero.Data
 {

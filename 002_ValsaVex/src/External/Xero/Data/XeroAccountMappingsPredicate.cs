@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using ValsaVex.Parsers;
 
 namespace ValsaVex.External.Xero.Data
 {

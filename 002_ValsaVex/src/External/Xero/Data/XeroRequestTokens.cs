@@ -1,5 +1,4 @@
 using System.Data.Linq.Mapping;
-using ValsaVex.Parsers;
 
 namespace ValsaVex.External.Xero.Data
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq.Expressions;
 using ValsaVex.Web;
-using ValsaVex.Internal.InterFace;
 
 
 namespace ValsaVex.Internal.Security.Data
