@@ -387,7 +387,7 @@ namespace ValsaVex.Booking
                             List<DeleteLogEntryDataSummary> listofdeletelogrecord = new List<DeleteLogEntryDataSummary>();
                             // Delete records are built from the already deleted entities, inside
                             // the same scope, so a failure here undoes the delete.
-                            listofdeletelogrecord = maintenancedatamanager.DeleteSummaryLogDataSummary<TblResource>(listofresources, GlobalEnumerationSettings.DeleteTableLogAction.ResourceItem);
+                            listofdeletelogrecord = maintenancedatamanager.DeleteSummaryLogDataSummary(listofresources, GlobalEnumerationSettings.DeleteTableLogAction.ResourceItem);
                             if (listofdeletelogrecord != null && listofdeletelogrecord.Count > 0)
                             {
                                 cpcontext.DeleteLogEntryDataSummary.InsertAllOnSubmit(listofdeletelogrecord);
@@ -631,10 +631,10 @@ namespace ValsaVex.Booking
         {
             CpContext cpcontext = ClientContext;
             ValsaVex.Booking.Data.TblResourceHeader resourceheader = resourceassociationmodel._resourceheader;
-            List<ValsaVex.Booking.Data.TblResource> resourcesitems = resourceassociationmodel._resourcelist;
+            List<ValsaVex.Booking.TblResource> resourcesitems = resourceassociationmodel._resourcelist;
             ValsaVex.Booking.Data.TblResourceHeader listofexistingheader = cpcontext.BookingHeader.Where(BookingPredicate.IsHeaderExistById(resourceheader.ResoruceHeaderID)).SingleOrDefault();
             List<int> resourceids = resourcesitems.Select(u => u.ResourceID).ToList();
-            List<ValsaVex.Booking.Data.TblResource> listofexistingresourceitems = cpcontext.BookingResource.Where(BookingPredicate.IsIdsExists(resourceids)).ToList();
+            List<ValsaVex.Booking.TblResource> listofexistingresourceitems = cpcontext.BookingResource.Where(BookingPredicate.IsIdsExists(resourceids)).ToList();
             // No transaction scope wraps this loop; each item is submitted on its own, so items
             // saved before an exception stay saved even though null is returned.
             try
@@ -688,7 +688,7 @@ namespace ValsaVex.Booking
                 CreatedDate = listofexistingheader.CreatedDate,
                 LastUpdated = listofexistingheader.LastUpdated
             };
-            listofBookingParameter._resourcelist = new List<ValsaVex.Booking.Data.TblResource>();
+            listofBookingParameter._resourcelist = new List<ValsaVex.Booking.TblResource>();
             // These are the tracked entities from the context, holding the new values for items
             // that passed the timestamp check.
             listofBookingParameter._resourcelist.AddRange(listofexistingresourceitems);

@@ -241,7 +241,7 @@ namespace ValsaVex.CardFile
 
             var result = ClientContext.AccTypeLists
                 .Where(ValsaVex.Inventory.Data.AccTypeList.CodeIs(productCode))
-                .Select(d => d.RwdInd)
+                .Select(d => (bool?)d.RwdInd)
                 .SingleOrDefault();
 
             // A missing product and a null RwdInd both count as no reward.

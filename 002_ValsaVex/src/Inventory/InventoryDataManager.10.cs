@@ -9,7 +9,7 @@ using ValsaVex.Publicmodels.PublicModelInformation;
 
 namespace ValsaVex.Inventory
 {
-    public class InventoryDataManager : DataManager
+    public partial class InventoryDataManager : DataManager
     {
         #region get List
 

@@ -10,7 +10,7 @@ using ValsaVex.Db;
 
 namespace ValsaVex.Inventory
 {
-    public class InventoryDataManager : DataManager
+    public partial class InventoryDataManager : DataManager
     {
         public IList<ProductSummaryInformation> getProductSummaryInformation()
         {

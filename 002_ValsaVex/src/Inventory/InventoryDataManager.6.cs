@@ -8,6 +8,7 @@ using ValsaVex.CardFile.Data;
 using ValsaVex.Data;
 using ValsaVex.Db;
 using ValsaVex.Tool;
+using PageHelper = ValsaVex.Tool.PageHelper;
 
 namespace ValsaVex.Inventory
 {

@@ -10,7 +10,6 @@ using ValsaVex.Security.Data;
 using ValsaVex.LogActivities;
 using ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.Publicmodels.PublicModelInformation;
-using Message = ValsaVex.Message;
 using ValsaVex.Maintenance.Data;
 namespace ValsaVex.Maintenance
 {

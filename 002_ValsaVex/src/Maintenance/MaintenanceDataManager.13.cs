@@ -5,7 +5,6 @@ using System.Transactions;
 using ValsaVex.Db;
 using ValsaVex.LogActivities;
 using ValsaVex.Maintenance.Data;
-using ValsaVex.Menu.Data;
 using ValsaVex.Publicmodels;
 using ValsaVex.Sales.Data;
 using ValsaVex.Security;

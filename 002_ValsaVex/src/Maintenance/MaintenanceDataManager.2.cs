@@ -21,7 +21,6 @@ using System.Xml.Serialization;
 using ValsaVex.Publicmodels.PublicModelInformation;
 using ValsaVex.CardFile.Data;
 using ValsaVex.CardFile;
-using MYOB.AccountRight.SDK.Contracts.Version2.GeneralLedger;
 using Microsoft.Win32;
 
 

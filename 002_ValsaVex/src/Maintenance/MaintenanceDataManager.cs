@@ -18,13 +18,10 @@ namespace ValsaVex.Maintenance
     /// Device sync entries, activity-log queries, master category upkeep and change lists for
     /// downstream copies, all run through the ClientContext supplied by DataManager.
     /// </summary>
-    public class MaintenanceDataManager : DataManager
+    public partial class MaintenanceDataManager : DataManager
     {
         private LogDataManager logdatamanager;
         private ErrorLogDataManager errorlogdatamanager;
-        internal string UserName { get; }
-        internal string BranchCode { get; }
-        internal string ScreenName { get; }
         /// <summary>
         /// Only this constructor creates logdatamanager and errorlogdatamanager; the other two
         /// leave both fields null.

@@ -1,10 +1,6 @@
 #region Using
 using ValsaVex.Db;
 using ValsaVex.Publicmodels;
-using ValsaVex.Menu;
-using ValsaVex.Menu.Menu.Controls;
-using ValsaVex.Menu.Menu.Manage;
-using ValsaVex.Menu.Menu.mapping;
 using ValsaVex.Sales;
 using ValsaVex.Sales.Data;
 using Microsoft.Win32;
@@ -14,7 +10,6 @@ using System.Data;
 using System.Linq;
 using System.Web.UI;
 using System.Transactions;
-using Microsoft.Win32.TaskScheduler;
 using LinqKit;
 using System.Data.SqlClient;
 #endregion

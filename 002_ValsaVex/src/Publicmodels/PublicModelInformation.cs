@@ -1,3 +1,4 @@
+global using PublicModelInformation = ValsaVex.Publicmodels.PublicModelInformation;
 using System;
 using System.Collections.Generic;
 using ValsaVex.Sales.Entity;
@@ -1291,7 +1292,7 @@ namespace ValsaVex.Publicmodels
        {
            public DateTime StartDate { get; set; }
            public DateTime EndDate { get; set; }
-           public GlobalEnumeration.SalesPerformanceArea ReportArea { get; set; }
+           public Tool.GlobalEnumeration.SalesPerformanceArea ReportArea { get; set; }
        }
 
        #region"Sales Performance Report"

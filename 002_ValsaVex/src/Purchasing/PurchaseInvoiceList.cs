@@ -326,7 +326,7 @@ namespace ValsaVex.Purchasing
                 {
                     // it is a phone
                     productStock.SerialNo = d.Imei;
-                    productStock.Product = new Phone { Name = d.PhType };
+                    productStock.Product = new Inventory.Phone { Name = d.PhType };
                 }
                 else
                 {

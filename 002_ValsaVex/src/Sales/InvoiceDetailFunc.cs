@@ -7,6 +7,7 @@ namespace ValsaVex.Sales
     using ValsaVex.Maintenance;
 
     using Inventory;
+    using Phone = ValsaVex.Inventory.Phone;
     using ValsaVex.Maintenance.Data;
 
     /// <summary>

@@ -15,7 +15,7 @@ using LinqKit;
 
 namespace ValsaVex.Sales
 {
-    public class SalesDataManager : DataManager
+    public partial class SalesDataManager : DataManager
     {
 
         /// <summary>

@@ -22,6 +22,8 @@ using ValsaVex.Security.Data;
 using ValsaVex.Tool.GlobalEnumeration;
 using System.Data.Linq.SqlClient;
 using System.Data.SqlClient;
+using ValsaVex.Publicmodels.PublicModelInformation;
+using SaleControl = ValsaVex.Sales.Data.SaleControl;
 
 #endregion
 

@@ -7,7 +7,6 @@ using ValsaVex.Inventory.Data;
 using ValsaVex.LogError;
 using ValsaVex.Sales.Data;
 using ValsaVex.Tool.Helper;
-using MYOB.AccountRight.SDK.Services;
 using System.Data;
 using ValsaVex.Publicmodels;
 using ValsaVex.Publicmodels.PublicModelInformation;

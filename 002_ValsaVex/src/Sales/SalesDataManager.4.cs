@@ -5,6 +5,7 @@ using ValsaVex.Sales.Data;
 using ValsaVex.Sales.Entity;
 using System.Data.Linq;
 using ValsaVex.Db;
+using SalePay = ValsaVex.Sales.Data.SalePay;
 
 namespace ValsaVex.Sales
 {

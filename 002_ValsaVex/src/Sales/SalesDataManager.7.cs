@@ -8,6 +8,7 @@ namespace ValsaVex.Sales
     using ValsaVex.Sales.Data;
     using ValsaVex.Sales.Entity;
     using ValsaVex.Sales.Helpers;
+    using SalePay = ValsaVex.Sales.Entity.SalePay;
     using System;
     using System.Collections.Generic;
     using System.Data;

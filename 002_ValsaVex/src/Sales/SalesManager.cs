@@ -16,6 +16,8 @@ using System.IO;
 using System.Data.SqlTypes;
 using ValsaVex.Sales.Data;
 using ValsaVex.Sales.Entity;
+using SaleControl = ValsaVex.Sales.Data.SaleControl;
+using SalePay = ValsaVex.Sales.Data.SalePay;
 using ValsaVex.Maintenance;
 using ValsaVex.Maintenance.Data;
 

@@ -1,8 +1,6 @@
 using System.Data.Linq.Mapping;
 using System.Data.Linq;
-using References = ValsaVex.Maintenance.Data.References_RefProdGroup;
 using System.Linq.Expressions;
-using QueryType = ValsaVex.Inventory.Data.QueryType;
 
 namespace ValsaVex.Inventory.Data
 {	

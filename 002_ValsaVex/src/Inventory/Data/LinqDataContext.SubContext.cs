@@ -1,6 +1,5 @@
 using System.Data.Linq.Mapping;
 using System.Data.Linq;
-using References = ValsaVex.Maintenance.Data.References_RefProdGroup;
 using System.Linq.Expressions;
 using ValsaVex.Maintenance.Data;
 

@@ -3,6 +3,7 @@ namespace ValsaVex.Purchasing.Data {
     using System.Data;
     using System.Data.Common;
     using System.Data.Linq;
+    using System.Data.Linq.Mapping;
     using System.Linq.Expressions;
     using ValsaVex.Db;
 

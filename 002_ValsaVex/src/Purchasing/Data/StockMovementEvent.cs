@@ -1,0 +1,11 @@
+namespace ValsaVex.Purchasing.Data
+{
+    /// <summary>
+    /// Stored by name in StockMovementAudits.MovementEvent.
+    /// </summary>
+    public enum StockMovementEvent
+    {
+        PURCHASE,
+        EDIT
+    }
+}

@@ -1,0 +1,148 @@
+#!/bin/bash
+# Starts the web app (001_TimesheetAppForm) on http://127.0.0.1:PORT and what it needs:
+#   - the SQL Server stand-in (stubs/TdsStandin) on a free loopback port, data in .run/data/;
+#   - connectionStrings.config of the site (beside Web.config), pointing PSUsers at that port;
+#   - Debian's mono-fastcgi-server4 (on 127.0.0.1:PORT+1000) behind nginx (config in .run/).
+# usage: ./start.sh [PORT]      (default 8080; needs mono-complete, mono-fastcgi-server4, nginx)
+# Runs in the foreground; Ctrl-C or kill stops everything it started.
+set -euo pipefail
+
+root=$(cd "$(dirname "$0")" && pwd)
+port=${1:-8080}
+fcgi_port=$((port + 1000))
+site=$root/001_TimesheetAppForm/src/TimesheetAppForm
+run=$root/.run
+standin=$root/stubs/TdsStandin
+mkdir -p "$run" "$run/data"
+
+pids=()
+stop_all() {
+    trap - EXIT INT TERM
+    local i
+    for ((i = ${#pids[@]} - 1; i >= 0; i--)); do
+        kill "${pids[i]}" 2>/dev/null || true
+    done
+    wait 2>/dev/null || true
+}
+trap stop_all EXIT
+trap 'exit 130' INT TERM
+
+wait_for_port() { # port seconds what
+    local i
+    for ((i = 0; i < $2 * 10; i++)); do
+        if (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; then return 0; fi
+        sleep 0.1
+    done
+    echo "start.sh: $3 did not open 127.0.0.1:$1" >&2
+    return 1
+}
+
+free_port() {
+    python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])'
+}
+
+# build needed: the file $1 is missing or older than a source (.cs, .csproj, .props) under $2...
+stale() {
+    local out=$1; shift
+    [ ! -f "$out" ] || [ -n "$(find "$@" \( -name bin -o -name obj \) -prune -o -type f \
+        \( -name '*.cs' -o -name '*.csproj' -o -name '*.props' \) -newer "$out" -print -quit)" ]
+}
+
+for tool in mono fastcgi-mono-server4 nginx; do
+    command -v "$tool" >/dev/null || { echo "start.sh: $tool missing (apt-get install mono-complete mono-fastcgi-server4 nginx)" >&2; exit 1; }
+done
+
+# --- build the web app (and the library it references) if needed
+if stale "$site/bin/TimesheetAppForm.dll" "$site" "$root/001_TimesheetAppForm/src/Resources" "$root/002_ValsaVex/src" "$root/AspNetMvc.props"; then
+    dotnet build "$site/TimesheetAppForm.csproj" -nologo -v:q
+fi
+
+# --- patched System.Transactions for Mono (see stubs/patch-system-transactions.sh)
+if [ -x "$root/stubs/patch-system-transactions.sh" ]; then
+    "$root/stubs/patch-system-transactions.sh" "$run/gac"
+    export MONO_GAC_PREFIX="$run/gac${MONO_GAC_PREFIX:+:$MONO_GAC_PREFIX}"
+fi
+
+# --- SQL Server stand-in
+sql_port=$(free_port)
+if [ -d "$standin" ]; then
+    if stale "$standin/bin/TdsStandin.dll" "$standin"; then
+        dotnet build "$standin" -nologo -v:q
+    fi
+    dotnet "$standin/bin/TdsStandin.dll" "$sql_port" "$run/data" > "$run/tds-standin.log" 2>&1 &
+    pids+=($!)
+    wait_for_port "$sql_port" 30 "the SQL Server stand-in (log: $run/tds-standin.log)"
+    sql_note="SQL Server stand-in on 127.0.0.1:$sql_port"
+else
+    sql_note="no SQL Server stand-in: $standin not found"
+fi
+
+# --- connection strings of the site (Web.config: configSource="connectionStrings.config")
+cat > "$site/connectionStrings.config" <<EOF
+<?xml version="1.0" encoding="utf-8"?>
+<!-- Written by start.sh: the SQL Server stand-in on this machine. -->
+<connectionStrings>
+  <add name="PSUsers" connectionString="Data Source=127.0.0.1,$sql_port;Initial Catalog=PSUsers;User ID=sa;Password=sa;Encrypt=false;ConnectRetryCount=0" providerName="System.Data.SqlClient" />
+</connectionStrings>
+EOF
+
+# --- HOOK: schema creation. Create the PSUsers schema in the stand-in here (step written separately).
+
+# --- nginx in front of fastcgi-mono-server4; bin/, obj/ and App_* answer 404
+cat > "$run/nginx.conf" <<EOF
+worker_processes 1;
+pid $run/nginx.pid;
+error_log $run/nginx-error.log;
+events { worker_connections 64; }
+http {
+    access_log $run/nginx-access.log;
+    client_body_temp_path $run/client_body;
+    proxy_temp_path $run/proxy;
+    fastcgi_temp_path $run/fastcgi;
+    uwsgi_temp_path $run/uwsgi;
+    scgi_temp_path $run/scgi;
+    server {
+        listen 127.0.0.1:$port;
+        root $site;
+        location ~* ^/(bin|obj|App_Data|App_Code|App_GlobalResources|App_LocalResources|App_Browsers|App_WebReferences|Properties)(/|\$) {
+            return 404;
+        }
+        location / {
+            fastcgi_pass 127.0.0.1:$fcgi_port;
+            fastcgi_param QUERY_STRING \$query_string;
+            fastcgi_param REQUEST_METHOD \$request_method;
+            fastcgi_param CONTENT_TYPE \$content_type;
+            fastcgi_param CONTENT_LENGTH \$content_length;
+            fastcgi_param SCRIPT_NAME \$fastcgi_script_name;
+            fastcgi_param REQUEST_URI \$request_uri;
+            fastcgi_param DOCUMENT_URI \$document_uri;
+            fastcgi_param DOCUMENT_ROOT \$document_root;
+            fastcgi_param SERVER_PROTOCOL \$server_protocol;
+            fastcgi_param REQUEST_SCHEME \$scheme;
+            fastcgi_param HTTPS \$https if_not_empty;
+            fastcgi_param GATEWAY_INTERFACE CGI/1.1;
+            fastcgi_param SERVER_SOFTWARE nginx/\$nginx_version;
+            fastcgi_param REMOTE_ADDR \$remote_addr;
+            fastcgi_param REMOTE_PORT \$remote_port;
+            fastcgi_param SERVER_ADDR \$server_addr;
+            fastcgi_param SERVER_PORT \$server_port;
+            fastcgi_param SERVER_NAME \$host;
+            fastcgi_param PATH_INFO "";
+            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+        }
+    }
+}
+EOF
+
+fastcgi-mono-server4 "/applications=/:$site" "/socket=tcp:127.0.0.1:$fcgi_port" \
+    /printlog=true /loglevels=Standard > "$run/fastcgi.log" 2>&1 &
+pids+=($!)
+wait_for_port "$fcgi_port" 30 "fastcgi-mono-server4 (log: $run/fastcgi.log)"
+
+nginx -p "$run" -c "$run/nginx.conf" -e "$run/nginx-error.log" -g 'daemon off;' &
+pids+=($!)
+wait_for_port "$port" 10 "nginx (log: $run/nginx-error.log)"
+
+echo "start.sh: serving http://127.0.0.1:$port/ ($sql_note); Ctrl-C stops"
+wait -n
+echo "start.sh: a process ended, stopping" >&2
