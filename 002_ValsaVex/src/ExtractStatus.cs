@@ -33,6 +33,11 @@ namespace ValsaVex
         /// <summary>
         /// This is new status to indicate the sales has been extracted and journaled.
         /// </summary>
-        Journaled = -3
+        Journaled = -3,
+        /// <summary>
+        /// The original of an edited purchase that can no longer be extracted as it stands; its
+        /// edit adjustments are extracted instead.
+        /// </summary>
+        CANNOT_EXTRACT = -4
     }
 }

@@ -80,7 +80,7 @@ namespace ValsaVex.Accounts
 
             var saleDetails = new List<SaleDetails>();
             // Sale lines are read in their own no-lock transaction, before the update scope opens.
-            using (this.DataManager.CreateNoLockTransaction())
+            using (DataManager.CreateNoLockTransaction())
             {
                 // Ids are looked up in batches of 2000. For example, 4500 ids take three queries
                 // of 2000, 2000 and 500.
@@ -211,8 +211,8 @@ namespace ValsaVex.Accounts
                 {
                     var detail = details[d];
 
-                    var paymentType = detail.GetPhoneCarrier().PaymentType;
-                    var renumeration = detail.GetPhonePlanSale().PhonePlan.Renumeration;
+                    var paymentType = InvoiceDetailFunc.GetPhoneCarrier(detail).PaymentType;
+                    var renumeration = InvoiceDetailFunc.GetPhonePlanSale(detail).PhonePlan.Renumeration;
 
                     #region Rebate Payments
 

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Transactions;
 using LinqKit;
+using ValsaVex.Inventory.Data;
 
 namespace ValsaVex.Inventory
 {

@@ -10,7 +10,7 @@ namespace ValsaVex.Linq
         /// example, 10 items with size 4 give 4, 4 and 2. An empty list gives an empty array. Size
         /// must be greater than zero.
         /// </summary>
-        public static List<T>[] PartitionToSize<T>(List<T> list, int size)
+        public static List<T>[] PartitionToSize<T>(this List<T> list, int size)
         {
             if (list == null)
             {

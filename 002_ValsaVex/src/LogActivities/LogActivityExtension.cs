@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -32,7 +32,7 @@ namespace ValsaVex.LogActivities
         /// </summary>
         /// <param name="listofuseractivities"></param>
         /// <returns></returns>
-        internal static List<LogFile> LogFileListByUserActivityList(List<UserLogActivity> listofuseractivities)
+        internal static List<LogFile> LogFileListByUserActivityList(this List<UserLogActivity> listofuseractivities)
         {
             // Each UserLogActivity maps field for field onto a LogFile. EntryDate is the time of
             // this conversion, not the time the activity was built, and the clock is read once per
@@ -1123,7 +1123,7 @@ namespace ValsaVex.LogActivities
         /// <param name="reason"></param>
         /// <param name="username"></param>
         /// <param name="branchcode"></param>
-        public static LogFile LogEntryAction(LogAction action, string screenname, string details, GlobalEnumerationSettings.GlobalReasonType reason, string username, string branchcode = "", string superuserid= "")
+        public static LogFile LogEntryAction(this LogAction action, string screenname, string details, GlobalEnumerationSettings.GlobalReasonType reason, string username, string branchcode = "", string superuserid= "")
         {
             // The reason arrives here already as the enum, so it is always converted. The list
             // builders above take it as text and convert it only when it parses.
@@ -1157,7 +1157,7 @@ namespace ValsaVex.LogActivities
             };
             return log;
         }
-        public static LogFile LogEntryAction(LogAction action, GlobalEnumerationSettings.ScreenType screenname, string details, GlobalEnumerationSettings.GlobalReasonType reason, string username, string branchcode = "", string superuserid="")
+        public static LogFile LogEntryAction(this LogAction action, GlobalEnumerationSettings.ScreenType screenname, string details, GlobalEnumerationSettings.GlobalReasonType reason, string username, string branchcode = "", string superuserid="")
         {
             string actiontofilelog = Enum.GetName(typeof(LogAction), action).SeparateCamelCase(" ");
             // The screen arrives as the enum here, so it is always converted, unlike the string
@@ -1181,6 +1181,19 @@ namespace ValsaVex.LogActivities
         }
 
 
+        /// <summary>
+        /// The log entry of an action on the given row; the row's own details are passed in details.
+        /// </summary>
+        public static LogFile LogEntryAction<TEntity>(this TEntity entry, LogAction action, string screenname, string details, GlobalEnumerationSettings.GlobalReasonType reason, string username, string branchcode = "", string superuserid = "") where TEntity : class
+        {
+            return action.LogEntryAction(screenname, details, reason, username, branchcode, superuserid);
+        }
+
+        public static LogFile LogEntryAction<TEntity>(this TEntity entry, LogAction action, GlobalEnumerationSettings.ScreenType screenname, string details, GlobalEnumerationSettings.GlobalReasonType reason, string username, string branchcode = "", string superuserid = "") where TEntity : class
+        {
+            return action.LogEntryAction(screenname, details, reason, username, branchcode, superuserid);
+        }
+
         #region TABLE DELETE LOGENTRY
 
         /// <summary>
@@ -1188,7 +1201,7 @@ namespace ValsaVex.LogActivities
         /// </summary>
         /// <param name="recordnumber"></param>
         /// <returns></returns>
-        public static DeleteLogEntryDataSummary LogDeleteSummary(int recordnumber, GlobalEnumerationSettings.DeleteTableLogAction tableNameType)
+        public static DeleteLogEntryDataSummary LogDeleteSummary(this int recordnumber, GlobalEnumerationSettings.DeleteTableLogAction tableNameType)
         {
             // Code is always 0 in every summary built here. RecordNumber carries the key the
             // caller passes, and the table name comes from the enum through LogEntryTableName.

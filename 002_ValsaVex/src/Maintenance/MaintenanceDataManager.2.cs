@@ -81,7 +81,7 @@ namespace ValsaVex.Maintenance
                     // The parameterless overload is used when no usable earlier sync exists, so it
                     // covers the whole area. An empty or null result means the area has nothing to
                     // send, and no sync is requested even for a new device.
-                    var productGroupItems = GetCatalogueGroupListUTC();
+                    var productGroupItems = GetCatalogueGroupListUTC(null);
                     if (productGroupItems != null && productGroupItems.Count > 0)
                     {
                         return true;
@@ -103,7 +103,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var productCatalogueItems = GetProductCatalogueListUTC();
+                    var productCatalogueItems = GetProductCatalogueListUTC(null);
                     if (productCatalogueItems != null && productCatalogueItems.Count > 0)
                     {
                         return true;
@@ -126,7 +126,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var productCat0Items = GetCategoryZeroLastmodifiedUTC();
+                    var productCat0Items = GetCategoryZeroLastmodifiedUTC(null);
                     if (productCat0Items != null && productCat0Items.Count > 0)
                     {
                         return true;
@@ -153,7 +153,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var supplierItems = cardDataManager.GetSupplierLastmodifiedUTC();
+                    var supplierItems = cardDataManager.GetSupplierLastmodifiedUTC(null);
                     if (supplierItems != null && supplierItems.Count > 0)
                     {
                         return true;
@@ -179,7 +179,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var customerItems = cardDataManager.GetCustomerListByLastModifiedUTC();
+                    var customerItems = cardDataManager.GetCustomerListByLastModifiedUTC(null);
                     if (customerItems != null && customerItems.Count > 0)
                     {
                         return true;
@@ -203,7 +203,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var resourceCollection = GetResourceHeadermodifiedUTC();
+                    var resourceCollection = GetResourceHeadermodifiedUTC(null);
                     if (resourceCollection != null && resourceCollection.Count > 0)
                     {
                         return true;
@@ -228,7 +228,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var comboAttachmentItems = GetComboProductCompositeListbyModifiedDateUTC();
+                    var comboAttachmentItems = GetComboProductCompositeListbyModifiedDateUTC(null);
                     if (comboAttachmentItems != null && comboAttachmentItems.Count > 0)
                     {
                         return true;
@@ -251,7 +251,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var resourceItems = GetResourceItemListmodifiedUTC();
+                    var resourceItems = GetResourceItemListmodifiedUTC(null);
                     if (resourceItems != null && resourceItems.Count > 0)
                     {
                         return true;
@@ -277,7 +277,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var productPropertyCollections = GetProductPropertyListItemsmodifiedUTC();
+                    var productPropertyCollections = GetProductPropertyListItemsmodifiedUTC(null);
                     if (productPropertyCollections != null && productPropertyCollections.Count > 0)
                     {
                         return true;
@@ -302,7 +302,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var breakableCollections = GetBarcodeCategoryAllocationModifiedDateUTC();
+                    var breakableCollections = GetBarcodeCategoryAllocationModifiedDateUTC(null);
                     if (breakableCollections != null && breakableCollections.Count > 0)
                     {
                         return true;
@@ -325,7 +325,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var paymentTypeCollections = GetPaymentTypeListByModifiedDateUTC();
+                    var paymentTypeCollections = GetPaymentTypeListByModifiedDateUTC(null);
                     if (paymentTypeCollections != null && paymentTypeCollections.Count > 0)
                     {
                         return true;
@@ -348,7 +348,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var productPropertyCategoryCollections = GetProductPropertyCategoryListUTC();
+                    var productPropertyCategoryCollections = GetProductPropertyCategoryListUTC(null);
                     if (productPropertyCategoryCollections != null && productPropertyCategoryCollections.Count > 0)
                     {
                         return true;
@@ -374,7 +374,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var productItemCollections = GetProductItemCollectionByModifiedDateDataSyncUTC();
+                    var productItemCollections = GetProductItemCollectionByModifiedDateDataSyncUTC(null);
                     if (productItemCollections != null && productItemCollections.Count > 0)
                     {
                         return true;
@@ -397,7 +397,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var productItemGroupIncludeCollections = GetProductItemExtraGroupItemCollectionByModifiedDateDataSyncUTC();
+                    var productItemGroupIncludeCollections = GetProductItemExtraGroupItemCollectionByModifiedDateDataSyncUTC(null);
                     if (productItemGroupIncludeCollections != null && productItemGroupIncludeCollections.Count > 0)
                     {
                         return true;
@@ -420,7 +420,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var productItemGroupCollections = GetProductItemGroupCollectionByModifiedDateDataSyncUTC();
+                    var productItemGroupCollections = GetProductItemGroupCollectionByModifiedDateDataSyncUTC(null);
                     if (productItemGroupCollections != null && productItemGroupCollections.Count > 0)
                     {
                         return true;
@@ -443,7 +443,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var productItemStandarCollections = GetProductStandarItemCollectionByModifiedDateDataSync();
+                    var productItemStandarCollections = GetProductStandarItemCollectionByModifiedDateDataSync(null);
                     if (productItemStandarCollections != null && productItemStandarCollections.Count > 0)
                     {
                         return true;
@@ -468,7 +468,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var printconfigCollections = GetDocketPrintConfigurationModifiedDateUTC();
+                    var printconfigCollections = GetDocketPrintConfigurationModifiedDateUTC(null);
                     if (printconfigCollections != null && printconfigCollections.Count > 0)
                     {
                         return true;
@@ -491,7 +491,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var printCategoryCollections = GetDocketPrintCategoryConfigurationModifiedDateUTC();
+                    var printCategoryCollections = GetDocketPrintCategoryConfigurationModifiedDateUTC(null);
                     if (printCategoryCollections != null && printCategoryCollections.Count > 0)
                     {
                         return true;
@@ -514,7 +514,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var printSubCategoryCollectionss = GetDocketPrintSubCategoryConfigurationModifiedDateUTC();
+                    var printSubCategoryCollectionss = GetDocketPrintSubCategoryConfigurationModifiedDateUTC(null);
                     if (printSubCategoryCollectionss != null && printSubCategoryCollectionss.Count > 0)
                     {
                         return true;
@@ -539,7 +539,7 @@ namespace ValsaVex.Maintenance
                 }
                 else
                 {
-                    var branchCollections = GetBranchListModifiedUTC();
+                    var branchCollections = GetBranchListModifiedUTC(null);
                     if (branchCollections != null && branchCollections.Count > 0)
                     {
                         return true;

@@ -457,7 +457,7 @@ namespace ValsaVex.Maintenance
             CpContext _context = ClientContext;
             // CreatedDate is local server time, while new products get ModifiedDateUTC from
             // UtcNow.
-            DailyReconciliationCashAdjustment cashAuditAdjustment = new DailyReconciliationCashAdjustment
+            Sales.Data.DailyReconciliationCashAdjustment cashAuditAdjustment = new Sales.Data.DailyReconciliationCashAdjustment
             {
                 Code = 0,
                 MasterCode = mastercode,

@@ -229,7 +229,7 @@ namespace ValsaVex.Maintenance
                         // stored header, not from the request. The value read from the request a
                         // few lines up is replaced here.
                         ReconcileDate = reconheader.ReconciliationDate;
-                        IList<Data.SalesRepList> branchlst = this.GetBranchByName(reconheader.BranchName);
+                        IList<ValsaVex.Data.SalesRepList> branchlst = this.GetBranchByName(reconheader.BranchName);
                         if (branchlst != null && branchlst.Count > 0)
                         {
                             // Only the first branch that matches the name is used. Int16.Parse

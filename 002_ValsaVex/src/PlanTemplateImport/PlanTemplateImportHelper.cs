@@ -61,7 +61,7 @@ namespace ValsaVex.PlanTemplateImport
                     int attribute3Index = attribute3Mapping.ColumnIndex;
 
                     // Row 0 is skipped when it is the header, so the header text is not replaced.
-                    for (int i = withColumnHeader ? 1 : 0; i < allLinesFromImportFile.Count() - 1; i++)
+                    for (int i = withColumnHeader ? 1 : 0; i < allLinesFromImportFile.Count(); i++)
                     {
                         if (!Regex.IsMatch(allLinesFromImportFile[i][attribute3Index], regexString))
                         {

@@ -508,11 +508,43 @@ namespace ValsaVex.Sales
                 var phoneCarrierList = new PhoneCarrierList();
                 phoneCarrierList.LoadPhoneCarrier(invoiceDetails);
 
-                invoiceDetails.LoadPhones();
+                PhTypeListExtensionMethods.LoadPhones(invoiceDetails);
             }
 
             return invoices;
         }
+        /// <summary>
+        /// Distinct invoice numbers of the branches' sales dated in the range (both days
+        /// inclusive) whose sale extract status is extractStatus.
+        /// </summary>
+        private IList<int> GetBranchesInvoiceNumbers(IEnumerable<string> branchNames, DateTime startDate, DateTime endDate, ExtractStatus extractStatus)
+        {
+            using (DataManager.CreateNoLockTransaction())
+            {
+                return SaleControlRepository.SelectAll(
+                    SaleControlPredicate.BranchNamesAre(branchNames),
+                    SaleControlPredicate.SaleBetween(startDate, endDate),
+                    SaleControl.ExtractStatusIs((int)extractStatus))
+                    .Select(SaleControl.GetInvoiceNumber().Compile()).Distinct().ToList();
+            }
+        }
+
+        /// <summary>
+        /// Distinct invoice numbers of the branches' payments made in the range (both days
+        /// inclusive) whose payment extract status is extractStatus.
+        /// </summary>
+        private IList<int> GetBranchesInvoiceNumbersPaidBetween(IEnumerable<string> branchNames, DateTime startDate, DateTime endDate, ExtractStatus extractStatus)
+        {
+            using (DataManager.CreateNoLockTransaction())
+            {
+                return SalePayRepository.SelectAll(
+                    SalePayPredicate.BranchNamesAre(branchNames),
+                    SalePayPredicate.DateBetween(startDate, endDate),
+                    SalePayPredicate.ExtractStatusIs((int)extractStatus))
+                    .Select(d => d.Invoice).Distinct().ToList();
+            }
+        }
+
         private IList<SaleControl> GetSaleControlDataByInvoiceNumbers(IEnumerable<int> numbers, params Expression<Func<SaleControl, bool>>[] predicates)
         {
             List<SaleControl> result = new List<SaleControl>();

@@ -197,7 +197,7 @@ namespace ValsaVex.Security
 
         public void SetAdditionalLicenseByLoginCode(string logincode, string licensegrouptype)
         {
-            var listofcookies = dataManager.GetListOfCookiesByLoginCodeAndLicenseGroupType(logincode, licensegrouptype);
+            dataManager.GetListOfCookiesByLoginCodeAndLicenseGroupType(logincode, licensegrouptype);
         }
 
        public WebUsers FindCompnayName(string logincode)

@@ -3,6 +3,7 @@
 using ValsaVex.Db;
 using ValsaVex.Tool.Helper;
 using ValsaVex.Tool.Import;
+using ValsaVex.Tool.GlobalEnumeration;
 using System;
 using System.Collections.Generic;
 using System.Data.Linq.Mapping;

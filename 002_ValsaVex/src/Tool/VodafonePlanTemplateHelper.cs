@@ -599,7 +599,7 @@ namespace ValsaVex.Tool
                                     }
                                     else
                                     {
-                                        noTemplateFoundForProductCode.Add(string.Format("No Plantemplate Found For Product Code {1} Price : {1}", ProductCode, PriceCode.ToString("0.##")));
+                                        noTemplateFoundForProductCode.Add(string.Format("No Plantemplate Found For Product Code {0} Price : {1}", ProductCode, PriceCode.ToString("0.##")));
                                     }
 
                                 }
@@ -744,7 +744,7 @@ namespace ValsaVex.Tool
                                 else
                                 {
                                     //ERROR MATCH
-                                    noTemplateFoundForProductCode.Add(string.Format("No Plantemplate Found For Product Code {1} Price : {1}", ProductCode, PriceCode.ToString("0.##")));
+                                    noTemplateFoundForProductCode.Add(string.Format("No Plantemplate Found For Product Code {0} Price : {1}", ProductCode, PriceCode.ToString("0.##")));
                                 }
 
                             }

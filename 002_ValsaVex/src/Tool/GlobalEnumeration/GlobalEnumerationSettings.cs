@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Runtime.Serialization;
 using System.ComponentModel;
 
@@ -115,6 +115,10 @@ namespace ValsaVex.Tool.GlobalEnumeration
             Edit = 3,
             [EnumMember(Value = "Update")]
             Update = 4,
+            [EnumMember(Value = "Reason")]
+            Reason = 5,
+            [EnumMember(Value = "Updated")]
+            UPDATED = 6,
         }
 
         public enum SaleDeliveryType

@@ -7,7 +7,7 @@ namespace ValsaVex.Tool.Helper
 {
     public static class HashValueHelper
     {
-        public static string ObtainHashValueText(string plainText, GlobalEnumeration.HashAlgorithm hashAlgorithm, byte[] saltBytes)
+        public static string ObtainHashValueText(string plainText, GlobalEnumeration.HashAlgorithm hashAlgorithm, byte[] saltBytes = null)
         {
             byte[] plainTextBytes;
             byte[] plainTextWithSaltBytes;

@@ -69,7 +69,7 @@ namespace ValsaVex.Tool.Print
                 posY += fontsize1;
                 builder.SetPosition(posX, posY);
             }
-            builder.PrintBarCode(info.Barcode, barCodeVerticalSpace, barCodeNarrowWidth, barCodeHeight, interpreationLine: true);
+            builder.PrintBarCode(info.Barcode, barCodeVerticalSpace, barCodeNarrowWidth, barCodeHeight, printInterpretation: true);
             posY += barCodeVerticalSpace + barCodeHeight + 15;
             builder.SetPosition(posX, posY);
 

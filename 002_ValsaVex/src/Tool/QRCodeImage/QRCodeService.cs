@@ -14,7 +14,7 @@ namespace ValsaVex.Tool.QRCodeImage
 
         public QRCode CreateQrCode(string qrcode)
         {
-            return _qrgenerator.CreateQrCode(qrcode, ECCLevel.Q);
+            return new QRCode(_qrgenerator.CreateQrCode(qrcode, ECCLevel.Q));
         }
     }
 }
