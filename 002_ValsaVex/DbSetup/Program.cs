@@ -1,0 +1,81 @@
+using System;
+using System.Data.Linq;
+using System.Data.Linq.Mapping;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using ValsaVex.Db;
+
+namespace ValsaVex.DbSetup
+{
+    /// <summary>
+    /// Creates one database of the program (central PSUsers, a client database or a blank template):
+    /// the tables from CpContext's own mappings, then the shipped .sql files (views, procedures, seed rows).
+    /// usage: DbSetup.exe "connection string with Initial Catalog" [file.sql ...]
+    /// A database that exists already is left as it is.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: DbSetup.exe \"connection string\" [file.sql ...]");
+                return 2;
+            }
+            Create(args[0], args.Skip(1).ToArray());
+            return 0;
+        }
+
+        public static void Create(string connectionString, params string[] sqlFiles)
+        {
+            using (var context = new CpContext(connectionString))
+            {
+                if (context.DatabaseExists())
+                {
+                    return;
+                }
+                context.CreateDatabase();
+                CreateTablesReadThroughGetTable(context);
+            }
+            using (var connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
+                foreach (var file in sqlFiles)
+                {
+                    foreach (var batch in Regex.Split(File.ReadAllText(file), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                    {
+                        if (batch.Trim().Length == 0) continue;
+                        using (var command = new SqlCommand(batch, connection))
+                        {
+                            command.ExecuteNonQuery();
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// CreateDatabase makes the tables of CpContext's Table fields only; the ITable properties
+        /// (GetTable per call) get theirs from the same mapping here.
+        /// </summary>
+        private static void CreateTablesReadThroughGetTable(CpContext context)
+        {
+            var created = context.Mapping.GetTables().Select(t => t.TableName).ToList();
+            var sqlBuilder = typeof(DataContext).Assembly.GetType("System.Data.Linq.SqlClient.SqlBuilder");
+            var createTable = sqlBuilder.GetMethod("GetCreateTableCommand", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            var entityTypes = typeof(CpContext).GetProperties()
+                .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(ITable<>))
+                .Select(p => p.PropertyType.GetGenericArguments()[0]);
+            foreach (var type in entityTypes)
+            {
+                MetaTable table = context.Mapping.GetTable(type);
+                if (created.Contains(table.TableName)) continue;
+                created.Add(table.TableName);
+                context.ExecuteCommand(((string)createTable.Invoke(null, new object[] { table })).Replace("{", "{{").Replace("}", "}}"));
+            }
+        }
+    }
+}

@@ -1,0 +1,1 @@
+// Stand-in for the Xero API SDK (see XeroSdk.csproj).
