@@ -86,6 +86,25 @@ cat > "$site/connectionStrings.config" <<EOF
 </connectionStrings>
 EOF
 
+# --- mail: the SMTP stand-in (stubs/SmtpCatcher) on a free loopback port; every message lands in .run/mail/
+smtp_port=$(free_port)
+python3 "$root/stubs/SmtpCatcher/smtp_catcher.py" "$smtp_port" "$run/mail" > "$run/smtp.log" 2>&1 &
+pids+=($!)
+wait_for_port "$smtp_port" 10 "the SMTP stand-in (log: $run/smtp.log)"
+cat > "$site/mailSettings.config" <<EOF
+<?xml version="1.0" encoding="utf-8"?>
+<!-- Written by start.sh: the SMTP stand-in on this machine (the ExchangeServer setting names 127.0.0.1). -->
+<smtp deliveryMethod="Network"><network host="127.0.0.1" port="$smtp_port" /></smtp>
+EOF
+# settings that carry this site's address (Web.config: <appSettings file="appSettings.run.config">)
+cat > "$site/appSettings.run.config" <<EOF
+<?xml version="1.0" encoding="utf-8"?>
+<!-- Written by start.sh. -->
+<appSettings>
+  <add key="ios.application.resetpasswordlink" value="http://127.0.0.1:$port/UserManagement/UserRequestForPasswordChange?requestToken={0}" />
+</appSettings>
+EOF
+
 # --- HOOK: schema creation. Create the PSUsers schema in the stand-in here (step written separately).
 
 # --- nginx in front of fastcgi-mono-server4; bin/, obj/ and App_* answer 404

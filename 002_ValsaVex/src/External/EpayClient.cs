@@ -7,6 +7,7 @@ using System.Web.SessionState;
 using ValsaVex.Db;
 using ValsaVex.External.Epay;
 using ValsaVex.External.Epay.Entity;
+using Authorization = ValsaVex.External.Epay.Entity.Authorization;
 using ValsaVex.Maintenance.Data;
 using ValsaVex.Sales;
 using ValsaVex.Security;

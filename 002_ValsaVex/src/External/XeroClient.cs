@@ -14,14 +14,13 @@ using Xero.Api.Core.Endpoints;
 using Xero.Api.Core.Model;
 using Xero.Api.Core.Model.Status;
 using Xero.Api.Core.Model.Types;
-using Xero.Api.Core.Request;
-using Xero.Api.Core.Response;
 using Xero.Api.Infrastructure.Exceptions;
 using Xero.Api.Infrastructure.Model;
 using Address = Xero.Api.Core.Model.Address;
 using Contact = Xero.Api.Core.Model.Contact;
 using Invoice = Xero.Api.Core.Model.Invoice;
 using Phone = Xero.Api.Core.Model.Phone;
+using Payment = Xero.Api.Core.Model.Payment;
 
 namespace ValsaVex.External
 {

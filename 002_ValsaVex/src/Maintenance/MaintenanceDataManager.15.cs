@@ -445,6 +445,17 @@ namespace ValsaVex.Maintenance
         }
 
         /// <summary>
+        /// Sum of the sale prices of the reconciliation's sales (InvStatus 2) at the branch and
+        /// till; 0 when there are none.
+        /// </summary>
+        private decimal GetDailyreconciliationTotalSalePrice(int mastercode, string branchname, short till)
+        {
+            return ClientContext.SaleControls
+                                .Where(salecontrol => salecontrol.InvStatus == 2 && salecontrol.SaleLocation == branchname && salecontrol.Tillid == till && salecontrol.RecMasterCode == mastercode)
+                                .Sum(salecontrol => (decimal?)salecontrol.TotalSalePrice) ?? 0.00M;
+        }
+
+        /// <summary>
         /// Always returns a new DailyReconciliation and never null, even when no sale matches.
         /// </summary>
         private DailyReconciliation GetDailyreconciliationOutstandingAmount(int mastercode ,string branchname)

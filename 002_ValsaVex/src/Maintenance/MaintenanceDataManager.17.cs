@@ -175,6 +175,48 @@ namespace ValsaVex.Maintenance
 
         }
         /// <summary>
+        /// Gives the reconciliation of the header's branch, day and till. A header with a Code is
+        /// loaded as stored. Without one, the reconciliation already held for that branch, day and
+        /// till is used, or else its header row is created first; the day's sales of the till
+        /// are then tied to it before it is loaded. Null when nothing can be loaded.
+        /// </summary>
+        private DailyReconciliation DailyReconciliationCreateFirst(DailyReconciliationHeader dailyreconciliationheader)
+        {
+            int masterCode = dailyreconciliationheader.Code;
+            if (masterCode <= 0)
+            {
+                var dbx = ClientContext;
+                DateTime reconciliationDay = dailyreconciliationheader.ReconciliationDate.Date;
+                masterCode = dbx.DailyReconciliationControl
+                                .Where(d => d.BranchName == dailyreconciliationheader.BranchName && d.TillNumber == dailyreconciliationheader.Till
+                                            && d.ReconciliationDate.HasValue && d.ReconciliationDate.Value.Date == reconciliationDay)
+                                .Select(d => d.Code).FirstOrDefault();
+                if (masterCode <= 0)
+                {
+                    var reconciliationControl = new DailyReconciliationControl
+                    {
+                        BranchName = dailyreconciliationheader.BranchName,
+                        ReconciliationDate = dailyreconciliationheader.ReconciliationDate.Date,
+                        TillNumber = dailyreconciliationheader.Till,
+                        Shift = dailyreconciliationheader.ShiftNumber,
+                        ShiftTimes = dailyreconciliationheader.ShiftTimes,
+                        EmployeeName = dailyreconciliationheader.Employees,
+                        CreatedBy = dailyreconciliationheader.CreatedBy ?? string.Empty,
+                        Createddate = DateTime.Now,
+                        LastUpdated = DateTime.Now
+                    };
+                    dbx.DailyReconciliationControl.InsertOnSubmit(reconciliationControl);
+                    dbx.SubmitChanges();
+                    masterCode = reconciliationControl.Code;
+                }
+
+                MarkDailyReconciliationSales(dailyreconciliationheader.BranchName, dailyreconciliationheader.Till, masterCode, dailyreconciliationheader.ReconciliationDate);
+            }
+
+            return DailyReconciliationLoadByMasterCode(masterCode);
+        }
+
+        /// <summary>
         /// Runs usp_cp_DailyRec_CreateLoad and maps its six result sets by position. In order these
         /// are: cash details, pay details, header, other payments, outstanding totals and process
         /// status.

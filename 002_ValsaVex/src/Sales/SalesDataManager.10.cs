@@ -12,6 +12,7 @@ using QRCoder;
 using System.Drawing.Imaging;
 using ValsaVex.Tool;
 using ValsaVex.Tool.Helper;
+using GlobalEnumeration = ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.CardFile.Data;
 using ValsaVex.CardFile;
 using ValsaVex.LogActivities;

@@ -39,7 +39,7 @@ namespace ValsaVex.Sales
             var InvoiceNumber = saleentry.Invoice;
             int SaleLineCode = 0; 
             var SaleLocation =  saleentry.SaleLocation;
-            DateTime saledate = saleentry.SaleDate;
+            DateTime? saledate = saleentry.SaleDate;
             var SalesRep = saleentry.SalesRep;
             string Notes = saleentry.NotesInv;
             decimal TotalSalePrice = saleentry.TotalSalePrice;
@@ -96,7 +96,7 @@ namespace ValsaVex.Sales
                 }
                 if (HasCustomerLink)
                 {
-                    Entity.CustomerEntity _entity = saleentry.Customer;
+                    CardFile.Entity.CustomerEntity _entity = saleentry.Customer;
                     // A customer Code of 0 means the customer is new and is inserted. Any other
                     // code is treated as an existing customer and edited.
                     Boolean IsNewCustomer = _entity.Code == 0;

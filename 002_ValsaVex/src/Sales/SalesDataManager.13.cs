@@ -7,6 +7,7 @@ using ValsaVex.Publicmodels.PublicModelInformation;
 using ValsaVex.Security;
 using ValsaVex.Security.Data;
 using ValsaVex.Sales.Entity;
+using SaleControl = ValsaVex.Sales.Data.SaleControl;
 using ValsaVex.Booking.Data;
 using ValsaVex.CardFile.Data;
 using ValsaVex.LogActivities;
@@ -32,14 +33,14 @@ namespace ValsaVex.Sales
                 int entrycodenumber = 0;
                 string branchcode = itemEntity.BranchCode;
                 string saleslocation = itemEntity.SaleLocation;
-                DateTime saledateandtime = itemEntity.SaleDate;
+                DateTime? saledateandtime = itemEntity.SaleDate;
                 string salesrep = itemEntity.SalesRep;
                 string invoicenote = itemEntity.NotesInv;
                 decimal totalsale = itemEntity.TotalSalePrice;
                 decimal totalpayment = itemEntity.TotalPaymentAmount;
                 decimal totaldiscount = itemEntity.TotalDiscount;
                 int invoicestatus = itemEntity.InvStatus;
-                int salesrefenrence = itemEntity.InternalRef;
+                string salesrefenrence = itemEntity.InternalRef;
                 decimal? totaltaxamount = itemEntity.TotalTaxAmount;
 
                 int computeddeliverystatus = itemEntity.InvoiceDeliveryStatus;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using ValsaVex.Sales.Entity;
+using SaleControl = ValsaVex.Sales.Data.SaleControl;
 using ValsaVex.Sales.Data;
 using ValsaVex.Db;
 using ValsaVex.CardFile.Data;

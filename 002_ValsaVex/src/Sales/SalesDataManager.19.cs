@@ -6,6 +6,7 @@ using ValsaVex.Db;
 using ValsaVex.Sales.Data;
 using ValsaVex.Tool;
 using ValsaVex.Tool.Helper;
+using GlobalEnumeration = ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.Publicmodels.PublicModelInformation;
 
 namespace ValsaVex.Sales

@@ -8,6 +8,7 @@ using ValsaVex.Maintenance.Data;
 using ValsaVex.Publicmodels.PublicModelInformation;
 using ValsaVex.Sales.Data;
 using ValsaVex.Sales.Entity;
+using SaleControl = ValsaVex.Sales.Data.SaleControl;
 using ValsaVex.Security;
 using ValsaVex.Security.Data;
 using ValsaVex.Security.Entity;

@@ -5,6 +5,7 @@ using ValsaVex.CardFile.Entity;
 using ValsaVex.LogActivities;
 using ValsaVex.Sales.Data;
 using ValsaVex.Sales.Entity;
+using SaleControl = ValsaVex.Sales.Data.SaleControl;
 using ValsaVex.Security;
 using ValsaVex.Security.Data;
 using ValsaVex.Tool.GlobalEnumeration;

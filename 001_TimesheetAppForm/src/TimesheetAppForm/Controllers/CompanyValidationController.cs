@@ -8,8 +8,6 @@ using System.Web.Mvc;
 using System.Web.Helpers;
 using System.Web.Security;
 using System.Net.Mail;
-using WebMatrix.WebData;
-using Microsoft.Web.WebPages.OAuth;
 using TimesheetAppForm.Models;
 using TimesheetAppForm.Models.CompanyRegistration;
 using reCAPTCHA.MVC;

@@ -1,7 +1,7 @@
 using System.Web;
 using System.Web.Mvc;
 using ValsaVex.Tool.CompanyRegistration.Entity;
-using WebMatrix.WebData;
+using ValsaVex.Tool.ConfigureNewClients.Data;
 using TimesheetAppForm.Models;
 using TimesheetAppForm.Models.CompanyRegistration;
 using TimesheetAppForm.Models.CompanyRegistration.Model;

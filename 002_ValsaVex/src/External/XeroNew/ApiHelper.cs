@@ -1,5 +1,4 @@
 using System.Security.Cryptography.X509Certificates;
-using Xero.Api.Example.Applications.Public;
 using Xero.Api.Payroll;
 using Xero.Api.Example.Applications.Partner;
 using Xero.Api.Core;

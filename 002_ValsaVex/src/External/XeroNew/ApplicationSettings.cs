@@ -1,4 +1,3 @@
-using Xero.Api.Example.Applications.Public;
 using Xero.Api.Infrastructure.Interfaces;
 using Xero.Api.Infrastructure.OAuth;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Xero.Api.Infrastructure.Interfaces;
 using Xero.Api.Example.Applications.Partner;
-using Xero.Api.Example.Applications.Public;
 using Xero.Api.Infrastructure.OAuth;
 
 namespace ValsaVex.External.XeroNew

@@ -1,4 +1,3 @@
-using Xero.Api.Example.Applications.Public;
 using Xero.Api.Infrastructure.OAuth;
 using Xero.Api.Serialization;
 using Xero.Api.Infrastructure.Interfaces;
@@ -12,8 +11,6 @@ using Xero.Api.Core.Model;
 using Xero.Api.Infrastructure.Model;
 using System;
 using System.Security.Cryptography.X509Certificates;
-using Xero.Api.Payroll.Api;
-using Xero.Api.Payroll.Model;
 using System.Dynamic;
 using System.Web;
 

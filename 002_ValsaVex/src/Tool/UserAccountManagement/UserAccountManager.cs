@@ -44,7 +44,7 @@ namespace ValsaVex.Tool.UserAccountManagement
             if (requestvalidationdetails != null && requestvalidationdetails.Id > 0)
             {
                 requestvalidationdetails.IsPending = false;
-                passwordrequestdetails.UserActionDt = DateTime.Now;
+                requestvalidationdetails.UserActionDt = DateTime.Now;
                 db.SubmitChanges();
                 return true;
             }

@@ -14,7 +14,6 @@ using MYOB.AccountRight.SDK.Contracts.Version2.GeneralLedger;
 using MYOB.AccountRight.SDK.Contracts.Version2.Purchase;
 using MYOB.AccountRight.SDK.Contracts.Version2.Sale;
 using MYOB.AccountRight.SDK.Services;
-using MYOB.AccountRight.SDK.Services.UserDefinedFieldHelpers;
 using ValsaVex.Maintenance;
 using ValsaVex.External.Xero;
 
@@ -24,6 +23,7 @@ using System.Reflection;
 using MYOB.AccountRight.SDK.Services.GeneralLedger;
 using MYOB.AccountRight.SDK.Services.Sale;
 using MYOB.AccountRight.SDK.Services.Purchase;
+using SaleStatus = MYOB.AccountRight.SDK.Contracts.Version2.Sale.SaleStatus;
 
 namespace ValsaVex.External.MYOBApi.Helpers
 {
@@ -837,7 +837,7 @@ namespace ValsaVex.External.MYOBApi.Helpers
             // exist in MYOB. The exception is not caught while invoices are being built.
             account.ThrowIfNull<Exception>("Missing Account Reference for " + detail.AccountReference);
 
-            var productName = detail.Item.Product.Name;
+            var productName = ((Inventory.ProductStock)detail.Item).Product.Name;
 
             // The line total is the detail's UnitPrice as given. Lines are merged afterwards by
             // SummarizeInvoiceLines.
@@ -2348,7 +2348,7 @@ namespace ValsaVex.External.MYOBApi.Helpers
 
             // Throws when no mapping or account resolves, and nothing catches it while bills are
             // being built.
-            var productName = detail.Item.Product.Name;
+            var productName = ((Inventory.ProductStock)detail.Item).Product.Name;
 
             var line = new ServiceBillLine
             {

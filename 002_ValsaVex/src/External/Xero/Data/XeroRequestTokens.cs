@@ -7,7 +7,7 @@ namespace ValsaVex.External.Xero.Data
     /// this row.
     /// </summary>
     [Table(Name = "tblXeroRequestToken")]
-    public class XeroRequestTokens : core.dotnet.TypeWrapper.DataManager
+    public class XeroRequestTokens : DataManager
     {
         [Column(Name = "requestTokenID", IsPrimaryKey = true, IsDbGenerated = true, UpdateCheck = UpdateCheck.Never)]
         public int RequestTokenId { get; set; }

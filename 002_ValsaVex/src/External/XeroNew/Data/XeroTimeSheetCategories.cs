@@ -6,7 +6,7 @@ namespace ValsaVex.External.XeroNew.Data
     /// Links a point-of-sale timesheet category to a Xero earnings rate for one group.
     /// </summary>
     [Table(Name = "tblXeroTimeSheetCategories")]
-    public class XeroTimeSheetCategories : core.dotnet.TypeWrapper.DataManager
+    public class XeroTimeSheetCategories : DataManager
     {
         [Column(Name = "ID", IsPrimaryKey = true, IsDbGenerated = true, UpdateCheck = UpdateCheck.Never)]
         public int ID { get; set; }

@@ -8,7 +8,7 @@ namespace ValsaVex.External.XeroNew.Data
     /// timesheet connections.
     /// </summary>
     [Table(Name = "tblXeroTokens")]
-    public class XeroTokens : core.dotnet.TypeWrapper.DataManager
+    public class XeroTokens : DataManager
     {
         [Column(Name = "ID", IsPrimaryKey = true, IsDbGenerated = true, UpdateCheck = UpdateCheck.Never)]
         public int ID { get; set; }

@@ -47,7 +47,7 @@ namespace ValsaVex.Tool.UserAccountManagement.Data
         public bool IsPending { get; set; }
 
         [DataMember]
-        [Column(Name = "HasExpired", DbType = "bit", IsDbGenerated = true, UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "HasExpired", DbType = "bit NOT NULL DEFAULT (0)", IsDbGenerated = true, UpdateCheck = UpdateCheck.Never)]
         public bool HasExpired { get; set; }
 
 

@@ -1,1 +1,0 @@
-// Stand-in for the Xero API SDK (see XeroSdk.csproj).
