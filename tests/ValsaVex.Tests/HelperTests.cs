@@ -26,10 +26,7 @@ namespace ValsaVex.Tests
     /// </summary>
     public class HelperTests
     {
-        private static DateTime D(string text)
-        {
-            return DateTime.Parse(text, CultureInfo.InvariantCulture);
-        }
+        private static DateTime D(string text) { return DateTime.Parse(text, CultureInfo.InvariantCulture); }
 
         // H1
         [Fact]
@@ -230,11 +227,7 @@ namespace ValsaVex.Tests
         }
 
         // H10
-        public class XmlItem
-        {
-            public string Name { get; set; }
-            public int Qty { get; set; }
-        }
+        public class XmlItem { public string Name { get; set; } public int Qty { get; set; } }
 
         [Fact]
         public void XmlSerializerHelper_RoundTripsAndCanIgnoreNamespaces()
@@ -330,12 +323,7 @@ namespace ValsaVex.Tests
         }
 
         // H15
-        public enum Coded
-        {
-            [StringValue("code-a")]
-            A = 1,
-            B = 2
-        }
+        public enum Coded { [StringValue("code-a")] A = 1, B = 2 }
 
         [Fact]
         public void EnumHelpers_ReadAttributesAndConvertNumbers()
@@ -374,11 +362,8 @@ namespace ValsaVex.Tests
             Assert.Equal(0L, "192.168.1".IpToLong());
         }
 
-        [Table(Name = "dbo.Things")]
-        private class NamedTable { }
-
-        [Table]
-        private class UnnamedTable { }
+        [Table(Name = "dbo.Things")] private class NamedTable { }
+        [Table] private class UnnamedTable { }
 
         [Fact]
         public void StringExtensions_FormatAndCutText()

@@ -16,6 +16,7 @@ using ValsaVex.Sales;
 using ValsaVex.Sales.Data;
 using ValsaVex.Security;
 using ValsaVex.Purchasing.Data;
+using ProductType = ValsaVex.Tool.GlobalEnumeration.GlobalEnumerationSettings.ProductType;
 
 namespace ValsaVex.Purchasing
 {

@@ -156,7 +156,8 @@ namespace ValsaVex.Tool.GlobalEnumeration
         public enum ProductType
         {
             Phone = 1,
-            Product = 2
+            Product = 2,
+            Accessory = Product
         }
 
         public enum ExportPlansToPipelinesDate

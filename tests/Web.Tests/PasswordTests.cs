@@ -1,0 +1,178 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web.Mvc;
+using TimesheetAppForm.Controllers;
+using TimesheetAppForm.Models.UserManagement.Model;
+using ValsaVex.Data;
+using ValsaVex.Db;
+using ValsaVex.Publicmodels.PublicModelInformation;
+using ValsaVex.Security.Data;
+using ValsaVex.Tests;
+using ValsaVex.Tool.UserAccountManagement;
+using ValsaVex.Tool.UserAccountManagement.Entity;
+using Xunit;
+
+namespace Web.Tests
+{
+    /// <summary>
+    /// W8-W10: forgot password, change password and the app user's reset. The company is "client":
+    /// its database is reached through the connection string of that name, as activation writes it.
+    /// </summary>
+    public class PasswordTests
+    {
+        private const string Company = DbFactory.DefaultClientDbConnectionName;
+
+        /// <summary>An active company "client" and a new user of it; returns the user id and e-mail.</summary>
+        private static string NewUser(out string email)
+        {
+            ValsaVex.Tests.Database.EnsureCreated();
+            using (var central = ValsaVex.Tests.Database.Central())
+            {
+                if (!central.WebUsers.Any(x => x.LoginCode == Company))
+                {
+                    central.WebUsers.InsertOnSubmit(new WebUsers()
+                    {
+                        CompanyName = "Client Co", LoginCode = Company, Password = "x", IndustryCode = "PSO", Country = "Australia",
+                        NoLicences = 1, UsingSQLServer = true, UpdateSql = true, ApiBaseUri = ""
+                    });
+                    central.SubmitChanges();
+                }
+            }
+            string id = RegistrationTests.Unique("u").Substring(0, 8);
+            email = id + "@client.example";
+            using (var client = ValsaVex.Tests.Database.Client())
+            {
+                client.Usrs.InsertOnSubmit(new Usr()
+                {
+                    UId = id, FNa = "Fn" + id, Sur = "Sur", Psw = "old", UTy = "Administrator", UserActive = true,
+                    CreatedDate = DateTime.Now, ModifiedDateUTC = DateTimeOffset.UtcNow
+                });
+                client.SalesRepLists.InsertOnSubmit(new SalesRepList()
+                {
+                    Name = "Fn" + id + " Sur", Email = email, Discontinued = false, TillPrefix = "",
+                    CreateDate = DateTime.Now, ModifiedDate = DateTime.Now, ModifiedDateUTC = DateTimeOffset.UtcNow
+                });
+                client.SubmitChanges();
+            }
+            return id;
+        }
+
+        private static string Password(string userId)
+        {
+            using (var client = ValsaVex.Tests.Database.Client())
+            {
+                return client.Usrs.Single(x => x.UId == userId).Psw;
+            }
+        }
+
+        /// <summary>W8: the reset mail for the user; returns the key of its link.</summary>
+        private static string ForgotPassword(string email)
+        {
+            var controller = Site.Prepare(new UserManagementController(), "ForgotPassword");
+            var info = (ForgotPasswordInfo)((ViewResult)controller.ForgotPassword(new ForgotPasswordInfo() { LoginCode = Company, EmailId = email }, false)).Model;
+            Assert.Equal("", info.ErrorMsg);
+            Assert.True(info.IsSuccess);
+            var link = Regex.Match(Mail.To(email).Last(), Regex.Escape(Site.Root + "UserManagement/ChangePassword?Key=") + "([0-9a-f-]{36})&amp;IsApp=False");
+            Assert.True(link.Success);
+            Assert.Equal(info.ValidationKey, link.Groups[1].Value);
+            return link.Groups[1].Value;
+        }
+
+        [Fact]
+        public void W8_ForgotPassword_MailsTheResetLink_AndRefusesAnUnknownEmail()
+        {
+            string email;
+            NewUser(out email);
+            ForgotPassword(email);
+
+            var controller = Site.Prepare(new UserManagementController(), "ForgotPassword");
+            var info = (ForgotPasswordInfo)((ViewResult)controller.ForgotPassword(new ForgotPasswordInfo() { LoginCode = Company, EmailId = "nobody@client.example" }, false)).Model;
+            Assert.Equal("Invalid Email Id, Can't continue.", info.ErrorMsg);
+            Assert.False(info.IsSuccess);
+        }
+
+        [Fact]
+        public void W9_ChangePassword_FromTheMailedLink_StoresTheNewPassword_Once()
+        {
+            string email;
+            string userId = NewUser(out email);
+            string key = ForgotPassword(email);
+
+            var controller = Site.Prepare(new UserManagementController(), "ChangePassword");
+            var shown = (PasswordResetDetails)((ViewResult)controller.ChangePassword(key, false)).Model;
+            Assert.True(string.IsNullOrEmpty(shown.ErrorMsg), shown.ErrorMsg);
+            Assert.Equal(userId, shown.UserName);
+            Assert.Equal(Company, shown.LoginCode);
+
+            controller = Site.Prepare(new UserManagementController(), "ChangePassword");
+            var posted = new PasswordResetDetails() { Key = key, LoginCode = shown.LoginCode, Password = "new-pass1", ConfirmPassword = "new-pass1" };
+            var done = (PasswordResetDetails)((ViewResult)controller.ChangePassword(posted, false)).Model;
+            Assert.True(done.PasswordResetSuccessful, done.ErrorMsg);
+            Assert.Equal("new-pass1", Password(userId));
+
+            controller = Site.Prepare(new UserManagementController(), "ChangePassword");
+            var again = (PasswordResetDetails)((ViewResult)controller.ChangePassword(key, false)).Model;
+            Assert.Equal("No pending request found, Can't continue.", again.ErrorMsg);
+        }
+
+        [Fact]
+        public void W9_ChangePassword_RefusesAnEmptyOrMalformedKey()
+        {
+            var controller = Site.Prepare(new UserManagementController(), "ChangePassword");
+            Assert.Equal("Invalid Password reset request, Can't continue.", ((PasswordResetDetails)((ViewResult)controller.ChangePassword("", false)).Model).ErrorMsg);
+            Assert.Equal("Invalid Password request key, Can't continue.", ((PasswordResetDetails)((ViewResult)controller.ChangePassword("not-a-key", false)).Model).ErrorMsg);
+        }
+
+        [Fact]
+        public void Rule_AResetRequest_ForAnotherLoginCode_OrExpired_ChangesNothing()
+        {
+            string email;
+            string userId = NewUser(out email);
+            string key = ForgotPassword(email);
+
+            var controller = Site.Prepare(new UserManagementController(), "ChangePassword");
+            var posted = new PasswordResetDetails() { Key = key, LoginCode = "othercompany", Password = "x1", ConfirmPassword = "x1" };
+            var result = (PasswordResetDetails)((ViewResult)controller.ChangePassword(posted, false)).Model;
+            Assert.Equal("Invalid Login code/Request. Can't continue.", result.ErrorMsg);
+            Assert.False(result.PasswordResetSuccessful);
+            Assert.Equal("old", Password(userId));
+
+            using (var central = ValsaVex.Tests.Database.Central())
+            {
+                central.ExecuteCommand("UPDATE tblPasswordResetRequest SET HasExpired = 1 WHERE ValidationKey = {0}", new Guid(key));
+            }
+            var expired = new UserAccountManager().ValidatePasswordResetRequest(new PasswordResetInfo() { ValidationKey = key });
+            Assert.Equal("Password reset request has got expired, Can't continue.", expired.ErrorMsg);
+            Assert.False(expired.IsKeyValidAndPending);
+        }
+
+        [Fact]
+        public void W10_AppUsersResetLink_OpensTheForm_AndStoresTheNewPassword_Once()
+        {
+            string email;
+            string userId = NewUser(out email);
+            // the token that SecurityDataManager.RequestUserPasswordResetEmailbyUserrecordnumber mails
+            string token = new UserAccountManager().IOSAppUserPasswordRequest(
+                new UserDetails() { UserName = userId, FirstName = "Fn" + userId, SurName = "Sur", Email = email }, Company);
+            string link = string.Format(ValsaVex.Tool.GlobalAppSettings.GlobalAppSettings.IOSApplicationhelpPasswordResetLink, token);
+            Assert.EndsWith("/UserManagement/UserRequestForPasswordChange?requestToken=" + token, link);
+
+            var controller = Site.Prepare(new UserManagementController(), "UserRequestForPasswordChange");
+            var form = (IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(token, true)).Model;
+            Assert.True(string.IsNullOrEmpty(form.ErrorMsg), form.ErrorMsg);
+            Assert.Equal(userId, form.UserName);
+            Assert.Equal(Company, form.LoginCode);
+
+            controller = Site.Prepare(new UserManagementController(), "UserRequestForPasswordChange");
+            form.Password = form.ConfirmPassword = "App-pass2";
+            var done = (IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(form)).Model;
+            Assert.True(done.PasswordResetSuccessful, done.ErrorMsg);
+            Assert.Equal(ValsaVex.Tool.Helper.HashValueHelper.ObtainHashValueText("app-pass2", ValsaVex.Tool.GlobalEnumeration.HashAlgorithm.SHA512), Password(userId));
+
+            controller = Site.Prepare(new UserManagementController(), "UserRequestForPasswordChange");
+            var again = (IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(token, true)).Model;
+            Assert.Equal("No pending request found, Can't continue.", again.ErrorMsg);
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+
+namespace Web.Tests
+{
+    /// <summary>
+    /// A controller as the site runs it for one request: the request's URL (for the links it mails),
+    /// the route values and a UrlHelper. Filters (anti-forgery, captcha) are not run.
+    /// </summary>
+    public static class Site
+    {
+        public const string Root = "http://127.0.0.1:8080/";
+
+        public static T Prepare<T>(T controller, string action) where T : Controller
+        {
+            string name = typeof(T).Name.Substring(0, typeof(T).Name.Length - "Controller".Length);
+            var context = new FakeContext(new Uri(Root + name + "/" + action));
+            var routeData = new RouteData();
+            routeData.Values["controller"] = name;
+            routeData.Values["action"] = action;
+            controller.ControllerContext = new ControllerContext(context, routeData, controller);
+            controller.Url = new UrlHelper(new RequestContext(context, routeData));
+            Mail.EnsureStarted();
+            ValsaVex.Tests.Database.EnsureCreated();
+            return controller;
+        }
+
+        private class FakeContext : HttpContextBase
+        {
+            private readonly FakeRequest request;
+            private readonly FakeResponse response = new FakeResponse();
+            private readonly Hashtable items = new Hashtable();
+
+            public FakeContext(Uri url) { request = new FakeRequest(url); }
+            public override HttpRequestBase Request { get { return request; } }
+            public override HttpResponseBase Response { get { return response; } }
+            public override IDictionary Items { get { return items; } }
+        }
+
+        private class FakeRequest : HttpRequestBase
+        {
+            private readonly Uri url;
+            private readonly NameValueCollection empty = new NameValueCollection();
+            private readonly HttpCookieCollection cookies = new HttpCookieCollection();
+
+            public FakeRequest(Uri url) { this.url = url; }
+            public override Uri Url { get { return url; } }
+            public override string ApplicationPath { get { return "/"; } }
+            public override string AppRelativeCurrentExecutionFilePath { get { return "~" + url.AbsolutePath; } }
+            public override string Path { get { return url.AbsolutePath; } }
+            public override string RawUrl { get { return url.PathAndQuery; } }
+            public override string PathInfo { get { return ""; } }
+            public override string HttpMethod { get { return "POST"; } }
+            public override string UserHostAddress { get { return "127.0.0.1"; } }
+            public override NameValueCollection Form { get { return empty; } }
+            public override NameValueCollection QueryString { get { return empty; } }
+            public override NameValueCollection ServerVariables { get { return empty; } }
+            public override NameValueCollection Headers { get { return empty; } }
+            public override HttpCookieCollection Cookies { get { return cookies; } }
+        }
+
+        private class FakeResponse : HttpResponseBase
+        {
+            private readonly HttpCookieCollection cookies = new HttpCookieCollection();
+            public override string ApplyAppPathModifier(string virtualPath) { return virtualPath; }
+            public override HttpCookieCollection Cookies { get { return cookies; } }
+        }
+    }
+}
