@@ -201,7 +201,7 @@ sealed partial class Session
             case SelectStatement s:
                 if (s.Into != null) throw new SqlErr(40000, "The SQL Server stand-in does not support SELECT INTO.");
                 var tr = new Tr(this, env, s);
-                Query(tr.E(s), env, tr.OutputCols(s.QueryExpression), tr.NeedSysDb, 0xC1);
+                Query(tr.E(s), env, tr.OutputCols(s.QueryExpression), 0xC1);
                 break;
             case InsertStatement or UpdateStatement or DeleteStatement:
             {
@@ -209,11 +209,12 @@ sealed partial class Session
                 int curcmd = st is InsertStatement ? 0xC3 : st is DeleteStatement ? 0xC4 : 0xC5;
                 dirty = true;
                 if (t.Returning != null || st is InsertStatement { InsertSpecification.OutputClause: not null } or UpdateStatement { UpdateSpecification.OutputClause: not null } or DeleteStatement { DeleteSpecification.OutputClause: not null })
-                    Query(t.E(st), env, t.Returning, false, curcmd);
+                    Query(t.E(st), env, t.Returning, curcmd);
                 else
                 {
                     using var c = Cmd(t.E(st), env);
                     rowCount = c.ExecuteNonQuery();
+                    Log($"  {rowCount} row(s)");
                     Done(env, curcmd, rowCount);
                 }
                 break;
@@ -422,9 +423,8 @@ sealed partial class Session
     }
 
     /// <summary>Runs a query and sends its rows with the SQL Server types of its columns.</summary>
-    void Query(string sql, Env env, Cols cols, bool needSysDb, int curcmd)
+    void Query(string sql, Env env, Cols cols, int curcmd)
     {
-        if (needSysDb) RefreshSysDatabases();
         using var c = Cmd(sql, env);
         using var r = c.ExecuteReader();
         int n = r.FieldCount;
@@ -472,10 +472,11 @@ sealed partial class Session
             for (int i = 0; i < n; i++) O.Value(types[i], SqlType.FromStore(types[i], row[i]));
         }
         rowCount = rows.Count;
+        Log($"  {rows.Count} row(s) of {string.Join(", ", types.Select(t => t.ToString()))}");
         Done(env, curcmd, rows.Count);
     }
 
-    void RefreshSysDatabases()
+    public void RefreshSysDatabases()
     {
         Exec("CREATE TEMP TABLE IF NOT EXISTS [sys$databases](name TEXT COLLATE NOCASE, database_id INTEGER, state INTEGER DEFAULT 0); DELETE FROM temp.[sys$databases];");
         var names = new List<string> { "master", "tempdb", "model", "msdb" };
@@ -685,8 +686,8 @@ sealed partial class Session
         string m = e.Message;
         if (e is SqliteException se)
         {
-            string detail = m.Contains(": ") ? m[(m.IndexOf(": ", StringComparison.Ordinal) + 2)..].Trim().TrimEnd('.') : m;
-            string after = se.Message.Split("failed: ").Last().Trim().TrimEnd('.');
+            string detail = m.Contains(": '") ? m[(m.IndexOf(": '", StringComparison.Ordinal) + 3)..].TrimEnd('.').TrimEnd('\'') : m;
+            string after = detail.Split("failed: ").Last().Trim();
             string tbl = after.Split('.')[0], col = after.Contains('.') ? after.Split('.')[1] : after;
             switch (se.SqliteExtendedErrorCode)
             {
@@ -699,7 +700,7 @@ sealed partial class Session
             if (m.Contains("no such table")) return new SqlErr(208, $"Invalid object name '{detail.Split(' ').Last().Replace("main.", "")}'.");
             if (m.Contains("no such column")) return new SqlErr(207, $"Invalid column name '{detail.Split(' ').Last()}'.");
             if (m.Contains("no such function")) return new SqlErr(195, $"'{detail.Split(' ').Last()}' is not a recognized built-in function name.");
-            if (m.Contains("already exists")) return new SqlErr(2714, $"There is already an object named '{detail}' in the database.");
+            if (m.Contains("already exists")) return new SqlErr(2714, $"There is already an object named '{detail.Split(' ')[1].Trim('[', ']')}' in the database.");
             if (m.Contains("syntax error")) return new SqlErr(102, "Incorrect syntax (SQLite: " + detail + ").");
             if (e.InnerException is SqlErr inner) return inner;
             return new SqlErr(50000, "SQLite: " + detail);

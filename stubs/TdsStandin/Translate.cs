@@ -12,6 +12,7 @@ sealed class Scope
 {
     public Scope Up;
     public readonly List<(string Alias, string Table, Cols Cols)> Tabs = [];
+    public Dictionary<string, QueryDerivedTable> Apply;
 }
 
 sealed class Tr : TSqlFragmentVisitor
@@ -23,7 +24,6 @@ sealed class Tr : TSqlFragmentVisitor
     readonly IList<TSqlParserToken> T;
     readonly List<Edit>[] at;
     readonly Stack<Scope> scopes = new();
-    public bool NeedSysDb;
     public Cols Returning;   // set when an OUTPUT clause became RETURNING
 
     public Tr(Session s, Env env, TSqlFragment f)
@@ -336,16 +336,53 @@ sealed class Tr : TSqlFragmentVisitor
             Add(n, () => E(n) + " LIMIT " + E(top.Expression));
         }
         if (n.OffsetClause is { } off) Add(off, () => " LIMIT " + E(off.FetchExpression) + " OFFSET " + E(off.OffsetExpression));
-        foreach (var j in n.FromClause?.TableReferences ?? []) CheckApply(j);
+        var cross = new List<string>();
+        foreach (var j in n.FromClause?.TableReferences ?? []) Apply(j, cross);
+        if (cross.Count > 0)
+        {
+            var ap = Cur.Apply;
+            string Exists() => string.Join(" AND ", cross.Select(a => $"EXISTS (SELECT 1 FROM ({E(ap[a].QueryExpression)}) AS [{a}])"));
+            if (n.WhereClause != null) Add(n.WhereClause.SearchCondition, () => $"({E(n.WhereClause.SearchCondition)}) AND " + Exists());
+            else Add(n.FromClause, () => E(n.FromClause) + " WHERE " + Exists());
+        }
         base.ExplicitVisit(n);
         scopes.Pop();
     }
 
-    void CheckApply(TableReference t)
+    /// <summary>
+    /// SQLite has no APPLY/LATERAL. An APPLY of a query that yields at most one row (TOP (1), or
+    /// aggregates only) is dropped from FROM, and each reference to its columns becomes a correlated
+    /// scalar subquery; CROSS APPLY also adds EXISTS(...) to WHERE.
+    /// </summary>
+    void Apply(TableReference t, List<string> cross)
     {
         if (t is UnqualifiedJoin u && u.UnqualifiedJoinType is UnqualifiedJoinType.CrossApply or UnqualifiedJoinType.OuterApply)
-            throw new SqlErr(40000, "The SQL Server stand-in does not support CROSS/OUTER APPLY.");
-        if (t is JoinTableReference j) { CheckApply(j.FirstTableReference); CheckApply(j.SecondTableReference); }
+        {
+            if (u.SecondTableReference is not QueryDerivedTable { QueryExpression: QuerySpecification qs } d || !(
+                qs.TopRowFilter?.Expression is IntegerLiteral { Value: "1" } or ParenthesisExpression { Expression: IntegerLiteral { Value: "1" } }
+                || qs.GroupByClause == null && qs.SelectElements.All(e => e is SelectScalarExpression { Expression: FunctionCall f }
+                    && f.FunctionName.Value.ToLowerInvariant() is "count" or "count_big" or "sum" or "min" or "max" or "avg")))
+                throw new SqlErr(40000, "The SQL Server stand-in supports CROSS/OUTER APPLY only of a query that returns one row (TOP (1) or aggregates).");
+            (Cur.Apply ??= new(StringComparer.OrdinalIgnoreCase))[d.Alias.Value] = d;
+            if (u.UnqualifiedJoinType == UnqualifiedJoinType.CrossApply) cross.Add(d.Alias.Value);
+            Add(u, () => E(u.FirstTableReference));
+            Apply(u.FirstTableReference, cross);
+        }
+        else if (t is JoinTableReference j) { Apply(j.FirstTableReference, cross); Apply(j.SecondTableReference, cross); }
+        else if (t is JoinParenthesisTableReference p) Apply(p.Join, cross);
+    }
+
+    public override void Visit(ColumnReferenceExpression c)
+    {
+        var ids = c.MultiPartIdentifier?.Identifiers;
+        if (ids == null || ids.Count < 2) return;
+        string alias = ids[^2].Value;
+        for (var s = Cur; s != null; s = s.Up)
+            if (s.Apply != null && s.Apply.TryGetValue(alias, out var d))
+            {
+                Add(c, () => $"(SELECT [{alias}].[{ids[^1].Value}] FROM ({E(d.QueryExpression)}) AS [{alias}])");
+                return;
+            }
     }
 
     public override void ExplicitVisit(UpdateSpecification n)
@@ -407,7 +444,7 @@ sealed class Tr : TSqlFragmentVisitor
     public override void Visit(NamedTableReference n)
     {
         string m = Map(n.SchemaObject);
-        if (m.Equals("sys$databases", StringComparison.OrdinalIgnoreCase)) NeedSysDb = true;
+        if (m.Equals("sys$databases", StringComparison.OrdinalIgnoreCase)) S.RefreshSysDatabases();
         Add(n, () => "[" + m + "]" + (n.Alias != null ? " AS [" + n.Alias.Value + "]" : ""));
     }
 
@@ -431,9 +468,6 @@ sealed class Tr : TSqlFragmentVisitor
             case "count_big": Add(f.FunctionName, () => "count"); break;
             case "scope_identity": case "ident_current": Add(f, () => "last_insert_rowid()"); break;
             case "datalength": Add(f, () => $"tsql_datalength({E(ps[0])}, {(Infer(ps[0])?.IsUni == true ? 1 : 0)})"); break;
-            case "datepart": case "dateadd": case "datediff": case "datename":
-                if (ps.Count > 0 && ps[0] is ColumnReferenceExpression c) Add(c, () => "'" + c.MultiPartIdentifier.Identifiers[0].Value + "'");
-                break;
             case "object_id":
                 if (ps.Count > 0 && ps[0] is StringLiteral sl)
                 {
@@ -442,6 +476,19 @@ sealed class Tr : TSqlFragmentVisitor
                 }
                 break;
         }
+    }
+
+    /// <summary>The datepart of DATEPART/DATEADD/DATEDIFF becomes a string for the SQLite functions.</summary>
+    public override void Visit(IdentifierLiteral i) => Add(i, () => "'" + i.Value + "'");
+
+    // ScriptDom leaves the EXISTS keyword outside the predicate's tokens: it is moved inside.
+    public override void Visit(ExistsPredicate e)
+    {
+        int k = e.FirstTokenIndex - 1;
+        while (k >= 0 && T[k].TokenType is TSqlTokenType.WhiteSpace or TSqlTokenType.MultilineComment or TSqlTokenType.SingleLineComment) k--;
+        if (k < 0 || !T[k].Text.Equals("EXISTS", StringComparison.OrdinalIgnoreCase)) return;
+        (at[k] ??= []).Add(new Edit { B = k, F = () => "" });
+        Add(e, () => "EXISTS " + E(e.Subquery));
     }
 
     public override void Visit(ConvertCall c) => AddConv(c, c.DataType, c.Parameter, c.Style);

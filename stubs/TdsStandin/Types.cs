@@ -110,6 +110,8 @@ sealed record SqlType(string Name, int Len = 0, int Prec = 0, int Scale = 0)
         "date" => d.Date.ToString(DateFmt, CultureInfo.InvariantCulture),
         "smalldatetime" => new DateTime(d.Year, d.Month, d.Day, d.Hour, d.Minute, 0).AddMinutes(d.Second >= 30 ? 1 : 0).ToString(DateFmt, CultureInfo.InvariantCulture),
         "time" => "1900-01-01 " + d.ToString("HH:mm:ss.fff", CultureInfo.InvariantCulture),
+        // datetime keeps 1/300 s, as SQL Server does, so a value read back compares equal
+        "datetime" => d.Date.AddTicks((long)Math.Round(d.TimeOfDay.Ticks * 300.0 / TimeSpan.TicksPerSecond) * TimeSpan.TicksPerSecond / 300).ToString(DateFmt, CultureInfo.InvariantCulture),
         _ => d.ToString(DateFmt, CultureInfo.InvariantCulture)
     };
 
