@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
@@ -338,8 +338,9 @@ namespace ValsaVex
         /// <returns>The number in the text or the default value.</returns>
         public static int ToInt32OrDefault(this string text, int @default = default(int))
         {
-            if (!string.IsNullOrWhiteSpace(text))
-                int.TryParse(text, out @default);
+            int value;
+            if (!string.IsNullOrWhiteSpace(text) && int.TryParse(text, out value))
+                return value;
 
             return @default;
         }
