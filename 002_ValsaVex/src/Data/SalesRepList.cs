@@ -106,10 +106,10 @@ namespace ValsaVex.Data
         [Column(Name = "DefaultBranchCode", DbType = "bit NOT NULL", UpdateCheck = UpdateCheck.Never)]
         public bool DefaultBranch { get; set; }
 
-        [Column(Name = "lat", DbType = "float NOT NUL", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "lat", DbType = "float NOT NULL", UpdateCheck = UpdateCheck.Never)]
         public double Latitude { get; set; }
 
-        [Column(Name = "long", DbType = "float NOT NUL", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "long", DbType = "float NOT NULL", UpdateCheck = UpdateCheck.Never)]
         public double Longitude { get; set; }
         
         [Column(Name = "SMSUser", DbType = "nvarchar(50) NULL", UpdateCheck = UpdateCheck.Never)]

@@ -329,7 +329,7 @@ namespace ValsaVex.Maintenance.Data
         /// <summary>
         /// Setting for Payment Provider (EFTPOS/DPS Provider)
         /// </summary>
-        [Column(Name = "PaymentProviderId", DbType = "int NOT NUL")]
+        [Column(Name = "PaymentProviderId", DbType = "int NOT NULL")]
         public int PaymentProviderId
         {
             get;

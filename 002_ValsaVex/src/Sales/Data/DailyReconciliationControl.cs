@@ -51,7 +51,7 @@ namespace ValsaVex.Sales.Data
         [Column(Name = "Notes", DbType = "nvarchar(1000) NULL", UpdateCheck = System.Data.Linq.Mapping.UpdateCheck.Never)]
         public string Note { get; set; }
 
-        [Column(Name = "Signed", DbType = "nvarchar(20) NUL", UpdateCheck = System.Data.Linq.Mapping.UpdateCheck.Never)]
+        [Column(Name = "Signed", DbType = "nvarchar(20) NULL", UpdateCheck = System.Data.Linq.Mapping.UpdateCheck.Never)]
         public string Signature { get; set; }
 
         [Column(Name = "Banked", DbType = "nvarchar(20) NULL", UpdateCheck = System.Data.Linq.Mapping.UpdateCheck.Never)]

@@ -10,7 +10,7 @@ namespace ValsaVex.Security.Data
 	[Table(Name = "ScreenSecurity")]
 	public class ScreenSecurity
 	{
-        [Column(Name = "ID", IsPrimaryKey = true, DbType = "int IDENTITY(1,1) NOT NUL",IsDbGenerated = true)]
+        [Column(Name = "ID", IsPrimaryKey = true, DbType = "int IDENTITY(1,1) NOT NULL",IsDbGenerated = true)]
         public int Id { get; set; }
 		
         [Column(Name = "ScreenForm", DbType = "nvarchar(50) NOT NULL", UpdateCheck = UpdateCheck.Never)]

@@ -6,7 +6,7 @@ namespace ValsaVex.Security.Data
     [Table(Name = "UserSetup")]
     public class UserSetup
     {
-        [Column(Name = "id", DbType = "int IDENTITY(1,1) NOT NUL", IsPrimaryKey = true, IsDbGenerated = true)]
+        [Column(Name = "id", DbType = "int IDENTITY(1,1) NOT NULL", IsPrimaryKey = true, IsDbGenerated = true)]
         public int Id { get; set; }
 
         [Column(Name = "LoginCode", DbType = "nvarchar(50) NULL", UpdateCheck = UpdateCheck.Never)]

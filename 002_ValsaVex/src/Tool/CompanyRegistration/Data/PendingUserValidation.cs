@@ -11,7 +11,7 @@ namespace ValsaVex.Tool.CompanyRegistration.Data
     {
         // Primary Key 
         [DataMember()]
-        [Column(Name = "ID", IsPrimaryKey = true, IsDbGenerated = true, DbType = "int", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "ID", IsPrimaryKey = true, IsDbGenerated = true, DbType = "int NOT NULL IDENTITY", UpdateCheck = UpdateCheck.Never)]
         public int Id { get; set; }
 
         // data members

@@ -14,7 +14,7 @@ namespace ValsaVex.Tool.UserAccountManagement.Data
     public class PasswordResetRequest : DataManager
     {
         [DataMember]
-        [Column(Name = "ID", DbType = "int", IsPrimaryKey = true, IsDbGenerated = true, UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "ID", DbType = "int NOT NULL IDENTITY", IsPrimaryKey = true, IsDbGenerated = true, UpdateCheck = UpdateCheck.Never)]
         public int Id { get; set; }
         
         [DataMember]
