@@ -611,8 +611,10 @@ sealed partial class Session
             env.Vars[pn] = new Var { T = t, V = SqlType.ToStore(t, v) };
             if (a?.OutVar != null) bound.Add((a, pn));
         }
+        bool noCount = NoCount;   // SET NOCOUNT inside a procedure ends with it
         try { RunList(body.StatementList?.Statements ?? [], env); }
         catch (ReturnSignal) { }
+        finally { NoCount = noCount; }
         foreach (var (a, pn) in bound)
             if (caller.Vars.TryGetValue(a.OutVar, out var cv)) cv.V = SqlType.ToStore(cv.T, env.Vars[pn].V);
         return env.Ret ?? 0;

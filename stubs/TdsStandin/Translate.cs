@@ -467,7 +467,7 @@ sealed class Tr : TSqlFragmentVisitor
             case "right": Add(f, () => $"tsql_right({E(ps[0])}, {E(ps[1])})"); break;
             case "count_big": Add(f.FunctionName, () => "count"); break;
             case "scope_identity": case "ident_current": Add(f, () => "last_insert_rowid()"); break;
-            case "datalength": Add(f, () => $"tsql_datalength({E(ps[0])}, {(Infer(ps[0])?.IsUni == true ? 1 : 0)})"); break;
+            case "datalength": { int uni = Infer(ps[0])?.IsUni == true ? 1 : 0; Add(f, () => $"tsql_datalength({E(ps[0])}, {uni})"); break; }
             case "object_id":
                 if (ps.Count > 0 && ps[0] is StringLiteral sl)
                 {
@@ -498,8 +498,8 @@ sealed class Tr : TSqlFragmentVisitor
 
     void AddConv(TSqlFragment node, DataTypeReference dt, ScalarExpression x, ScalarExpression style)
     {
-        var t = TypeOf(dt, 30);
-        Add(node, () => Conv(t, E(x), Infer(x), style == null ? "NULL" : E(style)));
+        SqlType t = TypeOf(dt, 30), src = Infer(x);
+        Add(node, () => Conv(t, E(x), src, style == null ? "NULL" : E(style)));
     }
 
     public override void Visit(BinaryExpression b)

@@ -251,7 +251,7 @@ namespace ValsaVex.Tool.ConfigureNewClients
                         string sourceDirectory = Path.Combine(oConfig.NetworkDirectory, blankFileName);
                         // The last path segment is swapped for the login code, e.g. D:\web\blank
                         // becomes D:\web\ABC123.
-                        sourceDirectory = sourceDirectory.Substring(0, sourceDirectory.LastIndexOf(@"\") + 1) + oConfig.LoginCode;
+                        sourceDirectory = sourceDirectory.Substring(0, sourceDirectory.LastIndexOf(Path.DirectorySeparatorChar) + 1) + oConfig.LoginCode;
                         // If a folder for this login code already exists, the extracted blank
                         // folder is left where it is and no error is raised.
                         if (!Directory.Exists(sourceDirectory))
@@ -409,7 +409,7 @@ namespace ValsaVex.Tool.ConfigureNewClients
 
                 // Needs a backslash in the path; this takes "\name.ext" and puts it under the
                 // backup folder.
-                tmpFolder += configFilePath.Substring(configFilePath.LastIndexOf(@"\"));
+                tmpFolder += configFilePath.Substring(configFilePath.LastIndexOf(Path.DirectorySeparatorChar));
                 // Inserts a 12-hour timestamp and a GUID before the extension, e.g. conn.config
                 // becomes conn_<dd MMM yyyy hhmmss>_<guid>.config. The GUID keeps names unique
                 // within the same second.
@@ -968,9 +968,9 @@ namespace ValsaVex.Tool.ConfigureNewClients
                 string dbName = oConfig.DBName;
                 string serverDBFolder = oConfig.ServerDBFolder;
                 // A trailing backslash is needed so the folder and file name join into one path.
-                if (!serverDBFolder.Trim().EndsWith(@"\"))
+                if (!serverDBFolder.Trim().EndsWith(Path.DirectorySeparatorChar.ToString()))
                 {
-                    serverDBFolder += @"\";
+                    serverDBFolder += Path.DirectorySeparatorChar;
                 }
                 string copiedLocation = oConfig.ServerTempFullPath;
                 // ServerTempFullPath is a UNC path on an admin share, but RESTORE runs on the SQL
@@ -1352,9 +1352,9 @@ namespace ValsaVex.Tool.ConfigureNewClients
                 // Normalised to a full path ending in a backslash so the backup file name can be
                 // appended.
                 oConfig.BlankDB_SourceLocation = Path.GetFullPath(oConfig.BlankDB_SourceLocation);
-                if (!oConfig.BlankDB_SourceLocation.EndsWith(@"\"))
+                if (!oConfig.BlankDB_SourceLocation.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 {
-                    oConfig.BlankDB_SourceLocation += @"\";
+                    oConfig.BlankDB_SourceLocation += Path.DirectorySeparatorChar;
                 }
 
                 // this will be the data source we are backing up the db on
@@ -1365,7 +1365,7 @@ namespace ValsaVex.Tool.ConfigureNewClients
                 }
 
                 // copying a blank database onto the SQL server, changing windows abs path into network path
-                string sqlFileSource = string.Format(@"\\{0}\{1}", jobName, oConfig.BlankDB_SourceLocation.Replace(":", "$"));
+                string sqlFileSource = NetworkPath(jobName, oConfig.BlankDB_SourceLocation);
                 if (!Directory.Exists(sqlFileSource))
                 {
                     oConfig.errMsg = string.Format("Blank DB Temp Folder Doesn't Exist. Can't continue. I was unable to map path of '{0}', onto the network path of '{1}'.", oConfig.BlankDB_SourceLocation, sqlFileSource);
@@ -1374,9 +1374,7 @@ namespace ValsaVex.Tool.ConfigureNewClients
                 // The timestamp to milliseconds plus a GUID keeps concurrent or repeated runs from
                 // clashing: BlankDB_<ddMMMyyyyHHmmss.fff>_<guid>.bak.
                 oConfig.BlankDB_SourceLocation += string.Format("BlankDB_{0}_{1}.bak", String.Format("{0:ddMMMyyyyHHmmss.fff}", DateTime.Now), Guid.NewGuid());
-                string NetworkSource = string.Format(@"\\{0}\{1}",
-                                            jobName,
-                                            oConfig.BlankDB_SourceLocation.Replace(":", "$"));
+                string NetworkSource = NetworkPath(jobName, oConfig.BlankDB_SourceLocation);
                 using (SqlConnection conn = new SqlConnection(sourceConnectionString))
                 {
                     // The blank database name comes from the connection string's catalog. The
@@ -1398,16 +1396,14 @@ namespace ValsaVex.Tool.ConfigureNewClients
                 // address, e.g. \\fileip\D$\Temp. CreateAndRestoreDB later turns it back into a
                 // local path by its drive '$', so the configured folder has to include a drive
                 // share such as D$.
-                oConfig.ServerTempFolder = string.Format(@"\\{0}\{1}", oConfig.DBServerFileIP, oConfig.ServerTempFolder);
+                oConfig.ServerTempFolder = NetworkPath(oConfig.DBServerFileIP, oConfig.ServerTempFolder);
                 if (!Directory.Exists(oConfig.ServerTempFolder))
                 {
                     Directory.CreateDirectory(oConfig.ServerTempFolder);
                 }
                 // The full path is the temp share plus the backup's file name, taken after its
                 // last backslash.
-                oConfig.ServerTempFullPath = string.Format(@"{0}\{1}",
-                                            oConfig.ServerTempFolder,
-                                            oConfig.BlankDB_SourceLocation.Substring(oConfig.BlankDB_SourceLocation.LastIndexOf(@"\") + 1));
+                oConfig.ServerTempFullPath = Path.Combine(oConfig.ServerTempFolder, Path.GetFileName(oConfig.BlankDB_SourceLocation));
 
                 // moving the backup file onto the DB server's temp folder
                 File.Move(NetworkSource, oConfig.ServerTempFullPath);
@@ -1430,6 +1426,19 @@ namespace ValsaVex.Tool.ConfigureNewClients
             // ignoring exception for this
             catch (Exception)
             { }
+        }
+
+        /// <summary>
+        /// The path by which this machine reaches a local path of the given server: its admin share
+        /// (\\server\D$\folder) on Windows; elsewhere the servers' disks are this machine's, so the path itself.
+        /// </summary>
+        private static string NetworkPath(string server, string localPath)
+        {
+            if (Path.DirectorySeparatorChar != '\\')
+            {
+                return localPath;
+            }
+            return string.Format(@"\\{0}\{1}", server, localPath.Replace(":", "$"));
         }
 
         /// <summary>
