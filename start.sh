@@ -56,6 +56,12 @@ done
 if stale "$site/bin/TimesheetAppForm.dll" "$site" "$root/001_TimesheetAppForm/src/Resources" "$root/002_ValsaVex/src" "$root/AspNetMvc.props"; then
     dotnet build "$site/TimesheetAppForm.csproj" -nologo -v:q
 fi
+# the console program client activation starts (ConfigureClient), and DbSetup for the blank template
+for p in ConfigureClient DbSetup; do
+    if stale "$root/002_ValsaVex/$p/bin/$p.exe" "$root/002_ValsaVex/$p" "$root/002_ValsaVex/src"; then
+        dotnet build "$root/002_ValsaVex/$p/$p.csproj" -nologo -v:q
+    fi
+done
 
 # --- patched System.Transactions for Mono (see stubs/patch-system-transactions.sh)
 if [ -x "$root/stubs/patch-system-transactions.sh" ]; then
@@ -78,11 +84,22 @@ else
 fi
 
 # --- connection strings of the site (Web.config: configSource="connectionStrings.config")
+# The companies' entries client activation appended (CONFIG_FILEPATH) are kept, on this run's port.
+companies=$(grep -s '<add name=' "$site/connectionStrings.config" | grep -v -E 'name="(PSUsers|Blank_DB_[A-Za-z_]+)"' \
+    | sed -E "s/127\.0\.0\.1,[0-9]+/127.0.0.1,$sql_port/" || true)
+blank="Data Source=127.0.0.1,$sql_port;Initial Catalog=ValsaVexBlank;User ID=sa;Password=sa;Encrypt=false;ConnectRetryCount=0"
 cat > "$site/connectionStrings.config" <<EOF
 <?xml version="1.0" encoding="utf-8"?>
 <!-- Written by start.sh: the SQL Server stand-in on this machine. -->
 <connectionStrings>
   <add name="PSUsers" connectionString="Data Source=127.0.0.1,$sql_port;Initial Catalog=PSUsers;User ID=sa;Password=sa;Encrypt=false;ConnectRetryCount=0" providerName="System.Data.SqlClient" />
+  <!-- the blank template databases client activation copies (ConfigureNewClientDataManager) -->
+  <add name="Blank_DB_PSO" connectionString="$blank" providerName="System.Data.SqlClient" />
+  <add name="Blank_DB_HOS" connectionString="$blank" providerName="System.Data.SqlClient" />
+  <add name="Blank_DB_NET" connectionString="$blank" providerName="System.Data.SqlClient" />
+  <add name="Blank_DB_TIMESHEET" connectionString="$blank" providerName="System.Data.SqlClient" />
+  <add name="Blank_DB_IOS_SALESAPP" connectionString="$blank" providerName="System.Data.SqlClient" />
+$companies
 </connectionStrings>
 EOF
 
@@ -96,16 +113,43 @@ cat > "$site/mailSettings.config" <<EOF
 <!-- Written by start.sh: the SMTP stand-in on this machine (the ExchangeServer setting names 127.0.0.1). -->
 <smtp deliveryMethod="Network"><network host="127.0.0.1" port="$smtp_port" /></smtp>
 EOF
+# --- the Dynu DNS API stand-in (stubs/DynuApi): keeps the records it is sent in .run/dynu-records.json
+dynu_port=$(free_port)
+python3 "$root/stubs/DynuApi/dynu_api.py" "$dynu_port" "$run/dynu-records.json" > "$run/dynu.log" 2>&1 &
+pids+=($!)
+wait_for_port "$dynu_port" 10 "the Dynu API stand-in (log: $run/dynu.log)"
 # settings that carry this site's address (Web.config: <appSettings file="appSettings.run.config">)
 cat > "$site/appSettings.run.config" <<EOF
 <?xml version="1.0" encoding="utf-8"?>
 <!-- Written by start.sh. -->
 <appSettings>
   <add key="ios.application.resetpasswordlink" value="http://127.0.0.1:$port/UserManagement/UserRequestForPasswordChange?requestToken={0}" />
+  <!-- client activation: the task (TaskScheduler stand-in) starts ConfigureClient.exe as this user;
+       ConfigureClient.exe reads this file too (002_ValsaVex/ConfigureClient/prepare-run.sh) -->
+  <add key="ValsaVex.ClientCreation.ApplicationPath" value="$root/002_ValsaVex/ConfigureClient/bin/ConfigureClient.exe" />
+  <add key="ValsaVex.ClientCreation.UserName" value="$(id -un)" />
+  <add key="ValsaVex.ClientCreation.UserPassword" value="not-used-by-the-stand-in" />
+  <add key="BLANK_DB_CREATE_BAK_LOCATION" value="$run/sqlbackup" />
+  <add key="NETWORK_DIRECTORY" value="$run/clients" />
+  <add key="CONFIG_FILEPATH" value="$site/connectionStrings.config" />
+  <add key="BATCH_FILEPATH" value="$root/002_ValsaVex/ConfigureClient/push-config.sh" />
+  <!-- the Dynu DNS API stand-in (stubs/DynuApi) -->
+  <add key="DynuBaseUrl" value="http://127.0.0.1:$dynu_port/" />
+  <add key="DynuUpdateUrl" value="http://127.0.0.1:$dynu_port/nic/update" />
+  <add key="DynuClientId" value="valsavex-local" />
+  <add key="DynuClientSecret" value="local-secret" />
+  <add key="DynuAccountId" value="1" />
+  <add key="DynuUserId" value="valsavex" />
+  <add key="DynuPassword_MD5" value="5f4dcc3b5aa765d61d8327deb882cf99" />
+  <add key="DynuDomainName" value="valsavex.localhost" />
 </appSettings>
 EOF
 
 # --- HOOK: schema creation. Create the PSUsers schema in the stand-in here (step written separately).
+
+# --- client activation: its folders, the blank template database, this run's server rows
+"$root/002_ValsaVex/ConfigureClient/prepare-run.sh" "$run" "$site" "$sql_port" "$port" > "$run/prepare-run.log" 2>&1 \
+    || { echo "start.sh: preparing client activation failed (log: $run/prepare-run.log)" >&2; exit 1; }
 
 # --- nginx in front of fastcgi-mono-server4; bin/, obj/ and App_* answer 404
 cat > "$run/nginx.conf" <<EOF

@@ -10,6 +10,8 @@ cd "$root"
 build() { dotnet build "$1" -nologo -v:q -clp:NoSummary || exit 1; }
 build stubs/TdsStandin/TdsStandin.csproj
 build stubs/PxPayHost/PxPayHost.csproj
+build stubs/EpayHost/EpayHost.csproj
+build stubs/GiftCardHost/GiftCardHost.csproj
 for p in tests/*/*.csproj; do build "$p"; done
 
 # Mono's System.Transactions with the TransactionScope fix (see stubs/patch-system-transactions.sh)

@@ -5,9 +5,9 @@
 // CardNumber PIN Amount ExternalReference, with <GiftCardResponse> ResponseCode ("0" = done)
 // ResponseMessage CurrentBalance viiTranId. Card balances and transactions are kept in memory
 // for the life of the process.
-// Usage: GiftCardHost <url, e.g. http://127.0.0.1:8092/giftcard/> [--delay-ms N]
+// Usage: GiftCardHost <url, e.g. http://127.0.0.1:8092/giftcard/> [--delay-ms N [--slow-card NUMBER]]
 //   --delay-ms: a Load is applied, then answered only after N ms (lets a caller's timeout and
-//   its Undo be exercised).
+//   its Undo be exercised); with --slow-card, only a Load of that card is delayed.
 using System.Globalization;
 using System.Net;
 using System.Text;
@@ -17,6 +17,8 @@ string url = args.Length > 0 ? args[0] : "http://127.0.0.1:8092/giftcard/";
 if (!url.EndsWith("/")) url += "/";
 int i0 = Array.IndexOf(args, "--delay-ms");
 int loadDelayMs = i0 >= 0 && i0 + 1 < args.Length ? int.Parse(args[i0 + 1]) : 0;
+int i1 = Array.IndexOf(args, "--slow-card");
+string slowCard = i1 >= 0 && i1 + 1 < args.Length ? args[i1 + 1] : null;
 
 var cards = new Dictionary<string, Card>();
 var transactions = new Dictionary<string, Tran>();
@@ -92,7 +94,7 @@ XElement Answer(XElement request, out int delay)
                 card.Loaded = amount;
                 card.Balance = amount;
                 transactions[tranId] = new Tran { Type = type, Card = cardNo, Amount = amount };
-                delay = loadDelayMs;
+                delay = slowCard == null || slowCard == cardNo ? loadDelayMs : 0;
                 return Reply("0", "Card activated", card, tranId);
 
             case "CheckBalance":

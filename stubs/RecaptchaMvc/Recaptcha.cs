@@ -89,11 +89,11 @@ namespace reCAPTCHA.MVC
             string question, token;
             CaptchaChallenge.Create(out question, out token);
             var sb = new StringBuilder();
-            sb.Append("<div class=\"g-recaptcha\">");
+            sb.Append("<span class=\"g-recaptcha\">");
             sb.AppendFormat("<label for=\"{0}\">{1}</label> ", CaptchaChallenge.ResponseField, htmlHelper.Encode(question));
             sb.AppendFormat("<input type=\"text\" id=\"{0}\" name=\"{0}\" autocomplete=\"off\" value=\"\" />", CaptchaChallenge.ResponseField);
             sb.AppendFormat("<input type=\"hidden\" name=\"{0}\" value=\"{1}\" />", CaptchaChallenge.ChallengeField, htmlHelper.AttributeEncode(token));
-            sb.Append("</div>");
+            sb.Append("</span>");
             return MvcHtmlString.Create(sb.ToString());
         }
     }

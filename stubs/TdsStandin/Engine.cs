@@ -181,8 +181,11 @@ sealed partial class Session
     void Done(Env env, int curcmd, long? count) =>
         O.Done(env.InProc ? 0xFF : 0xFD, 1 | (count.HasValue && !NoCount ? 0x10 : 0), curcmd, count ?? 0);
 
+    string lastSql;   // for the log when a statement fails
+
     SqliteCommand Cmd(string sql, Env env)
     {
+        lastSql = sql;
         var c = Db.CreateCommand();
         c.CommandText = sql;
         foreach (var (k, v) in env.Vars) c.Parameters.AddWithValue(k, v.V ?? DBNull.Value);
@@ -486,7 +489,7 @@ sealed partial class Session
 
     // ---- DDL ----
 
-    (string Sql, (string N, SqlType T, bool Ident, bool Nullable) Info) ColumnSql(ColumnDefinition col, Env env, bool identPk, bool inPk)
+    (string Sql, (string N, SqlType T, bool Ident, bool Nullable) Info) ColumnSql(ColumnDefinition col, Env env, bool rowid, bool inPk, bool auto = false)
     {
         string name = col.ColumnIdentifier.Value;
         var t = Tr.TypeOf(col.DataType, 1);
@@ -494,7 +497,7 @@ sealed partial class Session
         bool notNull = inPk || ident || col.Constraints.OfType<NullableConstraintDefinition>().Any(n => !n.Nullable)
                        || col.Constraints.OfType<UniqueConstraintDefinition>().Any(u => u.IsPrimaryKey);
         var sb = new StringBuilder($"[{name}] ");
-        if (identPk) sb.Append("INTEGER PRIMARY KEY AUTOINCREMENT");
+        if (rowid) sb.Append(auto ? "INTEGER PRIMARY KEY AUTOINCREMENT" : "INTEGER PRIMARY KEY");
         else
         {
             sb.Append(t.IsMax && !t.IsBin ? "nvarchar" : t.ToString().Replace("(max)", ""));
@@ -502,8 +505,9 @@ sealed partial class Session
         }
         var def = col.DefaultConstraint?.Expression ?? col.Constraints.OfType<DefaultConstraintDefinition>().FirstOrDefault()?.Expression;
         if (def != null) sb.Append(" DEFAULT (").Append(Tr.Conv(t, new Tr(this, env, def).E(def), null)).Append(')');
+        else if (t.Name == "uniqueidentifier" && notNull) sb.Append(" DEFAULT (newid())");   // models mark such columns IsDbGenerated
         if (t.IsStr) sb.Append(" COLLATE NOCASE");
-        if (!identPk && col.Constraints.OfType<UniqueConstraintDefinition>().Any(u => !u.IsPrimaryKey)) sb.Append(" UNIQUE");
+        if (!rowid && col.Constraints.OfType<UniqueConstraintDefinition>().Any(u => !u.IsPrimaryKey)) sb.Append(" UNIQUE");
         if (col.ComputedColumnExpression != null) throw new SqlErr(40000, "The SQL Server stand-in does not support computed columns.");
         return (sb.ToString(), (name, t, ident, !notNull));
     }
@@ -517,19 +521,26 @@ sealed partial class Session
         var pk = def.TableConstraints.OfType<UniqueConstraintDefinition>().FirstOrDefault(u => u.IsPrimaryKey)?.Columns
             .Select(c => c.Column.MultiPartIdentifier.Identifiers.Last().Value).ToList()
             ?? def.ColumnDefinitions.Where(c => c.Constraints.OfType<UniqueConstraintDefinition>().Any(u => u.IsPrimaryKey)).Select(c => c.ColumnIdentifier.Value).ToList();
+        // An IDENTITY column becomes SQLite's INTEGER PRIMARY KEY AUTOINCREMENT; a primary key on
+        // other columns is kept as UNIQUE. A lone integer primary key without IDENTITY becomes a
+        // plain INTEGER PRIMARY KEY: explicit values work as before, and an omitted value is
+        // generated instead of failing (LINQ models here often say IsDbGenerated where the DbType
+        // that CreateDatabase uses lacks IDENTITY).
         var identCol = def.ColumnDefinitions.FirstOrDefault(c => c.IdentityOptions != null);
+        var rowidCol = identCol == null && pk.Count == 1 ? def.ColumnDefinitions.FirstOrDefault(c =>
+            c.ColumnIdentifier.Value.Equals(pk[0], StringComparison.OrdinalIgnoreCase) && Tr.TypeOf(c.DataType) is { } t
+            && (t.IsInt && t.Name != "bit" || t.Name == "decimal" && t.Scale == 0)) : null;
         var parts = new List<string>();
         var infos = new List<(string, SqlType, bool, bool)>();
         foreach (var col in def.ColumnDefinitions)
         {
             bool inPk = pk.Contains(col.ColumnIdentifier.Value, StringComparer.OrdinalIgnoreCase);
-            var (sql, info) = ColumnSql(col, env, col == identCol, inPk);
+            var (sql, info) = ColumnSql(col, env, col == identCol || col == rowidCol, inPk, col == identCol);
             parts.Add(sql); infos.Add(info);
         }
-        // An IDENTITY column becomes SQLite's INTEGER PRIMARY KEY AUTOINCREMENT; a primary key on
-        // other columns is kept as UNIQUE.
-        var keyCols = pk.Where(c => identCol == null || pk.Count > 1 || !c.Equals(identCol.ColumnIdentifier.Value, StringComparison.OrdinalIgnoreCase)).ToList();
-        if (keyCols.Count > 0) parts.Add((identCol == null ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", keyCols.Select(c => $"[{c}]")) + ")");
+        var keyCol = identCol ?? rowidCol;
+        var keyCols = pk.Where(c => keyCol == null || pk.Count > 1 || !c.Equals(keyCol.ColumnIdentifier.Value, StringComparison.OrdinalIgnoreCase)).ToList();
+        if (keyCols.Count > 0) parts.Add((keyCol == null ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", keyCols.Select(c => $"[{c}]")) + ")");
         foreach (var u in def.TableConstraints.OfType<UniqueConstraintDefinition>().Where(u => !u.IsPrimaryKey))
             parts.Add("UNIQUE (" + string.Join(", ", u.Columns.Select(c => $"[{c.Column.MultiPartIdentifier.Identifiers.Last().Value}]")) + ")");
         string temp = name.StartsWith('#') ? "TEMP " : "";
@@ -654,10 +665,15 @@ sealed partial class Session
 
     // ---- transactions ----
 
-    void BeginTran()
+    /// <summary>
+    /// Read-uncommitted transactions (the app's no-lock scopes) start DEFERRED, so they never wait
+    /// for a writer; others take SQLite's write lock at once (IMMEDIATE), so concurrent
+    /// read-then-write transactions queue up instead of failing on a stale snapshot.
+    /// </summary>
+    void BeginTran(int iso = 2)
     {
         if (InTran) { TranDepth++; return; }
-        Exec("BEGIN");
+        Exec(iso == 1 ? "BEGIN" : "BEGIN IMMEDIATE");
         InTran = true; TranDepth = 1;
         tranId = Interlocked.Increment(ref Server.TranSeq);
         O.EnvChangeBytes(8, BitConverter.GetBytes(tranId), []);

@@ -12,6 +12,7 @@ using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Microsoft.Data.Sqlite;
 
 namespace TdsStandin;
 
@@ -201,13 +202,14 @@ sealed partial class Session(TcpClient client, int id)
     void Fail(Exception e, int doneToken)
     {
         var se = MapErr(e);
-        Log($"error {se.Number}: {se.Message}");
+        Log($"error {se.Number}: {se.Message}" + (lastSql != null ? "\n  SQLite SQL: " + lastSql : "") + (se == e || e is SqliteException ? "" : "\n  " + e));
         O.Message(true, se.Number, se.Class, se.Message);
         O.Done(doneToken, 2, 0, 0);
     }
 
     void Batch(byte[] p)
     {
+        lastSql = null;
         int h = HeaderLength(p);
         string sql = Encoding.Unicode.GetString(p, h, p.Length - h);
         Log("batch: " + sql);
@@ -235,6 +237,7 @@ sealed partial class Session(TcpClient client, int id)
         }
         var env = new Env { InProc = true };
         int rc = 0;
+        lastSql = null;
         try
         {
             if (proc == "sp_executesql")
@@ -292,7 +295,7 @@ sealed partial class Session(TcpClient client, int id)
         Log($"tm request {req}");
         switch (req)
         {
-            case 5: BeginTran(); break;
+            case 5: BeginTran(r.ReadByte()); break;
             case 7: case 8:
             {
                 int nl = r.ReadByte(); r.ReadBytes(nl * 2);

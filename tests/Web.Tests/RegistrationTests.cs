@@ -10,7 +10,6 @@ using ValsaVex.Tool.CompanyRegistration.Entity;
 using ValsaVex.Tool.ConfigureNewClients.Data;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Web.Tests
 {

@@ -39,6 +39,7 @@ namespace Web.Tests
             public override HttpRequestBase Request { get { return request; } }
             public override HttpResponseBase Response { get { return response; } }
             public override IDictionary Items { get { return items; } }
+            public override object GetService(Type serviceType) { return null; }
         }
 
         private class FakeRequest : HttpRequestBase

@@ -92,7 +92,7 @@ namespace ValsaVex.Db
 		public global::System.Data.Linq.Table<global::ValsaVex.Maintenance.Data.NetworkType> NetworkType;
 		public global::System.Data.Linq.Table<global::ValsaVex.Maintenance.Data.CarrierNetwork> CarrierNetwork;
 		public global::System.Data.Linq.Table<global::ValsaVex.PlanTemplateImport.PlanTemplateImport> PlanTemplateImport;
-		public global::System.Data.Linq.Table<global::ValsaVex.Maintenance.Data.PlanTemplate> PlanTemplate;
+		public global::System.Data.Linq.ITable<global::ValsaVex.Maintenance.Data.PlanTemplate> PlanTemplate => GetTable<global::ValsaVex.Maintenance.Data.PlanTemplate>();
 		public global::System.Data.Linq.Table<global::ValsaVex.Repairs.Data.CustomerStatus> CustomerStatus;
 		public global::System.Data.Linq.Table<global::ValsaVex.Repairs.Data.RefRepairRef> RefRepairRef;
 		public global::System.Data.Linq.Table<global::ValsaVex.Security.Data.ServerDetails> ServerDetails;

@@ -61,7 +61,7 @@ namespace ValsaVex.Flow
         public static void ClearFile(string sFilePath, string sFileName)
         {
             string sCurrentFile = String.Format("{0}{1}", sFilePath, sFileName);
-            string sAuditFile = String.Format("{0}AUDIT\\{1}", sFilePath, sFileName);
+            string sAuditFile = Path.Combine(sFilePath, "AUDIT", sFileName);
             // check if file exists
             if (File.Exists(sCurrentFile))
             {

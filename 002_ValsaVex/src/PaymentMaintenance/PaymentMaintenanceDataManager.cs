@@ -19,7 +19,7 @@ namespace ValsaVex.PaymentMaintenance
                 PayTypes dataPayType = new PayTypes();
                 for (int i = 0; i < paytypeslist.Count; i++)
                 {                    
-                    if (i == paytypeslist.Count - 1)
+                    if (paytypeslist[i].PayType == name)
                     {
                         dataPayType = paytypeslist[i];
                     }

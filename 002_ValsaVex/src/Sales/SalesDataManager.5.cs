@@ -239,7 +239,7 @@ namespace ValsaVex.Sales
                             ContractNo = _saledetail.ContractNo,
                             ContractPeriod = _saledetail.ContractPeriod,
                             ContractRecDt = _saledetail.ContractRecDt,
-                            ContractSentDt = _saledetail.ContractRecDt,
+                            ContractSentDt = _saledetail.ContractSentDt,
                             ContractVia = _saledetail.ContractVia,
                             CreatedBy = _saledetail.CreatedBy,
                             CreditInvoice = _saledetail.CreditInvoice,

@@ -766,7 +766,7 @@ namespace ValsaVex.Security
             Internal.AccountManager accountManager = new Internal.AccountManager();
             status = accountManager.Verify(this);
 
-            if (status != UserStatus.Verified)
+            if (status != UserStatus.None)
             {
                 return this.status;
             }

@@ -163,7 +163,7 @@ namespace ValsaVex.Timesheet
                 // employee's. After a clock-in, the new "In" row is therefore the only flagged
                 // one, and SummaryInfromationByDefaultCategory relies on that flag. A clock-out
                 // sets the flag on its own row but does not clear the others.
-                using (var datacontext = ClientContext)
+                using (var datacontext = DbFactory.Instance.CreateClientDataContext<CpContext>())
                 {
                     datacontext.ExecuteCommand(
                         "update [dbo].[Timesheet] set CurrentScanFlag=0 where ID <> " + scannedtimesheetresult.ID ?? "");
@@ -247,7 +247,8 @@ namespace ValsaVex.Timesheet
                                             TSDate = requestdate,
                                             StartTime =Convert.ToDateTime( requestdate),
                                             Verified = false,
-                                            isExtracted = false  
+                                            isExtracted = false,
+                                            ReferenceType = string.Empty
                                         };
             var tmpDataContext = ClientContext;
             tmpDataContext.

@@ -58,10 +58,10 @@ namespace ValsaVex.Inventory.Data
         [Column(DbType = "bit NULL", UpdateCheck = UpdateCheck.Never)]
         public bool? GiftCardEnabled { get; set; }
 
-        [Column(Name = "CreatedDate", DbType = "datetime NOT NULL getdate()", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "CreatedDate", DbType = "datetime NOT NULL DEFAULT getdate()", UpdateCheck = UpdateCheck.Never)]
         public DateTime CreatedDate { get; set; }
 
-        [Column(Name = "ModifiedDate", DbType = "datetime NOT NULL getdate()", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "ModifiedDate", DbType = "datetime NOT NULL DEFAULT getdate()", UpdateCheck = UpdateCheck.Never)]
         public DateTime ModifiedDate { get; set; }
 
         [Column(Name = "MinQty", DbType = "int NOT NULL DEFAULT (0)", UpdateCheck = UpdateCheck.Never)]

@@ -31,7 +31,7 @@ namespace ValsaVex.Repairs.Data
         [Column(Name = "ItemDamagedOnReturn", DbType = "bit not null", UpdateCheck = UpdateCheck.Never)]
         public bool? ItemDamagedOnReturn { get; set; }
 
-        [Column(Name = "LoanItemHistoryNotes", DbType = "nvarcahr(255) null", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "LoanItemHistoryNotes", DbType = "nvarchar(255) null", UpdateCheck = UpdateCheck.Never)]
         public string LoanItemHistoryNotes { get; set; }
         
         

@@ -103,7 +103,7 @@ namespace ValsaVex.Repairs.Data
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="CustomerCollectedDate", DbType="smalldatetime null", UpdateCheck=UpdateCheck.Never)]
 		public System.Nullable<System.DateTime> CustomerCollectedDate { get; set; }
 		
-		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="JobNumber", DbType="nvarchar(50) nuill", UpdateCheck=UpdateCheck.Never)]
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="JobNumber", DbType="nvarchar(50) null", UpdateCheck=UpdateCheck.Never)]
 		public string JobNumber { get; set; }
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="LoanPhoneID", DbType="bit not null", UpdateCheck=UpdateCheck.Never)]
@@ -196,7 +196,7 @@ namespace ValsaVex.Repairs.Data
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="SupProdCode", DbType="nvarchar(30) null", UpdateCheck=UpdateCheck.Never)]
 		public string SupProdCode { get; set; }
 		
-		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="PackListNo", DbType="navarchar(20) null", UpdateCheck=UpdateCheck.Never)]
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="PackListNo", DbType="nvarchar(20) null", UpdateCheck=UpdateCheck.Never)]
 		public string PackListNo { get; set; }
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="TrfConsNo", DbType="nvarchar(20) null", UpdateCheck=UpdateCheck.Never)]

@@ -42,7 +42,7 @@ namespace ValsaVex.Sales.Data
         [Column(DbType = "int NOT NULL", UpdateCheck = UpdateCheck.Never)]
         public int Invoice { get; set; }
 
-        [Column(DbType = "int NOT NULL", UpdateCheck = UpdateCheck.Never)]
+        [Column(DbType = "int NULL", UpdateCheck = UpdateCheck.Never)]
         public int? IsSaleExtracted { get; set; }
 
         [Column(DbType = "nvarchar(max) NULL", UpdateCheck = UpdateCheck.Never)]

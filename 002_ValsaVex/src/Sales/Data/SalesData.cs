@@ -149,7 +149,7 @@ namespace ValsaVex.Sales.Data
         [Column(Name = "AddDedRev3", DbType = "BIT NOT NULL", UpdateCheck = UpdateCheck.Never)]
         public bool AddDedRev3 { get; set; }
 
-        [Column(Name = "SaleDate", DbType = "SMALLDATETIME NULL,", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "SaleDate", DbType = "SMALLDATETIME NULL", UpdateCheck = UpdateCheck.Never)]
         public DateTime? SaleDate { get; set; }
 
     }

@@ -35,7 +35,7 @@ namespace ValsaVex.External.Xero.Data
         /// </summary>
         [Column(Name = "isPaymentGroup", DbType = "bit NOT NULL", UpdateCheck = UpdateCheck.Never)]
         public bool IsPaymentGroup { get; set; }
-        [Column(Name = "branchName", DbType = "nvarchar(250) NOT NULL", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "branchName", DbType = "nvarchar(250) NULL", UpdateCheck = UpdateCheck.Never)]
         public string BranchName { get; set; }
     }
 }

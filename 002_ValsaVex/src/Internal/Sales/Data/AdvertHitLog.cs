@@ -41,7 +41,7 @@ namespace ValsaVex.Internal.Sales.Data
             set { companyCode = value; }
         }
 
-        [Column(Name = "CreateDate", Storage = "createDate", IsDbGenerated = true)]
+        [Column(Name = "CreateDate", Storage = "createDate", IsDbGenerated = true, DbType = "datetime NOT NULL DEFAULT(getdate())")]
         public DateTime CreateDate
         {
             get { return createDate; }

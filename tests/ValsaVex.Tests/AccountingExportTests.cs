@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using ValsaVex.Accounts;
+using ValsaVex.Data;
+using ValsaVex.Sales;
+using ValsaVex.Sales.Data;
+using Xunit;
+
+namespace ValsaVex.Tests
+{
+    /// <summary>
+    /// L8 (JOBS.md): an accounting-export batch of a branch group's sales and its extract status,
+    /// through SaleInvoiceList, SummaryHelper and SaleSummary against the SQL Server stand-in.
+    /// </summary>
+    public class AccountingExportTests
+    {
+        private const short BranchCode = 733;
+
+        public AccountingExportTests()
+        {
+            Database.EnsureCreated();
+        }
+
+        private static SaleDetails Line(string barcode, decimal price, decimal taxRate)
+        {
+            return new SaleDetails { AccBarcode = barcode, AccDesc = "Item " + barcode, AccSale = true, SalePrice = price, PurchPrice = price / 2, Gst = taxRate, SalesTax = taxRate, BranchCode = BranchCode, SuppProdCode = barcode, Supplier = "Supplier", MeasuredQty = 1, IsDocketPrinted = false, SaleExtractStatus = (int)ExtractStatus.Awaiting, PurchDate = DateTime.Today, ModifiedDateUTC = DateTimeOffset.UtcNow, SalesubDetails = new System.Data.Linq.EntitySet<SalesSubDetails>() };
+        }
+
+        [Fact]
+        public void L8_batch_a_groups_sales_and_mark_them_extracted()
+        {
+            var group = "G" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            var location = SalesTests.NewLocation();
+            var day = new DateTime(2021, 9, 1);
+            using (var db = Database.Client())
+            {
+                db.SalesRepLists.InsertOnSubmit(new SalesRepList { Name = location, PCode = BranchCode.ToString(), Discontinued = true, XeroGroupName = group, CreateDate = DateTime.Now, ModifiedDate = DateTime.Now, ModifiedDateUTC = DateTimeOffset.UtcNow, TillPrefix = "" });
+                db.SubmitChanges();
+            }
+            var sale = new SaleControl { BranchCode = BranchCode, SaleDate = day.AddHours(11), SalesRep = "Rep", TotalSalePrice = 33m, TotalTaxAmount = 3m, ModifiedDateUTC = DateTimeOffset.UtcNow };
+            sale.SaleDetails.Add(Line("X1", 22m, 10m));
+            sale.SaleDetails.Add(Line("X2", 11m, 10m));
+            var number = new SalesManager().CreateSaleInvoiceForCollection(sale).Invoice;
+            Assert.True(new SalesDataManager().InvoiceHasItemsToExtract(number.ToString()));
+
+            var list = new SaleInvoiceList();
+            Assert.Equal(new[] { number }, list.GetAccountingGroupInvoiceNumbers(group, day, day, ExtractStatus.Awaiting).ToArray());
+            var invoices = list.GetAccountingGroupInvoices(group, day, day, ExtractStatus.Awaiting);
+            Assert.Equal(33m, invoices.Single().Total);
+
+            var sales = new DailySaleSummary(invoices);
+            var batch = sales.ToList();
+            var summary = batch.Single();
+            Assert.Equal(location, summary.Branch.Name);
+            Assert.Equal(33m, summary.Details.Sum(d => d.UnitPrice));
+            // One line per account and tax rate; 10% tax included in 33.00 is 3.00.
+            Assert.Equal(10m, summary.Details.Single().TaxPercentage);
+            Assert.Equal(3m, summary.Details.Single().TaxAmount);
+            Assert.Equal(30m, summary.Details.Single().ExTaxUnitPrice);
+
+            // The exporter names the accounting contact of each summary before it posts the batch.
+            summary.Contact = new ValsaVex.CardFile.Customer("Cash Sales");
+            sales.UpdateExtractStatus(batch, ExtractStatus.Extracted);
+            Assert.Empty(list.GetAccountingGroupInvoiceNumbers(group, day, day, ExtractStatus.Awaiting));
+            Assert.Equal(new[] { number }, list.GetAccountingGroupInvoiceNumbers(group, day, day, ExtractStatus.Extracted).ToArray());
+            Assert.False(new SalesDataManager().InvoiceHasItemsToExtract(number.ToString()));
+            using (var db = Database.Client())
+            {
+                Assert.All(db.SaleDetails.Where(d => d.Invoice == number).ToList(), d => Assert.Equal((int)ExtractStatus.Extracted, d.SaleExtractStatus));
+            }
+        }
+    }
+}

@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ValsaVex.Inventory;
+using ValsaVex.Inventory.Data;
+using ValsaVex.Maintenance;
+using Xunit;
+using GroupEntity = ValsaVex.Inventory.Entity.RefProductGroup;
+
+namespace ValsaVex.Tests
+{
+    /// <summary>
+    /// Jobs L23 (catalogue), L24 (product groups), L26 (stock and reservations) and L27 (bundles)
+    /// through InventoryDataManager, ProductManager, MaintenanceDataManager, StockList and
+    /// BundleProductList against the SQL Server stand-in.
+    /// </summary>
+    public class InventoryTests
+    {
+        private readonly int branchProfileId;
+
+        public InventoryTests()
+        {
+            Database.EnsureCreated();
+            using (var db = Database.Client())
+            {
+                // CatalogueListAddNewEntries gives every new product a profile per branch profile.
+                var profile = db.BranchProfiles.FirstOrDefault();
+                if (profile == null)
+                {
+                    profile = new BranchProfiles { BranchProfileType = "Retail" };
+                    db.BranchProfiles.InsertOnSubmit(profile);
+                    db.SubmitChanges();
+                }
+                branchProfileId = profile.BranchProfileID;
+            }
+        }
+
+        private static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        private static AccTypeList NewProduct(string tag, string group = "", decimal price = 10m)
+        {
+            return new AccTypeList
+            {
+                AccBarcode = "B" + tag, Type = "Prod " + tag, Description = "Desc " + tag, SupName = "Sup" + tag,
+                SupProdCode = "S" + tag, ProdGroupId = group, AccSalePrice = price, AccPurchPrice = 4m, Gst = 10m
+            };
+        }
+
+        private static AccTypeList Stored(string barcode)
+        {
+            using (var db = Database.Client()) return db.AccTypeLists.SingleOrDefault(a => a.AccBarcode == barcode);
+        }
+
+        private static Product AddProduct(AccTypeList item)
+        {
+            Assert.True(new InventoryDataManager("tester").CatalogueListAddNewEntries(new List<AccTypeList> { item }));
+            return Stored(item.AccBarcode).ToProduct();
+        }
+
+        // ---- L23 product catalogue ----
+
+        [Fact]
+        public void L23_NewProduct_IsStoredWithBranchProfile_AndFoundBySearch()
+        {
+            var t = U();
+            Assert.True(new InventoryDataManager("tester").CatalogueListAddNewEntries(new List<AccTypeList> { NewProduct(t) }));
+
+            using (var db = Database.Client())
+            {
+                var profile = db.AccTypeProfiles.Single(p => p.AccType == "Prod " + t);
+                Assert.Equal(branchProfileId.ToString(), profile.BranchProfileID);
+                Assert.Equal(1, profile.MinStock);
+                Assert.Equal(5, profile.MaxStock);
+            }
+            var found = new ProductManager("tester").SearchProducts("Prod " + t);
+            var p1 = Assert.Single(found);
+            Assert.Equal("B" + t, p1.Code);
+            Assert.Equal("S" + t, p1.SupplierCode);
+            Assert.Equal(10m, p1.SalePrice);
+        }
+
+        [Fact]
+        public void L23_BatchUpdate_AppliesNewerEntries_AndSkipsOlderOnes()
+        {
+            var a = U(); var b = U();
+            AddProduct(NewProduct(a));
+            AddProduct(NewProduct(b));
+
+            var newer = NewProduct(a, price: 12m); newer.LastModified = DateTime.Now.AddMinutes(5);
+            var older = NewProduct(b, price: 99m); older.LastModified = DateTime.Now.AddDays(-2);
+            Assert.True(new InventoryDataManager("tester").CatalogueListForUpdate(new List<AccTypeList> { newer, older }));
+
+            Assert.Equal(12m, Stored("B" + a).AccSalePrice);
+            Assert.Equal(10m, Stored("B" + b).AccSalePrice);
+        }
+
+        [Fact]
+        public void L23_DuplicateBarcodeAndSupplierCode_AreRefused()
+        {
+            var t = U();
+            AddProduct(NewProduct(t));
+            var idm = new InventoryDataManager("tester");
+
+            // New barcodes: only the one already in the catalogue is reported.
+            var barcodeErrors = idm.ValidateCatalogueItemListByBarCodeExist(new List<string> { "B" + t, "Bnew" + t });
+            Assert.Contains("B" + t, Assert.Single(barcodeErrors));
+
+            var codeErrors = idm.ValidateCatalogueSupplierProductCodeExists(new List<string> { " S" + t + " ", "Snew" + t });
+            Assert.Contains("S" + t, Assert.Single(codeErrors));
+
+            // On edit the product's own row does not count; any other barcode does, whatever the case.
+            Assert.Empty(idm.ValidateSupplierProductCodeByBarCode("B" + t, "S" + t));
+            Assert.Single(idm.ValidateSupplierProductCodeByBarCode("Bother" + t, ("S" + t).ToUpper()));
+        }
+
+        // ---- L24 product groups and categories ----
+
+        [Fact]
+        public void L24_ProductGroup_IsCreated_AndItsSpeedButtonProductsListed()
+        {
+            var t = U();
+            var created = new InventoryDataManager("tester").CreateProductGroupData(new GroupEntity
+            {
+                ProdGroup = "Grp" + t, Cat0 = "Cat" + t, SpeedButtonRegion = "Top", Colour = "Red", GST = 10m
+            });
+            Assert.NotNull(created);
+            Assert.True(created.GroupId > 0);
+            AddProduct(NewProduct(t, "Grp" + t));
+
+            var pm = new ProductManager("tester");
+            Assert.Equal("Cat" + t, pm.GetCategoryByName("Grp" + t).MasterName);
+            var top = pm.GetSpeedButtonProducts(Ui.SpeedButtonRegion.Top);
+            Assert.Contains(top, p => p.Code == "B" + t);
+            Assert.DoesNotContain(pm.GetSpeedButtonProducts(Ui.SpeedButtonRegion.Bottom), p => p.Code == "B" + t);
+        }
+
+        [Fact]
+        public void L24_GroupRename_MovesItsProducts_AndMasterRenameReachesGroupsAndProducts()
+        {
+            var t = U();
+            var group = new InventoryDataManager("tester").CreateProductGroupData(new GroupEntity { ProdGroup = "Old" + t, Cat0 = "M" + t });
+            AddProduct(NewProduct(t, "Old" + t));
+            var mdm = new MaintenanceDataManager("tester");
+
+            Assert.True(mdm.ProductGroupChangeName("OLD" + t, "New" + t, group.GroupId));
+            Assert.Throws<NullReferenceException>(() => mdm.ProductGroupChangeName("New" + t, " ", group.GroupId));
+
+            Assert.True(new MaintenanceDataManager("tester").MastercategoryChangeName("m" + t, "N" + t));
+            using (var db = Database.Client())
+            {
+                var g = db.RefProductGroups.Single(x => x.GroupId == group.GroupId);
+                Assert.Equal("New" + t, g.ProdGroup);
+                Assert.Equal("N" + t, g.Cat0);
+            }
+            var p = Stored("B" + t);
+            Assert.Equal("New" + t, p.ProdGroupId);
+            Assert.Equal("N" + t, p.Cat0);
+        }
+
+        // ---- L26 stock, IMEI look-up and reservations ----
+
+        private static List<Stocks> SaveStock(string tag, string branch, int count, string imeiPrefix = null)
+        {
+            var rows = Enumerable.Range(0, count).Select(i => new Stocks
+            {
+                AccBarcode = "B" + tag, AccType = "Prod " + tag, SalesRep = branch, SupplierId = "Sup" + tag, SupProdCode = "S" + tag,
+                PriceRrp = 10m, PriceCost = 4m, GST = 10m, PurDate = DateTime.Today,
+                Imei = imeiPrefix == null ? null : imeiPrefix + i, SerialNo = imeiPrefix == null ? null : imeiPrefix + i
+            }).ToList();
+            return new InventoryDataManager("tester").StockSave(rows).ToList();
+        }
+
+        [Fact]
+        public void L26_PhoneStock_IsFoundByImei()
+        {
+            var t = U();
+            var imei = "35" + DateTime.Now.Ticks.ToString().Substring(6);
+            SaveStock(t, "Br" + t, 2, imei);
+
+            var found = new StockList().FindPhoneByIMEI(imei + "1");
+            var phone = Assert.Single(found);
+            Assert.IsType<PhoneStock>(phone);
+            Assert.Equal("B" + t, phone.Barcode);
+            Assert.Equal(2, new InventoryDataManager("tester").StockCountByBarCode("B" + t));
+        }
+
+        [Fact]
+        public void L26_Reservation_MovesStockFromAvailableToReserved_AndBack()
+        {
+            var t = U(); var branch = "Br" + t; var resNo = "R" + t;
+            var rows = SaveStock(t, branch, 3);
+            SaveStock(t, "Other" + t, 1);
+            var idm = new InventoryDataManager("tester");
+
+            var reserved = idm.ReserveStockbyProposedList(rows.Take(2).ToList(), resNo, "int", "note", "rep");
+            Assert.Equal(2, reserved.Count);
+            Assert.True(new InventoryDataManager().IsReservationNumberExists(resNo));
+            Assert.Equal(2, new InventoryDataManager().getStockAllocationByReservationNumber(resNo).Count);
+
+            var counts = Assert.Single(new ProductManager("tester").GetProductStockCountByBarcode("B" + t, branch));
+            Assert.Equal(1, counts.TotalStockCount);
+            Assert.Equal(2, counts.ReservedQuantity);
+            // Only unreserved stock at the branch is offered for a new reservation.
+            Assert.Single(new InventoryDataManager().getProductInfromationCountByBarcode("B" + t, 5, branch));
+
+            new InventoryDataManager("tester").DeallocateStockbyProposedList(reserved, resNo);
+            counts = Assert.Single(new ProductManager("tester").GetProductStockCountByBarcode("B" + t, branch));
+            Assert.Equal(3, counts.TotalStockCount);
+            Assert.Equal(0, counts.ReservedQuantity);
+            Assert.False(new InventoryDataManager().IsReservationNumberExists(resNo));
+        }
+
+        // ---- L27 bundles ----
+
+        [Fact]
+        public void L27_Bundle_LinksProducts_ReplacesThem_AndIsDeleted()
+        {
+            var t = U();
+            var bundle = AddProduct(NewProduct("K" + t));
+            var p1 = AddProduct(NewProduct("1" + t));
+            var p2 = AddProduct(NewProduct("2" + t));
+            var pm = new ProductManager("tester");
+
+            Assert.True(pm.AddBundleProducts(new List<Product> { bundle }, new List<Product> { p1 }));
+            Assert.Equal(bundle.Id, Assert.Single(new BundleProductList().GetAllByProducts(new[] { p1 })).Id);
+
+            Assert.True(pm.Bundle(new List<Product> { bundle }, new List<Product> { p2 }));
+            Assert.Equal(p2.Id, Assert.Single(new BundleProductList().GetBundleProductsById(bundle.Id)).Id);
+            Assert.Empty(new BundleProductList().GetAllByProducts(new[] { p1 }));
+
+            Assert.True(new InventoryDataManager("tester").DeleteBundles(new List<Product> { bundle }));
+            Assert.Empty(new BundleProductList().GetBundleProductsById(bundle.Id));
+            Assert.Throws<ArgumentNullException>(() => pm.AddBundleProducts(new List<Product>(), new List<Product> { p1 }));
+        }
+    }
+}
