@@ -58,17 +58,16 @@ namespace ValsaVex.DbSetup
         }
 
         /// <summary>
-        /// CreateDatabase makes the tables of CpContext's Table fields only; the ITable properties
-        /// (GetTable per call) get theirs from the same mapping here.
+        /// CreateDatabase makes the tables of CpContext's Table fields only; the entities read through
+        /// GetTable (ITable properties and calls) get theirs from the same mapping here.
         /// </summary>
         private static void CreateTablesReadThroughGetTable(CpContext context)
         {
             var created = context.Mapping.GetTables().Select(t => t.TableName).ToList();
             var sqlBuilder = typeof(DataContext).Assembly.GetType("System.Data.Linq.SqlClient.SqlBuilder");
             var createTable = sqlBuilder.GetMethod("GetCreateTableCommand", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            var entityTypes = typeof(CpContext).GetProperties()
-                .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(ITable<>))
-                .Select(p => p.PropertyType.GetGenericArguments()[0]);
+            var entityTypes = typeof(CpContext).Assembly.GetTypes()
+                .Where(t => t.IsClass && !t.IsAbstract && t.GetCustomAttributes(typeof(TableAttribute), false).Length > 0);
             foreach (var type in entityTypes)
             {
                 MetaTable table = context.Mapping.GetTable(type);

@@ -2,10 +2,6 @@ using System;
 using System.Configuration;
 using System.IO;
 using ValsaVex.Db;
-using Xunit;
-
-// One SQL Server stand-in (SQLite, one writer at a time) serves the whole run: test classes take turns.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ValsaVex.Tests
 {

@@ -170,6 +170,7 @@ namespace ValsaVex.Tool.CompanyRegistration
                         StoreLic = 1,
                         ConsLic = 0,
                         IsTimesheetOnly = pendingItem.RegType.ToLower() == RegistrationType.Timesheet.ToString().ToLower() ? true : false,
+                        ApiBaseUri = "",
                     };
 
                     //declare variables so it could be value store in database.
