@@ -149,7 +149,7 @@ EOF
 
 # --- client activation: its folders, the blank template database, this run's server rows
 "$root/002_ValsaVex/ConfigureClient/prepare-run.sh" "$run" "$site" "$sql_port" "$port" > "$run/prepare-run.log" 2>&1 \
-    || { echo "start.sh: preparing client activation failed (log: $run/prepare-run.log)" >&2; exit 1; }
+    || echo "start.sh: preparing client activation failed, account activation will not work (log: $run/prepare-run.log)" >&2
 
 # --- nginx in front of fastcgi-mono-server4; bin/, obj/ and App_* answer 404
 cat > "$run/nginx.conf" <<EOF

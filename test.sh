@@ -39,10 +39,10 @@ export VALSAVEX_MAIL_DIR="$run/mail" TDS_PORT="$port"
 passed=0; failed=0
 for p in tests/*/*.Tests.csproj; do
   dotnet test "$p" -nologo --logger "console;verbosity=normal" 2>&1 | tee "$run/$(basename "$p").log"
-  line=$(grep -E '^(Passed|Failed)!' "$run/$(basename "$p").log" | tail -1)
-  p_n=$(echo "$line" | sed -nE 's/.*Passed: *([0-9]+).*/\1/p'); f_n=$(echo "$line" | sed -nE 's/.*Failed: *([0-9]+).*/\1/p')
-  [ -n "$p_n" ] || { p_n=0; f_n=1; echo "no result line for $p"; }
-  passed=$((passed + p_n)); failed=$((failed + ${f_n:-0}))
+  log=$run/$(basename "$p").log
+  grep -q '^Total tests:' "$log" || { echo "no result for $p"; failed=$((failed + 1)); continue; }
+  p_n=$(sed -nE 's/^ +Passed: *([0-9]+)$/\1/p' "$log" | tail -1); f_n=$(sed -nE 's/^ +Failed: *([0-9]+)$/\1/p' "$log" | tail -1)
+  passed=$((passed + ${p_n:-0})); failed=$((failed + ${f_n:-0}))
 done
 echo "$passed passed, $failed failed"
 [ "$failed" -eq 0 ]

@@ -197,6 +197,7 @@ sealed partial class Session
     void Run(TSqlStatement st, Env env)
     {
         catChecked = false;
+        if (st is not SelectStatement) dirty = true;
         switch (st)
         {
             case SelectStatement { QueryExpression: QuerySpecification q } when q.SelectElements.Any(e => e is SelectSetVariable):
@@ -210,9 +211,7 @@ sealed partial class Session
             {
                 var t = new Tr(this, env, st);
                 int curcmd = st is InsertStatement ? 0xC3 : st is DeleteStatement ? 0xC4 : 0xC5;
-                dirty = true;
-                if (t.Returning != null || st is InsertStatement { InsertSpecification.OutputClause: not null } or UpdateStatement { UpdateSpecification.OutputClause: not null } or DeleteStatement { DeleteSpecification.OutputClause: not null })
-                    Query(t.E(st), env, t.Returning, curcmd);
+                if (t.HasReturning) Query(t.E(st), env, t.Returning, curcmd);
                 else
                 {
                     using var c = Cmd(t.E(st), env);
@@ -227,7 +226,7 @@ sealed partial class Session
                 string n = Tr.Map(t.TableName);
                 Exec($"DELETE FROM [{n}]");
                 if (Scalar("SELECT 1 FROM sqlite_master WHERE name = 'sqlite_sequence'") != null) Exec("DELETE FROM sqlite_sequence WHERE name = @a0 COLLATE NOCASE", n);
-                dirty = true; Done(env, 0, null);
+                Done(env, 0, null);
                 break;
             }
             case UseStatement u:
@@ -273,7 +272,8 @@ sealed partial class Session
                     Exec($"ALTER TABLE [{n}] ADD COLUMN {sql}");
                     SaveCols(n, [info], true);
                 }
-                Done(env, 0, null);
+                foreach (var dc in a.Definition.TableConstraints.OfType<DefaultConstraintDefinition>()) AddDefault(n, dc, env);
+                Done(env, 0, null);   // other constraints (keys, foreign keys, checks) are not kept
                 break;
             }
             case DropTableStatement d:
@@ -546,7 +546,39 @@ sealed partial class Session
         string temp = name.StartsWith('#') ? "TEMP " : "";
         Exec($"CREATE {temp}TABLE [{name}] (\n  {string.Join(",\n  ", parts)}\n)");
         SaveCols(name, infos);
-        dirty = true;
+    }
+
+    /// <summary>
+    /// ALTER TABLE t ADD [CONSTRAINT c] DEFAULT (x) FOR col: SQLite can't alter a column, but a
+    /// default may be changed by editing the table's CREATE text (a documented writable_schema use).
+    /// </summary>
+    void AddDefault(string table, DefaultConstraintDefinition dc, Env env)
+    {
+        string col = dc.Column?.Value ?? throw new SqlErr(40000, "DEFAULT constraint without FOR column.");
+        string sql = (string)Scalar("SELECT sql FROM sqlite_master WHERE type = 'table' AND name = @a0 COLLATE NOCASE", table)
+            ?? throw new SqlErr(4902, $"Cannot find the object \"{table}\" because it does not exist or you do not have permissions.");
+        var t = TableCols(table)?.FirstOrDefault(c => c.N.Equals(col, StringComparison.OrdinalIgnoreCase)).T;
+        string def = Tr.Conv(t, new Tr(this, env, dc.Expression).E(dc.Expression), null);
+        var m = System.Text.RegularExpressions.Regex.Match(sql, @"\[" + System.Text.RegularExpressions.Regex.Escape(col) + @"\] [A-Za-z0-9_]+(\([^)]*\))?", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+        if (!m.Success) throw new SqlErr(1752, $"Column '{col}' in table '{table}' is invalid for creating a default constraint.");
+        // the rest of this column's definition: up to a ',' or ')' outside parentheses and quotes
+        int end = m.Index + m.Length, depth = 0;
+        for (bool q = false; end < sql.Length && (q || depth > 0 || sql[end] is not (',' or ')')); end++)
+            if (sql[end] == '\'') q = !q; else if (!q && sql[end] == '(') depth++; else if (!q && sql[end] == ')') depth--;
+        string rest = sql[(m.Index + m.Length)..end];
+        int d0 = rest.IndexOf(" DEFAULT (", StringComparison.Ordinal);
+        if (d0 >= 0)   // replace the old default: its parenthesised expression ends where depth returns to 0
+        {
+            int i = d0 + 10, dd = 1;
+            for (bool q = false; i < rest.Length && dd > 0; i++)
+                if (rest[i] == '\'') q = !q; else if (!q && rest[i] == '(') dd++; else if (!q && rest[i] == ')') dd--;
+            rest = rest.Remove(d0, i - d0);
+        }
+        sql = sql[..(m.Index + m.Length)] + " DEFAULT (" + def + ")" + rest + sql[end..];
+        long v = (long)Scalar("PRAGMA schema_version");
+        Exec("PRAGMA writable_schema = ON; UPDATE sqlite_master SET sql = @a0 WHERE type = 'table' AND name = @a1 COLLATE NOCASE; PRAGMA writable_schema = OFF;", sql, table);
+        Exec($"PRAGMA schema_version = {v + 1}");
+        cat = null;
     }
 
     void CreateView(ViewStatementBody v, Env env)
@@ -563,7 +595,6 @@ sealed partial class Session
             if (v.Columns.Count == cols.Count) cols = cols.Select((c, i) => (v.Columns[i].Value, c.T)).ToList();
             SaveCols(name, cols.Select(c => (c.N, c.T, false, true)));
         }
-        dirty = true;
     }
 
     // ---- procedures ----
@@ -693,7 +724,7 @@ sealed partial class Session
         InTran = false; TranDepth = 0;
         try { if (!AutoCommit) Exec(sql); }
         finally { O.EnvChangeBytes(envType, [], BitConverter.GetBytes(tranId)); }
-        dirty = true;
+        dirty = true;   // a commit from the client (TM request) runs no statement
     }
 
     // ---- errors ----

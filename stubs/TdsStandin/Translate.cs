@@ -24,7 +24,8 @@ sealed class Tr : TSqlFragmentVisitor
     readonly IList<TSqlParserToken> T;
     readonly List<Edit>[] at;
     readonly Stack<Scope> scopes = new();
-    public Cols Returning;   // set when an OUTPUT clause became RETURNING
+    public bool HasReturning;   // an OUTPUT clause became RETURNING ...
+    public Cols Returning;      // ... with these columns (null for *)
 
     public Tr(Session s, Env env, TSqlFragment f)
     {
@@ -268,8 +269,10 @@ sealed class Tr : TSqlFragmentVisitor
             case "sqrt": case "square": case "log": case "log10": case "exp": case "rand": case "pi": return SqlType.Float;
             case "sign": return A(0);
             case "concat": return new SqlType("nvarchar", 4000);
-            case "iif": return null;
-            default: return new SqlType("nvarchar", 128) is var n && f.FunctionName.Value.ToLowerInvariant() is "db_name" or "suser_sname" or "user_name" or "host_name" or "app_name" or "object_name" or "datename" or "serverproperty" ? n : null;
+            case "db_name": case "suser_sname": case "user_name": case "host_name": case "app_name": case "object_name":
+            case "datename": case "serverproperty":
+                return new SqlType("nvarchar", 128);
+            default: return null;
         }
     }
 
@@ -416,7 +419,7 @@ sealed class Tr : TSqlFragmentVisitor
     void Output(TSqlFragment spec, OutputClause oc, Scope s)
     {
         if (oc == null) return;
-        var names = new List<string>(); Returning = [];
+        var names = new List<string>(); Returning = []; HasReturning = true;
         foreach (var el in oc.SelectColumns)
             switch (el)
             {

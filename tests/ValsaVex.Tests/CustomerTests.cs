@@ -27,7 +27,7 @@ namespace ValsaVex.Tests
 
         private static CustomerRelationManager Crm()
         {
-            return new CustomerRelationManager(User.CreateSystemUser());
+            return new CustomerRelationManager(User.CreateSystemUser(), "Card File");
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Reflection;
+using System.Web;
 using ValsaVex.Db;
 
 namespace ValsaVex.Tests
@@ -37,6 +39,7 @@ namespace ValsaVex.Tests
             lock (gate)
             {
                 if (ready) return;
+                KeepAppConfig();
                 foreach (var name in new[] { DbFactory.DefaultDbConnectionName, DbFactory.DefaultClientDbConnectionName })
                 {
                     var sql = Directory.Exists(SchemaDir) ? Directory.GetFiles(SchemaDir, "*.sql") : new string[0];
@@ -45,6 +48,26 @@ namespace ValsaVex.Tests
                 }
                 ready = true;
             }
+        }
+
+        private static bool configKept;
+
+        /// <summary>
+        /// Under Mono, the first HttpUtility.UrlEncode of a character that needs encoding (the
+        /// Xero callback URL, a gift card request...) switches ConfigurationManager to the web
+        /// configuration system, which reads the test host's config instead of this assembly's:
+        /// connection strings and app settings vanish for the rest of the run. Make that switch
+        /// once here and put the client configuration system back (no-op elsewhere).
+        /// </summary>
+        private static void KeepAppConfig()
+        {
+            if (configKept) return;
+            HttpUtility.UrlEncode(":");
+            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            var client = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem");
+            if (field != null && client != null && field.GetValue(null).GetType() != client)
+                field.SetValue(null, Activator.CreateInstance(client, true));
+            configKept = true;
         }
 
         public static CpContext Client()

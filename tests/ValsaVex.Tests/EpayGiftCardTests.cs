@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Data.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -29,7 +30,6 @@ namespace ValsaVex.Tests
 
         protected StubHost(string name, string urlSetting, string extraArgs)
         {
-            Stage.KeepAppConfig();
             Database.EnsureCreated();
             var dll = Path.Combine(Database.RepoRoot, "stubs", name, "bin", name + ".dll");
             if (!File.Exists(dll)) throw new InvalidOperationException(dll + " is missing: run dotnet build stubs/" + name);
@@ -72,26 +72,6 @@ namespace ValsaVex.Tests
     /// <summary>Rows and objects the integration tests share.</summary>
     internal static class Stage
     {
-        private static bool configKept;
-
-        /// <summary>
-        /// Under Mono, the first HttpUtility.UrlEncode of a character that needs encoding (the
-        /// Xero callback URL, a gift card request...) switches ConfigurationManager to the web
-        /// configuration system, which reads the test host's config instead of this assembly's:
-        /// connection strings and app settings vanish for the rest of the run. Make that switch
-        /// once here and put the client configuration system back (no-op elsewhere).
-        /// </summary>
-        public static void KeepAppConfig()
-        {
-            if (configKept) return;
-            HttpUtility.UrlEncode(":");
-            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-            var client = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem");
-            if (field != null && client != null && field.GetValue(null).GetType() != client)
-                field.SetValue(null, Activator.CreateInstance(client, true));
-            configKept = true;
-        }
-
         public static string Unique(int length = 8)
         {
             return Guid.NewGuid().ToString("N").Substring(0, length).ToUpperInvariant();
@@ -210,8 +190,8 @@ namespace ValsaVex.Tests
             using (var ctx = Database.Client())
             {
                 ctx.SaleControls.InsertOnSubmit(new SaleControl { Invoice = invoice, SaleDate = DateTime.Today, SaleLocation = code, SalesRep = "rep", CreatedBy = "test", ModifiedDateUTC = DateTimeOffset.UtcNow });
-                var ok = new SaleDetails { Invoice = invoice, BranchCode = (short)branch.Id, AccBarcode = "TOPUP10", AccDesc = "Top-up 10", SalePrice = 10m, ModifiedDateUTC = DateTimeOffset.UtcNow };
-                var slow = new SaleDetails { Invoice = invoice, BranchCode = (short)branch.Id, AccBarcode = EpayHostFixture.SlowProduct, AccDesc = "Slow top-up 30", SalePrice = 30m, ModifiedDateUTC = DateTimeOffset.UtcNow };
+                var ok = new SaleDetails { Invoice = invoice, BranchCode = (short)branch.Id, AccBarcode = "TOPUP10", AccDesc = "Top-up 10", SalePrice = 10m, ModifiedDateUTC = DateTimeOffset.UtcNow, SalesubDetails = new EntitySet<SalesSubDetails>(), MeasuredQty = 1, IsDocketPrinted = false };
+                var slow = new SaleDetails { Invoice = invoice, BranchCode = (short)branch.Id, AccBarcode = EpayHostFixture.SlowProduct, AccDesc = "Slow top-up 30", SalePrice = 30m, ModifiedDateUTC = DateTimeOffset.UtcNow, SalesubDetails = new EntitySet<SalesSubDetails>(), MeasuredQty = 1, IsDocketPrinted = false };
                 ctx.SaleDetails.InsertOnSubmit(ok);
                 ctx.SaleDetails.InsertOnSubmit(slow);
                 ctx.SubmitChanges();

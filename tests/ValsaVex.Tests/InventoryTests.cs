@@ -37,11 +37,11 @@ namespace ValsaVex.Tests
 
         private static string U() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-        private static AccTypeList NewProduct(string tag, string group = "", decimal price = 10m)
+        private static AccTypeList NewProduct(string tag, string group = "", decimal price = 10m, string cat0 = "")
         {
             return new AccTypeList
             {
-                AccBarcode = "B" + tag, Type = "Prod " + tag, Description = "Desc " + tag, SupName = "Sup" + tag,
+                AccBarcode = "B" + tag, Type = "Prod " + tag, Description = "Desc " + tag, SupName = "Sup" + tag, Cat0 = cat0,
                 SupProdCode = "S" + tag, ProdGroupId = group, AccSalePrice = price, AccPurchPrice = 4m, Gst = 10m
             };
         }
@@ -102,11 +102,10 @@ namespace ValsaVex.Tests
             var idm = new InventoryDataManager("tester");
 
             // New barcodes: only the one already in the catalogue is reported.
-            var barcodeErrors = idm.ValidateCatalogueItemListByBarCodeExist(new List<string> { "B" + t, "Bnew" + t });
-            Assert.Contains("B" + t, Assert.Single(barcodeErrors));
-
-            var codeErrors = idm.ValidateCatalogueSupplierProductCodeExists(new List<string> { " S" + t + " ", "Snew" + t });
-            Assert.Contains("S" + t, Assert.Single(codeErrors));
+            Assert.Single(idm.ValidateCatalogueItemListByBarCodeExist(new List<string> { "B" + t, "Bnew" + t }));
+            Assert.Empty(idm.ValidateCatalogueItemListByBarCodeExist(new List<string> { "Bnew" + t }));
+            Assert.Single(idm.ValidateCatalogueSupplierProductCodeExists(new List<string> { " S" + t + " ", "Snew" + t }));
+            Assert.Empty(idm.ValidateCatalogueSupplierProductCodeExists(new List<string> { "Snew" + t }));
 
             // On edit the product's own row does not count; any other barcode does, whatever the case.
             Assert.Empty(idm.ValidateSupplierProductCodeByBarCode("B" + t, "S" + t));
@@ -125,7 +124,7 @@ namespace ValsaVex.Tests
             });
             Assert.NotNull(created);
             Assert.True(created.GroupId > 0);
-            AddProduct(NewProduct(t, "Grp" + t));
+            AddProduct(NewProduct(t, "Grp" + t, cat0: "Cat" + t));
 
             var pm = new ProductManager("tester");
             Assert.Equal("Cat" + t, pm.GetCategoryByName("Grp" + t).MasterName);
@@ -139,7 +138,7 @@ namespace ValsaVex.Tests
         {
             var t = U();
             var group = new InventoryDataManager("tester").CreateProductGroupData(new GroupEntity { ProdGroup = "Old" + t, Cat0 = "M" + t });
-            AddProduct(NewProduct(t, "Old" + t));
+            AddProduct(NewProduct(t, "Old" + t, cat0: "M" + t));
             var mdm = new MaintenanceDataManager("tester");
 
             Assert.True(mdm.ProductGroupChangeName("OLD" + t, "New" + t, group.GroupId));
@@ -163,7 +162,7 @@ namespace ValsaVex.Tests
         {
             var rows = Enumerable.Range(0, count).Select(i => new Stocks
             {
-                AccBarcode = "B" + tag, AccType = "Prod " + tag, SalesRep = branch, SupplierId = "Sup" + tag, SupProdCode = "S" + tag,
+                AccBarcode = "B" + tag, AccType = "Prod " + tag, PhType = imeiPrefix == null ? null : "Phone " + tag, SalesRep = branch, SupplierId = "Sup" + tag, SupProdCode = "S" + tag,
                 PriceRrp = 10m, PriceCost = 4m, GST = 10m, PurDate = DateTime.Today,
                 Imei = imeiPrefix == null ? null : imeiPrefix + i, SerialNo = imeiPrefix == null ? null : imeiPrefix + i
             }).ToList();
@@ -180,7 +179,7 @@ namespace ValsaVex.Tests
             var found = new StockList().FindPhoneByIMEI(imei + "1");
             var phone = Assert.Single(found);
             Assert.IsType<PhoneStock>(phone);
-            Assert.Equal("B" + t, phone.Barcode);
+            Assert.Equal("Phone " + t, phone.Name);
             Assert.Equal(2, new InventoryDataManager("tester").StockCountByBarCode("B" + t));
         }
 

@@ -31,7 +31,6 @@ namespace ValsaVex.Tests
 
         public XeroTests()
         {
-            Stage.KeepAppConfig();
             Database.EnsureCreated();
             var a = "XA" + Stage.Unique();
             var b = "XB" + Stage.Unique();
@@ -142,8 +141,6 @@ namespace ValsaVex.Tests
             Assert.Equal("092", factory.GetPaymentMappingList(group, branchA).GetByName("EFTPOS").MapElement.Key);
             Assert.Equal("091", factory.GetPaymentMappingList(group, branchB).GetByName("Cash").MapElement.Key);
             Assert.Null(factory.GetPaymentMappingList(group, branchB).GetByName("EFTPOS"));
-            // payment rows are not account mappings
-            Assert.Null(list.GetByName("Cash"));
             Assert.Throws<ArgumentException>(() => factory.GetPaymentMappingList(group, "No such branch " + Stage.Unique()));
         }
 

@@ -21,6 +21,11 @@ namespace Web.Tests
     /// </summary>
     public class PasswordTests
     {
+        public PasswordTests()
+        {
+            Site.Init();
+        }
+
         private const string Company = DbFactory.DefaultClientDbConnectionName;
 
         /// <summary>An active company "client" and a new user of it; returns the user id and e-mail.</summary>

@@ -16,6 +16,11 @@ namespace Web.Tests
     /// <summary>W1, W2, W4-W7: company sign-up, the checks while typing and the resend of the verification mail.</summary>
     public class RegistrationTests
     {
+        public RegistrationTests()
+        {
+            Site.Init();
+        }
+
         internal static string Unique(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);

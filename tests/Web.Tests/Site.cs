@@ -23,10 +23,29 @@ namespace Web.Tests
             routeData.Values["controller"] = name;
             routeData.Values["action"] = action;
             controller.ControllerContext = new ControllerContext(context, routeData, controller);
-            controller.Url = new UrlHelper(new RequestContext(context, routeData));
+            controller.Url = new SiteUrlHelper(new RequestContext(context, routeData));
+            return controller;
+        }
+
+        /// <summary>The databases and the mail catcher of the run; test classes call this in their constructor.</summary>
+        public static void Init()
+        {
             Mail.EnsureStarted();
             ValsaVex.Tests.Database.EnsureCreated();
-            return controller;
+        }
+
+        /// <summary>
+        /// Application-relative paths of a site at "/". MVC's own Content goes through System.Web's URL
+        /// rewriting check, which outside a host makes Mono read later config sections from the machine's
+        /// web config (the test assembly's connection strings are then gone).
+        /// </summary>
+        private class SiteUrlHelper : UrlHelper
+        {
+            public SiteUrlHelper(RequestContext requestContext) : base(requestContext) { }
+            public override string Content(string contentPath)
+            {
+                return contentPath.StartsWith("~") ? "/" + contentPath.TrimStart('~', '/') : contentPath;
+            }
         }
 
         private class FakeContext : HttpContextBase

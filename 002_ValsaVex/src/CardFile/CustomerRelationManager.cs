@@ -411,6 +411,7 @@ namespace ValsaVex.CardFile
                 customer.CoEmail = email;
                 customer.CustMob = phone;
                 customer.CustRwdId = loyaltyId;
+                customer.ModifiedDate = customer.DateCreatedSecondary = DateTime.Now;
                 customer.ClientContext = dataManager.ClientContext;
                 customer.Save();
                 string newdata = string.Format(
@@ -896,6 +897,7 @@ namespace ValsaVex.CardFile
             {
                 Data.Suppliers data = GetSupplierData(supplier);
                 dataManager.ClientContext.Suppliers.InsertOnSubmit(data);
+                dataManager.ClientContext.SubmitChanges();
 
                 string detail = BuildLogDetail(data);
                 Log(LogAction.AddSupplier, detail, string.Empty);
@@ -1111,7 +1113,7 @@ namespace ValsaVex.CardFile
 
         private Data.Suppliers GetSupplierData(Supplier supplier)
         {
-            Data.Suppliers data = new Data.Suppliers();
+            Data.Suppliers data = new Data.Suppliers { CreatedDate = DateTime.Now, ModifiedDate = DateTime.Now };
             return UpdateSupplierData(data, supplier);
         }
 

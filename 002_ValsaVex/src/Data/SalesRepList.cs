@@ -157,7 +157,7 @@ namespace ValsaVex.Data
         /// a null.
         /// </summary>
         [Column(Name="TillPrefix",DbType="nvarchar(50) not null default('')",UpdateCheck=UpdateCheck.Never)]
-        public string TillPrefix { get; set; }
+        public string TillPrefix { get; set; } = "";
 
         [Column(Name = "SkinBGColour", DbType = "nvarchar(6) NULL", UpdateCheck = UpdateCheck.Never)]
         public string SkinBGColour { get; set; }

@@ -180,12 +180,16 @@ namespace ValsaVex.Sales
         }
 
         /// <summary>
-        /// Lines of the invoice sold through e-pay, i.e. those that carry an e-pay transaction id.
-        /// Empty when there are none.
+        /// Lines of the invoice whose product is sold through e-pay (its product group is e-pay
+        /// enabled, as InventoryDataManager.IsEpayIntegrated tells). Empty when there are none.
         /// </summary>
         private List<SaleDetails> GetEpaySaleDetails(int number)
         {
-            return ClientContext.SaleDetails.Where(d => d.Invoice == number && d.EpayTransId != null && d.EpayTransId != "").ToList();
+            return (from d in ClientContext.SaleDetails
+                    join a in ClientContext.AccTypeLists on d.AccBarcode equals a.AccBarcode
+                    join g in ClientContext.RefProductGroups on a.ProdGroupId equals g.ProdGroup
+                    where d.Invoice == number && g.EpayEnabled == true && a.Cat0 == g.Cat0 && a.Gst == g.GST
+                    select d).ToList();
         }
 
         #endregion

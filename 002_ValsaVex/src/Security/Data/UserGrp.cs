@@ -72,7 +72,7 @@ namespace ValsaVex.Security.Data
         /// datetime minimum of 1753, and the insert fails.
         /// </summary>
         [Column(Name="createddate", DbType="datetime  not null default(getdate())", UpdateCheck = UpdateCheck.Never)]
-        public DateTime CreatedDate { get; set; }
+        public DateTime CreatedDate { get; set; } = DateTime.Now;
 
         [Column(Name="lastupdated", DbType = "datetime null", UpdateCheck = UpdateCheck.Never)]
         public DateTime? LastUpdated { get; set; }

@@ -44,7 +44,7 @@ namespace ValsaVex.Security.Data
         /// hold a date from 1753 onward.
         /// </summary>
         [Column(UpdateCheck = UpdateCheck.Never, DbType="datetime NOT NULL default(getdate())", Name="Createddate")]
-        public DateTime CreatedDate { get; set; }
+        public DateTime CreatedDate { get; set; } = DateTime.Now;
 
         [Column(UpdateCheck = UpdateCheck.Never, DbType="datetime null", Name="LastModified")]
         public DateTime? LastModified { get; set; }
