@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Data.SqlClient;
@@ -59,11 +60,13 @@ namespace ValsaVex.DbSetup
 
         /// <summary>
         /// CreateDatabase makes the tables of CpContext's Table fields only; the entities read through
-        /// GetTable (ITable properties and calls) get theirs from the same mapping here.
+        /// GetTable (ITable properties and calls) get theirs from the same mapping here. Where two
+        /// entities map one table (the central and the client Usr), the table gets the columns of both.
         /// </summary>
         private static void CreateTablesReadThroughGetTable(CpContext context)
         {
-            var created = context.Mapping.GetTables().Select(t => t.TableName).ToList();
+            var columns = context.Mapping.GetTables().GroupBy(t => Key(t.TableName))
+                .ToDictionary(g => g.Key, g => new HashSet<string>(g.SelectMany(t => t.RowType.PersistentDataMembers).Select(m => m.MappedName.ToLowerInvariant())));
             var sqlBuilder = typeof(DataContext).Assembly.GetType("System.Data.Linq.SqlClient.SqlBuilder");
             var createTable = sqlBuilder.GetMethod("GetCreateTableCommand", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             var entityTypes = typeof(CpContext).Assembly.GetTypes()
@@ -71,10 +74,25 @@ namespace ValsaVex.DbSetup
             foreach (var type in entityTypes)
             {
                 MetaTable table = context.Mapping.GetTable(type);
-                if (created.Contains(table.TableName)) continue;
-                created.Add(table.TableName);
-                context.ExecuteCommand(((string)createTable.Invoke(null, new object[] { table })).Replace("{", "{{").Replace("}", "}}"));
+                HashSet<string> existing;
+                if (!columns.TryGetValue(Key(table.TableName), out existing))
+                {
+                    columns[Key(table.TableName)] = new HashSet<string>(table.RowType.PersistentDataMembers.Select(m => m.MappedName.ToLowerInvariant()));
+                    context.ExecuteCommand(((string)createTable.Invoke(null, new object[] { table })).Replace("{", "{{").Replace("}", "}}"));
+                    continue;
+                }
+                foreach (var member in table.RowType.PersistentDataMembers.Where(m => m.DbType != null && existing.Add(m.MappedName.ToLowerInvariant())))
+                {
+                    var dbType = Regex.Replace(member.DbType, @"\s+(NOT\s+NULL|IDENTITY(\s*\([^)]*\))?|PRIMARY\s+KEY)", "", RegexOptions.IgnoreCase);
+                    context.ExecuteCommand(string.Format("ALTER TABLE {0} ADD [{1}] {2}", table.TableName, member.MappedName, dbType).Replace("{", "{{").Replace("}", "}}"));
+                }
             }
+        }
+
+        private static string Key(string tableName)
+        {
+            var name = tableName.Replace("[", "").Replace("]", "").ToLowerInvariant();
+            return name.StartsWith("dbo.") ? name.Substring(4) : name;
         }
     }
 }

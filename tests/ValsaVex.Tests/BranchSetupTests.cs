@@ -34,7 +34,8 @@ namespace ValsaVex.Tests
                     central.WebUsers.InsertOnSubmit(new WebUsers
                     {
                         LoginCode = DbFactory.DefaultClientDbConnectionName, CompanyName = "Co client", Password = "co-client",
-                        IndustryCode = "PSO", Country = "Australia", UpdPlanTemplate = "", ApiBaseUri = ""
+                        IndustryCode = "PSO", Country = "Australia", UpdPlanTemplate = "", ApiBaseUri = "",
+                        IsTimesheetOnly = false, UsingSQLServer = false, UpdateSql = false
                     });
                     central.SubmitChanges();
                 }

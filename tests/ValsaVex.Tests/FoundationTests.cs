@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -48,6 +49,7 @@ namespace ValsaVex.Tests
 
         public FoundationTests()
         {
+            KeepAppConfigWhenSystemWebStarts();
             Database.EnsureCreated();
             DbFactory.Instance.ClientConnectionName = Client;
             lock (gate)
@@ -60,6 +62,22 @@ namespace ValsaVex.Tests
                         central.SubmitChanges();
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Mono's System.Web, when HttpRuntime first starts (the library reads HttpRuntime.AppDomainAppId
+        /// to tell whether it runs in a web app; HttpResponse starts it too), puts its web configuration
+        /// system in place of the process's: App.config's connection strings and settings are then gone
+        /// for every later test. Start it once here and put the process's configuration system back.
+        /// </summary>
+        private static void KeepAppConfigWhenSystemWebStarts()
+        {
+            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            object appConfig = field.GetValue(null);
+            if (HttpRuntime.AppDomainAppId == null)
+            {
+                field.SetValue(null, appConfig);
             }
         }
 

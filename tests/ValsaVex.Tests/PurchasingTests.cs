@@ -190,7 +190,7 @@ namespace ValsaVex.Tests
                 Assert.Equal("CN-55501", header.ConsignmentNoteNumber);
                 Assert.Equal(int.Parse(branch.PCode), header.ShipToCode);
                 var details = db.VsoDispatchOrderDetails.Where(d => d.OrderHeaderId == (int)header.OrderHeaderId).OrderBy(d => d.OrderDetailsId).ToList();
-                Assert.Equal(new[] { 1, 2 }, details.Select(d => d.OrderDetailsId));
+                Assert.Equal(new int?[] { 1, 2 }, details.Select(d => d.OrderDetailsId));
                 Assert.Equal("359000000000011,359000000000029", details[0].SerialNumber);
                 Assert.Equal("Phone X 64GB", details[0].ProDescription);
                 Assert.Equal("", details[1].SerialNumber);
