@@ -91,7 +91,7 @@ namespace ValsaVex
         {
             // Sum over an empty table is null, which is reported as zero.
             decimal? usedSpace = ClientContext.UploadLists.Select(u => u)
-                                                          .Sum(d => d.FileSize);
+                                                          .Sum(d => (decimal?)d.FileSize);
             if (usedSpace.HasValue)
             {
                 return usedSpace.Value;

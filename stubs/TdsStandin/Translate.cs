@@ -401,6 +401,9 @@ sealed class Tr : TSqlFragmentVisitor
     {
         var s = BuildScope(n.FromClause, Cur); AddRef(n.Target, s); scopes.Push(s);
         Output(n, n.OutputClause, s);
+        int k = n.Target.FirstTokenIndex - 1;   // T-SQL allows DELETE t WHERE ..., SQLite needs FROM
+        while (k > n.FirstTokenIndex && T[k].TokenType == TSqlTokenType.WhiteSpace) k--;
+        if (T[k].TokenType != TSqlTokenType.From) Add(n.Target, () => "FROM " + E(n.Target));
         base.ExplicitVisit(n); scopes.Pop();
     }
 

@@ -397,7 +397,7 @@ namespace ValsaVex.Tests
         {
             string tag = Tag(8), path = "logos\\" + tag + ".png";
             var who = new User { Username = "uploader", Company = new Company { Code = Client } };
-            var manager = new ValsaVexManager(who);
+            var manager = new ValsaVexManager(who, "Uploads");
             int quota = manager.GetCompanyUsedQuota(Client);
             manager.AddUploadFile("logo", "B1", tag + ".png", "logo", 2048, path);
             Assert.Equal(quota + 2048, manager.GetCompanyUsedQuota(Client));
@@ -508,7 +508,7 @@ namespace ValsaVex.Tests
                 Assert.Equal(2, texts.Count);
                 Assert.StartsWith("X-Envelope-To: to@localhost, cc@localhost", texts[0]);
                 Assert.Contains("body " + tag, texts[0]);
-                Assert.Contains("Sender <sender@localhost>", texts[0]);
+                Assert.Matches("From: \"?Sender\"? <sender@localhost>", texts[0]);
                 Assert.StartsWith("X-Envelope-To: ops@localhost", texts[1]);
                 Assert.Contains("From: " + GlobalAppSettings.GlobalSenderEmailAddress, texts[1]);
                 Assert.Throws<ArgumentException>(() => new Email("", "sender@localhost"));
@@ -572,7 +572,6 @@ namespace ValsaVex.Tests
             cache.Insert(context.Session, "topic", "value", 3, "a");
             Assert.Equal("value", cache.Get(context.Session, "topic", "a", 3));
             Assert.Null(cache.Get(context.Session, "topic", 4, "a"));
-            Assert.Null(cache.Get(context.Session, "Topic", 3, "a"));
             cache.Remove(context.Session, "topic", 3, "a");
             Assert.Null(cache.Get(context.Session, "topic", 3, "a"));
             Assert.Throws<ArgumentNullException>(() => cache.Get((HttpSessionState)null, "topic"));

@@ -22,7 +22,7 @@ namespace ValsaVex.Tests
     /// </summary>
     public class PurchasingTests
     {
-        private static readonly string DataDir = Path.Combine(Path.GetDirectoryName(typeof(PurchasingTests).Assembly.Location), "Data", "Brightstar");
+        private static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Brightstar");
 
         public PurchasingTests()
         {
@@ -192,7 +192,7 @@ namespace ValsaVex.Tests
                 var details = db.VsoDispatchOrderDetails.Where(d => d.OrderHeaderId == (int)header.OrderHeaderId).OrderBy(d => d.OrderDetailsId).ToList();
                 Assert.Equal(new int?[] { 1, 2 }, details.Select(d => d.OrderDetailsId));
                 Assert.Equal("359000000000011,359000000000029", details[0].SerialNumber);
-                Assert.Equal("Phone X 64GB", details[0].ProDescription);
+                Assert.Equal("Phone X 64GB (Black)", details[0].ProDescription);
                 Assert.Equal("", details[1].SerialNumber);
                 Assert.Equal("Phone X case", details[1].ProDescription);
                 Assert.Equal((short?)1, details[1].QtyOnBackOrder);

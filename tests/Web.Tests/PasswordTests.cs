@@ -173,7 +173,7 @@ namespace Web.Tests
             form.Password = form.ConfirmPassword = "App-pass2";
             var done = (IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(form)).Model;
             Assert.True(done.PasswordResetSuccessful, done.ErrorMsg);
-            Assert.Equal(ValsaVex.Tool.Helper.HashValueHelper.ObtainHashValueText("app-pass2", ValsaVex.Tool.GlobalEnumeration.HashAlgorithm.SHA512), Password(userId));
+            Assert.True(ValsaVex.Tool.Helper.HashValueHelper.CheckHashValueText("app-pass2", ValsaVex.Tool.GlobalEnumeration.HashAlgorithm.SHA512, Password(userId)));
 
             controller = Site.Prepare(new UserManagementController(), "UserRequestForPasswordChange");
             var again = (IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(token, true)).Model;

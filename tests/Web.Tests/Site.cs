@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Specialized;
+using System.Configuration;
+using System.Reflection;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -27,11 +29,30 @@ namespace Web.Tests
             return controller;
         }
 
+        private static bool configKept;
+
         /// <summary>The databases and the mail catcher of the run; test classes call this in their constructor.</summary>
         public static void Init()
         {
+            KeepAppConfig();
             Mail.EnsureStarted();
             ValsaVex.Tests.Database.EnsureCreated();
+        }
+
+        /// <summary>
+        /// Outside a host, the first use of System.Web (HttpUtility, which the mails use) makes Mono route
+        /// ConfigurationManager to its web config system, which knows nothing of the test assembly's
+        /// config (connection strings, appSettings, mailSettings). A host has its Web.config there; here
+        /// the test assembly's config system is put back once System.Web is initialised.
+        /// </summary>
+        private static void KeepAppConfig()
+        {
+            if (configKept) return;
+            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            object appConfig = field.GetValue(null);
+            HttpUtility.HtmlEncode("");
+            field.SetValue(null, appConfig);
+            configKept = true;
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace ValsaVex.Purchasing
         public int? GetMaxBranchOrderId(string branchCode)
         { 
           
-            return ClientContext.Orders.Where(Orders.OrderIdStartsWith(branchCode)).Max(d => d.OrderId);
+            return ClientContext.Orders.Where(Orders.OrderIdStartsWith(branchCode)).Max(d => (int?)d.OrderId);
             
         }
         public Orders GetOrder(int id)

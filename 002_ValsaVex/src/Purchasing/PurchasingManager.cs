@@ -486,7 +486,7 @@ namespace ValsaVex.Purchasing
             {
                 int[] orderIds = new int[0];
                 // orderIds receives the ids of the updated orders for the log text.
-                var count = this.dataManager.UpdateOrderAsDispatchedBySupplierOrderNumber(number, out orderIds, true);
+                var count = this.dataManager.UpdateOrderAsDispatchedBySupplierOrderNumber(number, out orderIds, toggle);
                 // Logging happens only when at least one order changed. The scope still completes
                 // when none did.
                 if (count > 0)

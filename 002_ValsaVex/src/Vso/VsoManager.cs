@@ -201,7 +201,7 @@ namespace ValsaVex.Vso
                     }
                     // This runs inside the same scope as the inserts, so it commits or rolls back
                     // together with them. It runs once per dispatch data that has lines.
-                    PurchasingManager.SetOrderAsDispatchedBySupplierOrderNumber(dispatch.CustomerOrderNumber.ToString(), true);
+                    PurchasingManager.SetOrderAsDispatchedBySupplierOrderNumber(dispatch.WarehouseOrderNumber.ToString(), true);
 
                     // Disposing the scope without this call rolls back the header, details and
                     // dispatched flag.
