@@ -33,6 +33,9 @@ for p in tests/*/; do
   <add name="client" connectionString="$cs;Initial Catalog=ClientDb" providerName="System.Data.SqlClient" />
 </connectionStrings>
 XML
+  cat > "$p/mailSettings.config" <<XML
+<smtp deliveryMethod="SpecifiedPickupDirectory"><specifiedPickupDirectory pickupDirectoryLocation="$run/mail" /></smtp>
+XML
 done
 export VALSAVEX_MAIL_DIR="$run/mail" TDS_PORT="$port"
 

@@ -16,6 +16,7 @@ sealed class Var { public SqlType T; public object V; }
 sealed class Env
 {
     public readonly Dictionary<string, Var> Vars = new(StringComparer.OrdinalIgnoreCase);
+    public readonly Dictionary<string, Cols> Tables = new(StringComparer.OrdinalIgnoreCase);   // table variables
     public bool InProc;
     public int? Ret;
 }
@@ -211,7 +212,8 @@ sealed partial class Session
             {
                 var t = new Tr(this, env, st);
                 int curcmd = st is InsertStatement ? 0xC3 : st is DeleteStatement ? 0xC4 : 0xC5;
-                if (t.HasReturning) Query(t.E(st), env, t.Returning, curcmd);
+                if (t.OutputInto != null) OutputInto(t, t.E(st), env, curcmd);
+                else if (t.HasReturning) Query(t.E(st), env, t.Returning, curcmd);
                 else
                 {
                     using var c = Cmd(t.E(st), env);
@@ -326,6 +328,16 @@ sealed partial class Session
                     env.Vars[v.VariableName.Value] = new Var { T = t, V = v.Value == null ? null : SqlType.ToStore(t, Eval(v.Value, env)) };
                 }
                 break;
+            case DeclareTableVariableStatement dt:
+            {
+                // a temporary table of the session, made again by each DECLARE (so once per batch)
+                string n = dt.Body.VariableName.Value;
+                var cols = dt.Body.Definition.ColumnDefinitions.Select(c => ColumnSql(c, env, false, false)).ToList();
+                Exec($"DROP TABLE IF EXISTS temp.[{n}]");
+                Exec($"CREATE TEMP TABLE [{n}] ({string.Join(", ", cols.Select(c => c.Sql))})");
+                env.Tables[n] = cols.Select(c => (c.Info.N, c.Info.T)).ToList();
+                break;
+            }
             case SetVariableStatement s:
             {
                 var v = env.Vars.GetValueOrDefault(s.Variable.Name) ?? throw new SqlErr(137, $"Must declare the scalar variable \"{s.Variable.Name}\".");
@@ -476,6 +488,24 @@ sealed partial class Session
         }
         rowCount = rows.Count;
         Log($"  {rows.Count} row(s) of {string.Join(", ", types.Select(t => t.ToString()))}");
+        Done(env, curcmd, rows.Count);
+    }
+
+    /// <summary>INSERT/UPDATE/DELETE ... OUTPUT ... INTO table: the RETURNING rows go into that table.</summary>
+    void OutputInto(Tr t, string sql, Env env, int curcmd)
+    {
+        var rows = new List<object[]>();
+        using (var c = Cmd(sql, env))
+        using (var r = c.ExecuteReader())
+            while (r.Read()) { var a = new object[r.FieldCount]; r.GetValues(a); rows.Add(a); }
+        var into = t.OutputIntoCols.Count > 0 ? t.OutputIntoCols
+            : (env.Tables.GetValueOrDefault(t.OutputInto) ?? TableCols(t.OutputInto) ?? throw new SqlErr(208, $"Invalid object name '{t.OutputInto}'.")).Select(x => x.N).ToList();
+        int k = Math.Min(into.Count, rows.FirstOrDefault()?.Length ?? 0);
+        foreach (var row in rows)
+            Exec($"INSERT INTO [{t.OutputInto}] ({string.Join(", ", into.Take(k).Select(x => $"[{x}]"))}) VALUES ({string.Join(", ", Enumerable.Range(0, k).Select(i => "@a" + i))})",
+                row.Take(k).Select(x => x is DBNull ? null : x).ToArray());
+        rowCount = rows.Count;
+        Log($"  {rows.Count} row(s) into {t.OutputInto}");
         Done(env, curcmd, rows.Count);
     }
 

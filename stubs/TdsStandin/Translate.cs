@@ -26,6 +26,8 @@ sealed class Tr : TSqlFragmentVisitor
     readonly Stack<Scope> scopes = new();
     public bool HasReturning;   // an OUTPUT clause became RETURNING ...
     public Cols Returning;      // ... with these columns (null for *)
+    public string OutputInto;   // OUTPUT ... INTO this table (a table variable's temp table) instead of to the client
+    public List<string> OutputIntoCols;
 
     public Tr(Session s, Env env, TSqlFragment f)
     {
@@ -132,6 +134,9 @@ sealed class Tr : TSqlFragmentVisitor
                 if (cols != null && d.Columns.Count == cols.Count) cols = cols.Select((c, i) => (d.Columns[i].Value, c.T)).ToList();
                 s.Tabs.Add((d.Alias?.Value ?? "", null, cols));
                 break;
+            case VariableTableReference v:
+                s.Tabs.Add((v.Alias?.Value ?? v.Variable.Name, v.Variable.Name, Env.Tables.GetValueOrDefault(v.Variable.Name)));
+                break;
             case JoinTableReference j: AddRef(j.FirstTableReference, s); AddRef(j.SecondTableReference, s); break;
             case JoinParenthesisTableReference p: AddRef(p.Join, s); break;
         }
@@ -217,6 +222,8 @@ sealed class Tr : TSqlFragmentVisitor
             case ScalarSubquery sq: return OutputCols(sq.QueryExpression, s)?.FirstOrDefault().T;
             case ParameterlessCall pc: return pc.ParameterlessCallType == ParameterlessCallType.CurrentTimestamp ? SqlType.DateTime : new SqlType("nvarchar", 128);
             case FunctionCall f: return Func(f, s);
+            case LeftFunctionCall lf: return StrOf(Infer(lf.Parameters[0], s));
+            case RightFunctionCall rf: return StrOf(Infer(rf.Parameters[0], s));
         }
         return null;
     }
@@ -251,16 +258,13 @@ sealed class Tr : TSqlFragmentVisitor
             }
             case "max": case "min": case "abs": case "round": case "floor": case "ceiling": case "nullif": return A(0);
             case "isnull": return A(0) ?? A(1);
-            case "left": case "right": case "upper": case "lower": case "ltrim": case "rtrim": case "trim": case "substring":
+            case "upper": case "lower": case "ltrim": case "rtrim": case "trim": case "substring":
             case "replace": case "reverse": case "stuff": case "replicate":
-            {
-                var t = A(0);
-                return t != null && t.IsStr ? (t.Name is "ntext" or "text" ? SqlType.NVarMax : t) : new SqlType("nvarchar", 4000);
-            }
+                return StrOf(A(0));
             case "space": return new SqlType("varchar", 8000);
             case "getdate": case "getutcdate": return SqlType.DateTime;
             case "sysdatetime": case "sysutcdatetime": return new SqlType("datetime2", 0, 0, 7);
-            case "sysdatetimeoffset": return new SqlType("datetimeoffset", 0, 0, 7);
+            case "sysdatetimeoffset": case "todatetimeoffset": return new SqlType("datetimeoffset", 0, 0, 7);
             case "dateadd": { var t = A(2); return t != null && t.IsDate ? t : SqlType.DateTime; }
             case "eomonth": return new SqlType("date");
             case "newid": return SqlType.Guid;
@@ -275,6 +279,8 @@ sealed class Tr : TSqlFragmentVisitor
             default: return null;
         }
     }
+
+    static SqlType StrOf(SqlType t) => t != null && t.IsStr ? (t.Name is "ntext" or "text" ? SqlType.NVarMax : t) : new SqlType("nvarchar", 4000);
 
     static SqlType Prec(IEnumerable<SqlType> types)
     {
@@ -393,14 +399,14 @@ sealed class Tr : TSqlFragmentVisitor
         var s = BuildScope(n.FromClause, Cur); AddRef(n.Target, s); scopes.Push(s);
         foreach (var sc in n.SetClauses.OfType<AssignmentSetClause>())
             if (sc.Column != null) Coerce(sc.NewValue, Resolve(sc.Column, s));
-        Output(n, n.OutputClause, s);
+        Output(n, n.OutputClause, n.OutputIntoClause, s);
         base.ExplicitVisit(n); scopes.Pop();
     }
 
     public override void ExplicitVisit(DeleteSpecification n)
     {
         var s = BuildScope(n.FromClause, Cur); AddRef(n.Target, s); scopes.Push(s);
-        Output(n, n.OutputClause, s);
+        Output(n, n.OutputClause, n.OutputIntoClause, s);
         int k = n.Target.FirstTokenIndex - 1;   // T-SQL allows DELETE t WHERE ..., SQLite needs FROM
         while (k > n.FirstTokenIndex && T[k].TokenType == TSqlTokenType.WhiteSpace) k--;
         if (T[k].TokenType != TSqlTokenType.From) Add(n.Target, () => "FROM " + E(n.Target));
@@ -415,15 +421,26 @@ sealed class Tr : TSqlFragmentVisitor
             foreach (var row in v.RowValues)
                 for (int i = 0; i < Math.Min(row.ColumnValues.Count, n.Columns.Count); i++)
                     Coerce(row.ColumnValues[i], Resolve(n.Columns[i], s));
-        Output(n, n.OutputClause, s);
+        Output(n, n.OutputClause, n.OutputIntoClause, s);
         base.ExplicitVisit(n);
     }
 
-    void Output(TSqlFragment spec, OutputClause oc, Scope s)
+    void Output(TSqlFragment spec, OutputClause oc, OutputIntoClause into, Scope s)
     {
-        if (oc == null) return;
+        if (oc == null && into == null) return;
         var names = new List<string>(); Returning = []; HasReturning = true;
-        foreach (var el in oc.SelectColumns)
+        if (into != null)
+        {
+            OutputInto = into.IntoTable switch
+            {
+                VariableTableReference v => v.Variable.Name, NamedTableReference t => Map(t.SchemaObject),
+                _ => throw new SqlErr(40000, "The SQL Server stand-in supports OUTPUT INTO a table or table variable only.")
+            };
+            OutputIntoCols = into.IntoTableColumns.Select(c => c.MultiPartIdentifier.Identifiers.Last().Value).ToList();
+            if (oc != null) throw new SqlErr(40000, "The SQL Server stand-in does not support OUTPUT together with OUTPUT INTO.");
+            Add(into, () => "");
+        }
+        foreach (var el in (oc?.SelectColumns ?? into.SelectColumns))
             switch (el)
             {
                 case SelectScalarExpression { Expression: ColumnReferenceExpression c } se:
@@ -435,7 +452,7 @@ sealed class Tr : TSqlFragmentVisitor
                     break;
                 default: throw new SqlErr(40000, "The SQL Server stand-in supports only columns in OUTPUT.");
             }
-        Add(oc, () => "");
+        if (oc != null) Add(oc, () => "");
         Add(spec, () => E(spec) + " RETURNING " + string.Join(", ", names));
     }
 
@@ -454,6 +471,13 @@ sealed class Tr : TSqlFragmentVisitor
         Add(n, () => "[" + m + "]" + (n.Alias != null ? " AS [" + n.Alias.Value + "]" : ""));
     }
 
+    /// <summary>A table variable is a temporary table of the session named like the variable (DECLARE @t TABLE).</summary>
+    public override void Visit(VariableTableReference v)
+    {
+        if (!Env.Tables.ContainsKey(v.Variable.Name)) throw new SqlErr(1087, $"Must declare the table variable \"{v.Variable.Name}\".");
+        Add(v, () => "[" + v.Variable.Name + "]" + (v.Alias != null ? " AS [" + v.Alias.Value + "]" : ""));
+    }
+
     public override void Visit(SelectScalarExpression s)
     {
         if (s.ColumnName != null && s.ColumnName.FirstTokenIndex >= 0 && s.ColumnName.FirstTokenIndex < s.Expression.FirstTokenIndex)
@@ -469,8 +493,6 @@ sealed class Tr : TSqlFragmentVisitor
         switch (f.FunctionName.Value.ToLowerInvariant())
         {
             case "isnull": Add(f, () => $"ifnull({E(ps[0])}, {E(ps[1])})"); break;
-            case "left": Add(f, () => $"substr({E(ps[0])}, 1, {E(ps[1])})"); break;
-            case "right": Add(f, () => $"tsql_right({E(ps[0])}, {E(ps[1])})"); break;
             case "count_big": Add(f.FunctionName, () => "count"); break;
             case "scope_identity": case "ident_current": Add(f, () => "last_insert_rowid()"); break;
             case "datalength": { int uni = Infer(ps[0])?.IsUni == true ? 1 : 0; Add(f, () => $"tsql_datalength({E(ps[0])}, {uni})"); break; }
@@ -483,6 +505,10 @@ sealed class Tr : TSqlFragmentVisitor
                 break;
         }
     }
+
+    // LEFT and RIGHT are keywords: ScriptDom gives them their own nodes, not FunctionCall.
+    public override void Visit(LeftFunctionCall f) => Add(f, () => $"substr({E(f.Parameters[0])}, 1, {E(f.Parameters[1])})");
+    public override void Visit(RightFunctionCall f) => Add(f, () => $"tsql_right({E(f.Parameters[0])}, {E(f.Parameters[1])})");
 
     /// <summary>The datepart of DATEPART/DATEADD/DATEDIFF becomes a string for the SQLite functions.</summary>
     public override void Visit(IdentifierLiteral i) => Add(i, () => "'" + i.Value + "'");
@@ -514,8 +540,23 @@ sealed class Tr : TSqlFragmentVisitor
             Add(b, () => $"({E(b.FirstExpression)}) || ({E(b.SecondExpression)})");
     }
 
-    public override void Visit(BooleanComparisonExpression b) { DateLit(b.FirstExpression, b.SecondExpression); DateLit(b.SecondExpression, b.FirstExpression); }
-    public override void Visit(BooleanTernaryExpression b) { DateLit(b.SecondExpression, b.FirstExpression); DateLit(b.ThirdExpression, b.FirstExpression); }
+    public override void Visit(BooleanComparisonExpression b)
+    {
+        DateLit(b.FirstExpression, b.SecondExpression); DateLit(b.SecondExpression, b.FirstExpression);
+        Utc(b.FirstExpression, b.SecondExpression);
+    }
+    public override void Visit(BooleanTernaryExpression b)
+    {
+        DateLit(b.SecondExpression, b.FirstExpression); DateLit(b.ThirdExpression, b.FirstExpression);
+        Utc(b.FirstExpression, b.SecondExpression, b.ThirdExpression);
+    }
+
+    /// <summary>datetimeoffset values compare as instants (SQL Server compares them in UTC), not as their text.</summary>
+    void Utc(params ScalarExpression[] xs)
+    {
+        if (!xs.Any(x => Infer(x)?.Name == "datetimeoffset")) return;
+        foreach (var x in xs) Add(x, () => $"tsql_utc({E(x)})");
+    }
 
     void DateLit(ScalarExpression lit, ScalarExpression other)
     {

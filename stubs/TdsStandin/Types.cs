@@ -85,7 +85,8 @@ sealed record SqlType(string Name, int Len = 0, int Prec = 0, int Scale = 0)
     static readonly DateTime Base1900 = new(1900, 1, 1);
     static readonly string[] DateFormats = [DateFmt, "yyyy-MM-dd HH:mm:ss.FFFFFFF", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm",
         "yyyy-MM-dd", "yyyyMMdd", "yyyyMMdd HH:mm:ss", "yyyy-MM-ddTHH:mm:ss.FFFFFFF", "dd MMM yyyy HH:mm:ss", "dd MMM yyyy",
-        "MMM d yyyy h:mmtt", "MMM d yyyy", "yyyy-MM-dd HH:mm:ss.FFFFFFF zzz", "yyyy-MM-ddTHH:mm:ss.FFFFFFFzzz"];
+        "MMM d yyyy h:mmtt", "MMM d yyyy"];
+    static readonly string[] OffsetFormats = ["yyyy-MM-dd HH:mm:ss.FFFFFFF zzz", "yyyy-MM-ddTHH:mm:ss.FFFFFFFzzz"];
 
     public static bool TryDate(object v, out DateTime d)
     {
@@ -98,6 +99,8 @@ sealed record SqlType(string Name, int Len = 0, int Prec = 0, int Scale = 0)
             case string s:
                 s = s.Trim();
                 if (s == "") { d = Base1900; return true; }
+                // a datetimeoffset keeps its own clock time (as DATEPART and CONVERT to datetime read it)
+                if (DateTimeOffset.TryParseExact(s, OffsetFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var o1)) { d = o1.DateTime; return true; }
                 if (System.DateTime.TryParseExact(s, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out d)) return true;
                 if (DateTimeOffset.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out var o2) && s.Length > 20 && (s.Contains('+') || s.LastIndexOf('-') > 10)) { d = o2.DateTime; return true; }
                 return System.DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out d);
@@ -147,7 +150,7 @@ sealed record SqlType(string Name, int Len = 0, int Prec = 0, int Scale = 0)
                 return v switch { bool b => b ? 1.0 : 0.0, string s => s.Trim() == "" ? 0.0 : double.Parse(s.Trim(), CultureInfo.InvariantCulture), _ => Convert.ToDouble(v, CultureInfo.InvariantCulture) };
             if (t.Name == "datetimeoffset")
                 return v is DateTimeOffset o ? o.ToString(DateFmt + " zzz", CultureInfo.InvariantCulture)
-                    : v is string s2 && DateTimeOffset.TryParse(s2, CultureInfo.InvariantCulture, DateTimeStyles.None, out var o2) ? o2.ToString(DateFmt + " zzz", CultureInfo.InvariantCulture)
+                    : v is string s2 && DateTimeOffset.TryParse(s2, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var o2) ? o2.ToString(DateFmt + " zzz", CultureInfo.InvariantCulture)
                     : TryDate(v, out var d0) ? new DateTimeOffset(d0, TimeSpan.Zero).ToString(DateFmt + " zzz", CultureInfo.InvariantCulture) : v;
             if (t.IsDate)
                 return v is TimeSpan ts ? "1900-01-01 " + new System.DateTime(ts.Ticks).ToString("HH:mm:ss.fff")
@@ -559,6 +562,10 @@ static class Udf
         c.CreateFunction("dateadd", (string p, object n, object d) => N(d) == null || N(n) == null ? null : Dt(DateAdd(p, Convert.ToDouble(n), D(d))), true);
         c.CreateFunction("datediff", (string p, object a, object b) => N(a) == null || N(b) == null ? null : (object)DateDiff(p, D(a), D(b)), true);
         c.CreateFunction("eomonth", (object d) => N(d) == null ? null : Dt(new DateTime(D(d).Year, D(d).Month, 1).AddMonths(1).AddDays(-1)), true);
+        c.CreateFunction("todatetimeoffset", (object v, object m) => N(v) == null || N(m) == null ? null
+            : new DateTimeOffset(DateTime.SpecifyKind(D(v), DateTimeKind.Unspecified), TimeSpan.FromMinutes(Convert.ToDouble(m))).ToString(SqlType.DateFmt + " zzz", CultureInfo.InvariantCulture), true);
+        c.CreateFunction("tsql_utc", (object v) => N(v) == null ? null
+            : ((DateTimeOffset)SqlType.FromStore(new SqlType("datetimeoffset", 0, 0, 7), v)).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss.fffffff", CultureInfo.InvariantCulture), true);
         c.CreateFunction("tsql_dt", (object v, string type) => N(v) == null ? null : SqlType.ToStore(SqlType.Parse(type), v), true);
         c.CreateFunction("tsql_str", (object v, string src, object style) => Str(v, src, style), true);
         c.CreateFunction("tsql_bit", (object v) => N(v) == null ? null : SqlType.ToStore(SqlType.Bit, v), true);

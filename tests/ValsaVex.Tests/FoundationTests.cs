@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -49,7 +48,6 @@ namespace ValsaVex.Tests
 
         public FoundationTests()
         {
-            KeepAppConfigWhenSystemWebStarts();
             Database.EnsureCreated();
             DbFactory.Instance.ClientConnectionName = Client;
             lock (gate)
@@ -62,22 +60,6 @@ namespace ValsaVex.Tests
                         central.SubmitChanges();
                     }
                 }
-            }
-        }
-
-        /// <summary>
-        /// Mono's System.Web, when HttpRuntime first starts (the library reads HttpRuntime.AppDomainAppId
-        /// to tell whether it runs in a web app; HttpResponse starts it too), puts its web configuration
-        /// system in place of the process's: App.config's connection strings and settings are then gone
-        /// for every later test. Start it once here and put the process's configuration system back.
-        /// </summary>
-        private static void KeepAppConfigWhenSystemWebStarts()
-        {
-            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            object appConfig = field.GetValue(null);
-            if (HttpRuntime.AppDomainAppId == null)
-            {
-                field.SetValue(null, appConfig);
             }
         }
 
@@ -602,7 +584,8 @@ namespace ValsaVex.Tests
             string received = null, method = null;
             var server = new Thread(() =>
             {
-                var context = listener.GetContext();
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch (HttpListenerException) { return; } catch (ObjectDisposedException) { return; }
                 method = context.Request.HttpMethod;
                 using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                 {
@@ -612,7 +595,7 @@ namespace ValsaVex.Tests
                 context.Response.ContentType = "text/xml";
                 context.Response.OutputStream.Write(answer, 0, answer.Length);
                 context.Response.Close();
-            });
+            }) { IsBackground = true };
             server.Start();
             try
             {

@@ -110,6 +110,11 @@ namespace ValsaVex.Tests
             // On edit the product's own row does not count; any other barcode does, whatever the case.
             Assert.Empty(idm.ValidateSupplierProductCodeByBarCode("B" + t, "S" + t));
             Assert.Single(idm.ValidateSupplierProductCodeByBarCode("Bother" + t, ("S" + t).ToUpper()));
+
+            // The POS API add refuses a barcode already in the catalogue and leaves the stored row alone.
+            Assert.Null(new MaintenanceDataManager("api").AddProductInformation(NewProduct(t, price: 99m)));
+            Assert.Equal(10m, Stored("B" + t).AccSalePrice);
+            Assert.NotNull(new MaintenanceDataManager("api").AddProductInformation(NewProduct("P" + t)));
         }
 
         // ---- L24 product groups and categories ----

@@ -54,6 +54,25 @@ namespace ValsaVex.Tests
             Assert.Contains(new MaintenanceDataManager().GetDeletedDataSummaryUTC(since), d => d.RecordNumber == include.Code);
         }
 
+        [Fact]
+        public void L25_NewPropertyCategory_AndEditedPropertyValue_ReachTheUtcSyncLists()
+        {
+            var t = U();
+            var value = new MaintenanceDataManager("tester").AddPropertyValue("Red" + t, true, 1);
+            Assert.True(value.Code > 0);
+            var since = DateTimeOffset.UtcNow;
+            System.Threading.Thread.Sleep(20);
+
+            new MaintenanceDataManager("tester").EditPropertyCategory(new PropertyCategory { Code = value.Code, ShortName = "Blue" + t, Active = false });
+            var category = new MaintenanceDataManager("tester").AddPropertyCategory(new ProductPropertyCategoryList { PropertyParentCode = value.Code, CategoryName = "Colour" + t, PropertyName = "Blue" + t });
+            Assert.True(category.Code > 0);
+
+            var changed = new MaintenanceDataManager().GetProductPropertyListItemsmodifiedUTC(since);
+            Assert.Contains(changed, p => p.Code == value.Code && p.ShortName == "Blue" + t && !p.Active);
+            Assert.Contains(new MaintenanceDataManager().GetProductPropertyCategoryListUTC(since), c => c.Code == category.Code);
+            Assert.Single(new MaintenanceDataManager().GetProductPropertyListByCategoryPropertyName("Blue" + t));
+        }
+
         // ---- L28 phone plans, carriers and commissions ----
 
         [Fact]

@@ -123,6 +123,38 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
+        public void L14_day_summary_per_branch_totals_closed_minutes_and_shows_the_current_status()
+        {
+            Issue7Data.EnsureCompany();
+            var branch = Issue7Data.NewBranch();
+            string worker = Unique("Worker "), starter = Unique("Starter ");
+            foreach (var name in new[] { worker, starter })
+                new MaintenanceManager().AddNewBranchInformation(new ValsaVex.Data.SalesRepList { Name = name, PCode = branch.PCode, Discontinued = false, Address = "2 Side St", Email = name + "@mail.test", Mobile = "0411", HPhone = "0299", Suburb = "Town" });
+            var mgr = new TimeSheetManager();
+            Scan(mgr, worker, branch.Name, Day, 9);
+            Scan(mgr, worker, branch.Name, Day, 12);
+            Scan(mgr, worker, branch.Name, Day, 13);
+            Scan(mgr, worker, branch.Name, Day, 17);
+            Scan(mgr, starter, branch.Name, Day, 8);
+            Scan(mgr, worker, branch.Name, Day.AddDays(1), 9);
+
+            var summary = mgr.SearchTimeSheetByBranchCodeandDate(branch.PCode, "2021-03-01");
+
+            Assert.Equal(2, summary.Count);
+            var w = summary.Single(s => s.EmployeeName == worker);
+            Assert.Equal(420d, w.TotalTimeWorked);
+            Assert.Equal(Day.AddHours(9), w.StartDate);
+            Assert.Equal(Day.AddHours(17), w.EndDate);
+            Assert.Equal("Out", w.CurrentStatus);
+            Assert.True(w.IsMultiRecords);
+            Assert.Equal(worker + "@mail.test", w.ContactInformation.Email);
+            var st = summary.Single(s => s.EmployeeName == starter);
+            Assert.Equal(0d, st.TotalTimeWorked);
+            Assert.Equal("In", st.CurrentStatus);
+            Assert.Equal(starter, summary.OrderBy(s => s.StartDate).First().EmployeeName);
+        }
+
+        [Fact]
         public void L16_reference_codes_are_added_listed_when_active_and_deleted()
         {
             var mgr = new MaintenanceManager();

@@ -494,7 +494,8 @@ namespace ValsaVex.Maintenance
                 CategoryName = productcategoryitem.CategoryName,
                 PropertyName = productcategoryitem.PropertyName,
                 CreatedDate = DateTime.Now,
-                ModifiedDate = DateTime.UtcNow
+                ModifiedDate = DateTime.Now,
+                ModifiedDateUTC = DateTime.UtcNow
             };
             //Insert the category maintenance details
             currentcontext.ProductPropertyCategoryList.InsertOnSubmit(productpropertycategorylist);
@@ -554,7 +555,7 @@ namespace ValsaVex.Maintenance
                 propertycategory.ShortName = propertyCategory.ShortName;
                 propertycategory.Active = propertyCategory.Active;
                 propertycategory.ModifiedDate = DateTime.Now;
-                propertycategory.ModifiedDate = DateTime.UtcNow;
+                propertycategory.ModifiedDateUTC = DateTime.UtcNow;
                 currentcontext.SubmitChanges();
 
                 //Log a variant..

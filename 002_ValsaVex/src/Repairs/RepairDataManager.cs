@@ -35,6 +35,7 @@ namespace ValsaVex.Repairs
                     CreatedDate = DateTime.Now
                 };
                 context.CustomerStatus.InsertOnSubmit(customerstatus);
+                context.SubmitChanges();
                 return customerstatus;
             }
             // Single throws if several rows share this customer and rep. The count check above

@@ -27,7 +27,7 @@ namespace ValsaVex.Repairs.Data
         [Column(Name = "SendEmail", DbType = "bit null", UpdateCheck = UpdateCheck.Never)]
         public bool SendEmail { get; set; }
 
-        [Column(Name = "EmailMesg null", DbType = "nvarchar(4000) null", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "EmailMesg", DbType = "nvarchar(4000) null", UpdateCheck = UpdateCheck.Never)]
         public string EmailMesg { get; set; }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace ValsaVex.Repairs.Data
     [Table(Name="WParts")]
     public class WParts
     {
-        [Column(Name = "ID", DbType = "int not null", UpdateCheck = UpdateCheck.Never)]
+        [Column(Name = "ID", DbType = "int not null", IsPrimaryKey = true, IsDbGenerated = true, UpdateCheck = UpdateCheck.Never)]
         public int ID { get; set; }
 
         /// <summary>
