@@ -1,6 +1,6 @@
 // SQL Server stand-in: runs parsed T-SQL statements on the session's SQLite connection: queries and
 // DML through Tr, DDL and catalog bookkeeping, a small interpreter for procedure bodies
-// (DECLARE/SET/IF/WHILE/RETURN/EXEC), databases as files (CREATE/DROP/USE/BACKUP/RESTORE) and
+// (DECLARE/SET/IF/WHILE/RETURN/EXEC; table variables as temporary tables), databases as files (CREATE/DROP/USE/BACKUP/RESTORE) and
 // transactions.
 using System.Collections.Concurrent;
 using System.Data;

@@ -111,5 +111,37 @@ namespace ValsaVex.Tests
             Assert.Equal(new[] { 0, 0, 0, 0 }, invoices.Select(MasterCodeOf).ToArray());
             Assert.Null(manager.DailyReconciliationLoadByMasterCode(master));
         }
+
+        [Fact]
+        public void L5_daily_reconciliation_load_opens_the_till_day_once()
+        {
+            var location = SalesTests.NewLocation();
+            var day = new DateTime(2020, 6, 10);
+            var invoices = SellDay(location, day);
+            var manager = Manager();
+
+            // usp_cp_DailyRec_CreateLoad: makes the reconciliation and ties the till's sales of the day to it.
+            var loaded = manager.DailyReconciliationLoad(day.ToString("yyyy-MM-dd"), location, "1", "tester", Till.ToString());
+            Assert.True(loaded.ProcessStatus.ProcessFlag);
+            var master = loaded.ReconciliationHeader.Code;
+            Assert.Equal(new[] { master, master, 0, 0 }, invoices.Select(MasterCodeOf).ToArray());
+            Assert.Equal(day, loaded.ReconciliationHeader.ReconciliationDate);
+            Assert.Equal(Till, loaded.ReconciliationHeader.Till);
+            Assert.Equal(50m, loaded.OtherPayments.TotalSalePrice);
+            Assert.Equal(50m, loaded.TotalOutStanding.TotalSalePrice);
+            Assert.Equal(30m, loaded.ReconciliationPayDetails.Single(p => p.PayType == "EFTPOS").PayAmount);
+            Assert.Equal(20m, loaded.ReconciliationPayDetails.Single(p => p.PayType == "Cash").PayAmount);
+
+            // Loading again, or opening the day through the LINQ path, finds the same reconciliation and pay lines.
+            var again = manager.DailyReconciliationLoad(day.ToString("yyyy-MM-dd"), location, "1", "tester", Till.ToString());
+            Assert.False(again.ProcessStatus.ProcessFlag);
+            Assert.Equal(master, again.ReconciliationHeader.Code);
+            var opened = (DailyReconciliation)manager.DailyReconciliationUpdateReconciliationCollection(new DailyReconciliation
+            {
+                ReconciliationHeader = new DailyReconciliationHeader { BranchName = location, ReconciliationDate = day, Till = Till }
+            });
+            Assert.Equal(master, opened.ReconciliationHeader.Code);
+            Assert.Equal(loaded.ReconciliationPayDetails.Select(p => p.ReconConcilePayDetailCode).OrderBy(c => c), opened.ReconciliationPayDetails.Select(p => p.ReconConcilePayDetailCode).OrderBy(c => c));
+        }
     }
 }

@@ -155,6 +155,35 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
+        public void L2_product_sales_and_performance_reports_of_a_day()
+        {
+            var manager = Manager();
+            var location = NewLocation();
+            var day = new DateTime(2019, 5, 20);
+            var number = manager.CreateSalesInvoiceWithItemsV2(Sale(location, day.AddHours(10), Line("P1", 40m), Line("P2", 5m)));
+            manager.CreateSalesInvoiceWithItemsV2(Sale(location, day.AddDays(1).AddHours(10), Line("P1", 40m)));
+            PaymentTests.Pay(number, location, 45m, "Cash");
+            var data = new SalesDataManager();
+
+            // Product report (sp_Api_Report_SalesProductDaterange): the branch's lines of the range, by description.
+            var report = data.GetProductSalesBySaleDateRange(day, day.AddHours(23).AddMinutes(59), Branch).Single(r => r.BranchName == location);
+            Assert.Equal(2, report.ItemCount);
+            var p1 = report.SalesProducSummary.Single(s => s.ProductDescription == "Item P1");
+            Assert.Equal(1, p1.Total);
+            Assert.Equal(40m, p1.TotalSaleValue);
+            Assert.Equal(number, p1.SalesItemProductInformationlist.Single().Invoice);
+            Assert.Equal("Cash", p1.SalesItemProductInformationlist.Single().PayType);
+            Assert.DoesNotContain(data.GetProductSalesBySaleDateRange(day, day.AddHours(23).AddMinutes(59), "999"), r => r.BranchName == location);
+
+            // Performance report (view Reporting.Sale), by branch: midnight to midnight of the next day.
+            var byBranch = data.GetSalesPerformanceBySearchCriteria(new SalesPerformaceSearchCriteria { StartDate = day, EndDate = day.AddDays(1), ReportArea = ValsaVex.Tool.GlobalEnumeration.SalesPerformanceArea.Branch })
+                .Single(r => r.Category == location);
+            Assert.Equal(2, byBranch.Quantity);
+            Assert.Equal(45m, byBranch.SalesPrice);
+            Assert.Equal(22.5m, byBranch.PurchasePrice);
+        }
+
+        [Fact]
         public void L4_sync_returns_what_changed_since_the_cutoff()
         {
             var manager = Manager();
