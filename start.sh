@@ -84,8 +84,9 @@ else
 fi
 
 # --- connection strings of the site (Web.config: configSource="connectionStrings.config")
-# The companies' entries client activation appended (CONFIG_FILEPATH) are kept, on this run's port.
-companies=$(grep -s '<add name=' "$site/connectionStrings.config" | grep -v -E 'name="(PSUsers|Blank_DB_[A-Za-z_]+)"' \
+# The companies' entries client activation appended (CONFIG_FILEPATH) are kept, on this run's port, while
+# their databases are (.run/data).
+companies=$([ -f "$run/data/PSUsers.db" ] && grep -s '<add name=' "$site/connectionStrings.config" | grep -v -E 'name="(PSUsers|Blank_DB_[A-Za-z_]+)"' \
     | sed -E "s/127\.0\.0\.1,[0-9]+/127.0.0.1,$sql_port/" || true)
 blank="Data Source=127.0.0.1,$sql_port;Initial Catalog=ValsaVexBlank;User ID=sa;Password=sa;Encrypt=false;ConnectRetryCount=0"
 cat > "$site/connectionStrings.config" <<EOF

@@ -1,32 +1,103 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
+using ValsaVex.Db;
+using ValsaVex.Maintenance.Data;
+using ValsaVex.PlanTemplateImport;
 using ValsaVex.Tool;
 using ValsaVex.Tool.AccountBilling;
+using ValsaVex.Tool.GlobalEnumeration;
 using ValsaVex.Tool.Import;
 using Xunit;
 
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// Jobs L29-L32 and L47 on the small CSV files in Data/: the file-only parts (CSV reading,
-    /// validation, billing SQL). The parts that write to the database need the SQL Server stand-in.
+    /// Jobs L29-L32 and L47 on the small CSV files in Data/: CSV reading, validation and billing
+    /// SQL, and the imports that write to the client database (the SQL Server stand-in) under the
+    /// login code "client", the connection string the jobs open by that name.
     /// </summary>
     public class CsvImportAndBillingTests
     {
+        private const string Client = DbFactory.DefaultClientDbConnectionName;
         private static readonly string DataDir = Path.Combine(Path.GetDirectoryName(typeof(CsvImportAndBillingTests).Assembly.Location), "Data");
 
         public CsvImportAndBillingTests()
         {
+            Database.EnsureCreated();
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-AU");
         }
 
         private static string Data(string name)
         {
             return Path.Combine(DataDir, name);
+        }
+
+        private static string U() { return Guid.NewGuid().ToString("N").Substring(0, 6); }
+
+        /// <summary>
+        /// A copy of a data file, under its own name in a folder of its own, with {u} replaced by
+        /// the test's tag so that its codes and names are its own in the shared database.
+        /// </summary>
+        private static string Copy(string name, string u, Func<string, string> edit = null)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "csv-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string text = File.ReadAllText(Data(name)).Replace("{u}", u);
+            File.WriteAllText(Path.Combine(dir, name), edit == null ? text : edit(text));
+            return Path.Combine(dir, name);
+        }
+
+        /// <summary>
+        /// The SMTP stand-in (stubs/SmtpCatcher) on a free loopback port, named in mailSettings.config
+        /// beside the test assembly's config, as the site's mail settings name its server (Mono's
+        /// SmtpClient ignores a pickup folder). Messages land in $VALSAVEX_MAIL_DIR (or a temp
+        /// folder); Dispose stops it and puts the settings back.
+        /// </summary>
+        private sealed class MailCatcher : IDisposable
+        {
+            private readonly Process process;
+            private readonly string config = Path.Combine(Path.GetDirectoryName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile), "mailSettings.config");
+            private readonly string settings;
+            public readonly string Dir;
+
+            public MailCatcher()
+            {
+                Dir = Environment.GetEnvironmentVariable("VALSAVEX_MAIL_DIR");
+                if (string.IsNullOrEmpty(Dir)) Dir = Path.Combine(Path.GetTempPath(), "valsavex-mail");
+                Directory.CreateDirectory(Dir);
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                string script = Path.Combine(Database.RepoRoot, "stubs", "SmtpCatcher", "smtp_catcher.py");
+                process = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}\" {1} \"{2}\"", script, port, Dir)) { UseShellExecute = false, RedirectStandardOutput = true });
+                process.StandardOutput.ReadLine(); // listening
+                settings = File.Exists(config) ? File.ReadAllText(config) : null;
+                File.WriteAllText(config, string.Format("<smtp deliveryMethod=\"Network\"><network host=\"127.0.0.1\" port=\"{0}\" /></smtp>", port));
+                ConfigurationManager.RefreshSection("system.net/mailSettings/smtp");
+            }
+
+            /// <summary>The texts of the messages received that contain the text.</summary>
+            public string[] With(string text)
+            {
+                return Directory.GetFiles(Dir, "*.eml").Select(File.ReadAllText).Where(m => m.Contains(text)).ToArray();
+            }
+
+            public void Dispose()
+            {
+                process.Kill();
+                process.WaitForExit();
+                if (settings != null) File.WriteAllText(config, settings);
+                ConfigurationManager.RefreshSection("system.net/mailSettings/smtp");
+            }
         }
 
         /// <summary>The billing helpers delete their input, so each test works on a copy.</summary>
@@ -140,6 +211,87 @@ namespace ValsaVex.Tests
             Assert.Equal("Row:3 missed some data", ex.Message);
         }
 
+        [Fact]
+        public void L29_Vodafone_plan_templates_land_with_their_plans_and_lookups_and_a_reimport_updates_in_place()
+        {
+            string u = U();
+            var note = new CompleteNotification();
+            var templates = VodafonePlanTemplateHelper.ImportVodaFoneTemplate(Copy("VodafonePlanTemplate.csv", u), Client, ref note);
+            Assert.True(VodafonePlanTemplateHelper.CreateMissingRelationShipsForVodaTemplates(templates, Client, ref note));
+
+            using (var db = Database.Client())
+            {
+                var red = db.PlanTemplates.Single(t => t.PlanTemplateCode == "VF-RED-40-" + u);
+                Assert.Equal("Sim Only", red.PhType);
+                Assert.Equal("Red $40 Plan " + u + ", 24 months - Postpaid", red.PlanType);
+                Assert.Equal(55.00m, red.Commission); // 50.00 x 1.1
+                Assert.Equal(24, red.ContractPeriod);
+                Assert.Equal(40f, red.PlanValue);
+                Assert.Equal("Consumer", red.NetworkType);
+                Assert.Equal("Red Plans " + u, red.PlnType);
+                var plan = db.PlanLists.Single(p => p.Plan == red.PlanType);
+                Assert.Equal("Red Plans " + u, plan.PlanType);
+                Assert.Equal((short)24, plan.Term);
+                Assert.Equal("Vodafone " + u, plan.Carrier);
+                Assert.Equal(1, db.Carriers.Count(c => c.Name == "Vodafone " + u));
+                Assert.Equal(new[] { "Business", "Consumer" }, db.CarrierNetwork.Where(c => c.Carrier == "Vodafone " + u).Select(c => c.NetworkType).OrderBy(n => n).ToArray());
+                Assert.Equal(2, db.PlanType.Count(t => t.PlanType == "Red Plans " + u || t.PlanType == "Red Business " + u));
+                Assert.True(db.PlanTerm.Any(t => t.Term == 12) && db.PlanValue.Any(v => v.PlanValue == 60f) && db.PlanCats.Any(c => c.Category == "Business"));
+            }
+            Assert.Equal(2, note._refplantemplateNewTemplateaddList.Count);
+
+            // The same plan (code, plan category and tenure) with a new commission: updated, not added.
+            note = new CompleteNotification();
+            VodafonePlanTemplateHelper.ImportVodaFoneTemplate(Copy("VodafonePlanTemplate.csv", u, t => t.Replace(",50.00,", ",60.00,")), Client, ref note);
+            using (var db = Database.Client())
+            {
+                var red = db.PlanTemplates.Single(t => t.PlanTemplateCode == "VF-RED-40-" + u);
+                Assert.Equal(66.00m, red.Commission);
+                Assert.Equal("ImpVoda", red.UpdatedBy);
+            }
+            Assert.Empty(note._refplantemplateNewTemplateaddList);
+            Assert.Equal(new[] { "VF-RED-40-" + u }, note._refPlantemplateCommissionModified.Select(t => t.PlanTemplateCode).ToArray());
+        }
+
+        [Fact]
+        public void L29_phone_matrix_plan_phones_and_rebate_sheet_set_prices_and_mail_a_summary()
+        {
+            string u = U(), x = "Phone X 64GB " + u, y = "Phone Y 128GB " + u;
+            var note = new CompleteNotification();
+            VodafonePlanTemplateHelper.ImportVodaFoneTemplate(Copy("VodafonePlanTemplate.csv", u), Client, ref note);
+            var phones = VodafonePlanTemplateHelper.ImportPhoneMatrixTemplate(Copy("VodafonePhoneMatrix.csv", u), Client, note);
+            Assert.True(VodafonePlanTemplateHelper.ImportPhoneMatrixCreateRelationShips(phones, Client, note));
+            string summary;
+            using (var mail = new MailCatcher())
+            {
+                VodafonePlanTemplateHelper.CreatePlanTemplatePhoneAndTemplate(Copy("VodafoneProductPlanCode.csv", u), Client);
+                VodafonePlanTemplateHelper.ProcessRebateSystem(Copy("VodafoneRebate.csv", u), Client);
+                summary = mail.With("PX64-" + u).Single(m => m.Contains("Rebate File Upload Summary"));
+            }
+
+            using (var db = Database.Client())
+            {
+                var phoneX = db.PhTypeLists.Single(p => p.Type == x);
+                Assert.Equal("PX64-" + u, phoneX.SupProdCode);
+                Assert.Equal(799m, phoneX.RRP);
+                Assert.Equal(110m, phoneX.PurchPrice); // $100 rebate x 1.1
+                var phoneY = db.PhTypeLists.Single(p => p.Type == y);
+                Assert.Equal(1099m, phoneY.RRP);
+                Assert.Equal(0m, phoneY.PurchPrice); // no plan template for this phone
+                Assert.Equal(x, db.RefSuppProdCodes.Single(r => r.SupProdCode == "PX64-" + u).PhType);
+                Assert.True(db.PHTypeDetails.Any(d => d.PHType == x));
+                Assert.True(db.Manufacturer.Any(m => m.MName == "Acme " + u));
+                var phonePlan = db.PlanTemplates.Single(t => t.PlanTemplateCode == "VF-RED-40-" + u && t.PhType == x);
+                Assert.Equal(55m, phonePlan.Commission);
+                Assert.Equal(110m, phonePlan.REBATE);
+                Assert.Equal(0m, db.PlanTemplates.Single(t => t.PlanTemplateCode == "VF-RED-40-" + u && t.PhType == "Sim Only").REBATE);
+            }
+
+            Assert.StartsWith("X-Envelope-To: dev@vendor.example", summary); // VodaFoneEmailTo, unset here
+            Assert.Contains("Rebate value for " + x + " was 0 , New rebate value is 110", summary);
+            Assert.Contains("No Plantemplate Found For Product Code PY128-" + u, summary);
+        }
+
         // ---- L30 OneZero ----
 
         [Fact]
@@ -149,6 +301,38 @@ namespace ValsaVex.Tests
 
             var ex = Assert.Throws<ApplicationException>(() => OneZeroPlanTemplateImportHelper.ValidateImportFile(Data("OneZeroPlanTemplate_MissingColumn.csv")));
             Assert.Equal("Row:3 missed some data", ex.Message);
+        }
+
+        [Fact]
+        public void L30_OneZero_templates_land_with_their_plans_and_lookups()
+        {
+            string u = U(), path = Copy("OneZeroPlanTemplate.csv", u);
+
+            var added = OneZeroPlanTemplateImportHelper.ImportFile(path, Client);
+            OneZeroPlanTemplateImportHelper.CreateDataForPlanTemplateRelationshipTable(added, Client);
+
+            using (var db = Database.Client())
+            {
+                var everyday = db.PlanTemplates.Single(t => t.PlanTemplateCode == "OZ-100-" + u);
+                Assert.Equal("Everyday 30 Plan " + u, everyday.PlanType);
+                Assert.Equal(22.00m, everyday.Commission); // 20.00 x 1.1
+                Assert.Equal("PreMobBro", everyday.PlanCat); // "Prepaid Mobile Broadband" cut to fit 10 characters
+                Assert.Equal("Business", everyday.NetworkType); // the text before the '/'
+                Assert.Equal(24, everyday.ContractPeriod);
+                Assert.Equal(30f, everyday.PlanValue);
+                var data = db.PlanTemplates.Single(t => t.PlanTemplateCode == "OZ-200-" + u);
+                Assert.Equal(0, data.ContractPeriod);
+                Assert.Equal(0f, data.PlanValue);
+                var plan = db.PlanLists.Single(p => p.Plan == "Everyday 30 Plan " + u);
+                Assert.Equal("Everyday " + u, plan.PlanType);
+                Assert.Equal((short)24, plan.Term);
+                Assert.Equal("OneZero " + u, plan.Carrier);
+                Assert.Equal((short)0, db.PlanLists.Single(p => p.Plan == "Data Only " + u + ", 10GB").Term);
+                Assert.Equal(1, db.Carriers.Count(c => c.Name == "OneZero " + u));
+                Assert.Equal(new[] { "Business", "Consumer" }, db.CarrierNetwork.Where(c => c.Carrier == "OneZero " + u).Select(c => c.NetworkType).OrderBy(n => n).ToArray());
+                Assert.Equal(2, db.PlanType.Count(t => t.PlanType == "Everyday " + u || t.PlanType == "Data Plans " + u));
+                Assert.True(db.PlanCats.Any(c => c.Category == "PreMobBro") && db.PlanTerm.Any(t => t.Term == 0));
+            }
         }
 
         // ---- L31 column-mapped plan template import ----
@@ -163,13 +347,55 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
+        public void L31_plan_template_import_lands_rows_and_Update_applies_the_previewed_commission()
+        {
+            string u = U();
+            var plan = new PlanTemplates { PhType = "Sim Only", PlanType = "L31 plan " + u, Carrier = "L31", PlanTemplateCode = "L31-" + u, CommissionId = "TAG40-" + u, ContractPeriod = 24, Commission = 10m };
+            using (var db = Database.Client())
+            {
+                db.PlanTemplates.InsertOnSubmit(plan);
+                db.SubmitChanges();
+            }
+
+            ImportPool.PlanTemplateImport(Client, Copy("PlanTemplateImport.csv", u), ColumnMappingPool.GetColumnMappingListOfPlanTemplateImport(), "tester", DateTime.Today);
+
+            using (var db = Database.Client())
+            {
+                var c100 = db.PlanTemplateImport.Single(r => r.CODE == "C100-" + u);
+                Assert.Equal(49.50m, c100.ATTRIBUTE1); // 45.00 x 1.1
+                Assert.True(c100.ENABLED && c100.Actived);
+                Assert.Null(c100.ENDDATE);
+                Assert.Equal("tester", c100.LastModifiedUser);
+                var c200 = db.PlanTemplateImport.Single(r => r.CODE == "C200-" + u);
+                Assert.Equal("0", c200.ATTRIBUTE3); // "24 months" is not a number
+                Assert.Equal(new DateTime(2030, 12, 31), c200.ENDDATE);
+            }
+
+            // The preview proposes the imported commission for the plan whose CommissionId is the
+            // TAG (same 24-month term) and saves nothing; Update then applies it.
+            var proposed = PlanTemplateImportHelper.RemValueNeedUpdateInPlanTemplate(Client, DateTime.Today, false, "tester").Single(p => p.Code == plan.Code);
+            Assert.Equal(49.50m, proposed.CommissionUpdatingAmount);
+            using (var db = Database.Client()) Assert.Equal(10m, db.PlanTemplates.Single(p => p.Code == plan.Code).Commission);
+
+            PlanTemplateImportHelper.Update(Client, new List<PlanTemplates> { proposed }, "tester");
+
+            using (var db = Database.Client())
+            {
+                var stored = db.PlanTemplates.Single(p => p.Code == plan.Code);
+                Assert.Equal(49.50m, stored.Commission);
+                Assert.Equal("tester", stored.UpdatedBy);
+            }
+        }
+
+        [Fact]
         public void L31_PlanTemplateImport_validation_runs_before_import_and_names_the_short_row()
         {
-            // "NoSuchLogin" names no connection string: had the import started, it would fail on
-            // the database, not with the validation message.
-            var ex = Assert.Throws<ApplicationException>(() => ImportPool.PlanTemplateImport("NoSuchLogin", Data("PlanTemplateImport_MissingColumn.csv"), ColumnMappingPool.GetColumnMappingListOfPlanTemplateImport(), "tester", DateTime.Today));
+            string u = U();
+
+            var ex = Assert.Throws<ApplicationException>(() => ImportPool.PlanTemplateImport(Client, Copy("PlanTemplateImport_MissingColumn.csv", u), ColumnMappingPool.GetColumnMappingListOfPlanTemplateImport(), "tester", DateTime.Today));
 
             Assert.Equal("PlanTemplateImport_MissingColumn.csv</br>Row 3 some data missing.", ex.Message);
+            using (var db = Database.Client()) Assert.False(db.PlanTemplateImport.Any(r => r.CODE == "C100-" + u)); // nor the good row 2
         }
 
         [Fact]
@@ -184,6 +410,63 @@ namespace ValsaVex.Tests
             Assert.Equal("ATTRIBUTE3", result[0][1]);
             Assert.Equal("24", result[1][1]);
             Assert.Equal("0", result[2][1]);
+        }
+
+        // ---- L32 generic import into the client tables ----
+
+        [Fact]
+        public void L32_generic_import_refuses_a_short_row_then_writes_items_and_their_lookups()
+        {
+            SeedAccTypeListReportFields();
+            string u = U(), path = Copy("AccTypeListImport.csv", u);
+
+            var ex = Assert.Throws<ApplicationException>(() => ImportHelper.ValidateData((int)TableNames.AccTypeList, Copy("AccTypeListImport_MissingColumn.csv", u)));
+            Assert.Equal("Row:3 missed some data", ex.Message);
+
+            ImportHelper.ValidateData((int)TableNames.AccTypeList, path);
+            ImportHelper.ImportData((int)TableNames.AccTypeList, path);
+
+            using (var db = Database.Client())
+            {
+                var charger = db.AccTypeLists.Single(a => a.AccBarcode == "93000028" + u);
+                Assert.Equal("Charger, USB-C " + u, charger.Type);
+                Assert.Equal(29.00m, charger.AccSalePrice);
+                Assert.Equal("Acc " + u, charger.Cat0);
+                Assert.Equal("Acme Supplies " + u, charger.SupName);
+                Assert.Equal("CHARGERS" + u, charger.ProdGroupId);
+                Assert.Equal(DateTime.Today, charger.LastModified);
+                Assert.Equal(1, db.AccCat0.Count(c => c.Description == "Acc " + u));
+                Assert.Equal(1, db.Suppliers.Count(s => s.Name == "Acme Supplies " + u));
+                Assert.Equal("Acc " + u, db.RefProductGroups.Single(g => g.ProdGroup == "CASES" + u).Cat0);
+                Assert.Equal(db.BranchProfiles.Count(), db.AccTypeProfiles.Count(p => p.AccType == "Phone Case " + u));
+            }
+        }
+
+        /// <summary>
+        /// The column list of the AccTypeList import (ReportFields rows of table 1 in the central
+        /// database), as the site's set-up holds it: file header, entity field and type.
+        /// </summary>
+        private static void SeedAccTypeListReportFields()
+        {
+            using (var db = Database.Central())
+            {
+                if (db.ReportFields.Any(f => f.TableID == (int)TableNames.AccTypeList)) return;
+                var fields = new[]
+                {
+                    new object[] { "AccBarcode", "Barcode", "string", true, true },
+                    new object[] { "Type", "Item Type", "string", true, false },
+                    new object[] { "AccSalePrice", "Sale Price", "decimal", false, false },
+                    new object[] { "Cat0", "Category", "string", false, false },
+                    new object[] { "SupName", "Supplier", "string", false, false },
+                    new object[] { "ProdGroupId", "Product Group", "string", false, false },
+                };
+                int id = db.ReportFields.Select(f => (int?)f.ID).Max() ?? 0;
+                foreach (var f in fields)
+                {
+                    db.ExecuteCommand("INSERT INTO ReportFields (ID, TableID, FieldName, FriendlyName, FieldType, IsMandatory, IsPrimaryKey, IsUnique) VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7})",
+                        ++id, (int)TableNames.AccTypeList, f[0], f[1], f[2], f[3], f[4], false);
+                }
+            }
         }
     }
 }

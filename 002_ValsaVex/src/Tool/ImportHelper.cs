@@ -59,6 +59,7 @@ namespace ValsaVex.Tool
                     {
                         var newItem = new ValsaVex.Maintenance.Data.AccCat0();
                         newItem.DateCreated = DateTime.Now;
+                        newItem.ModifiedDate = DateTime.Now;
                         newItem.Description = item.Trim();
                         a.AccCat0.InsertOnSubmit(newItem);
                     }
@@ -148,6 +149,7 @@ namespace ValsaVex.Tool
                         info.ProdGroup = item.Key.Trim();
                         info.Cat0 = item.Value.Trim();
                         info.GST = 10;
+                        info.CreatedDate = info.ModifiedDate = DateTime.Now;
                         a.RefProductGroups.InsertOnSubmit(info);
                     }
                 }
