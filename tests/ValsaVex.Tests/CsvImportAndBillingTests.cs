@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using ValsaVex.Db;
 using ValsaVex.Maintenance.Data;
@@ -59,7 +60,9 @@ namespace ValsaVex.Tests
         /// The SMTP stand-in (stubs/SmtpCatcher) on a free loopback port, named in mailSettings.config
         /// beside the test assembly's config, as the site's mail settings name its server (Mono's
         /// SmtpClient ignores a pickup folder). Messages land in $VALSAVEX_MAIL_DIR (or a temp
-        /// folder); Dispose stops it and puts the settings back.
+        /// folder); Dispose stops it and puts the settings back. Mono's RefreshSection does not read
+        /// a changed configSource file again, so the settings are reloaded through a fresh client
+        /// configuration system (as Database keeps one).
         /// </summary>
         private sealed class MailCatcher : IDisposable
         {
@@ -82,6 +85,14 @@ namespace ValsaVex.Tests
                 process.StandardOutput.ReadLine(); // listening
                 settings = File.Exists(config) ? File.ReadAllText(config) : null;
                 File.WriteAllText(config, string.Format("<smtp deliveryMethod=\"Network\"><network host=\"127.0.0.1\" port=\"{0}\" /></smtp>", port));
+                Reload();
+            }
+
+            private static void Reload()
+            {
+                var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+                var client = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem");
+                if (field != null && client != null) field.SetValue(null, Activator.CreateInstance(client, true));
                 ConfigurationManager.RefreshSection("system.net/mailSettings/smtp");
             }
 
@@ -96,7 +107,7 @@ namespace ValsaVex.Tests
                 process.Kill();
                 process.WaitForExit();
                 if (settings != null) File.WriteAllText(config, settings);
-                ConfigurationManager.RefreshSection("system.net/mailSettings/smtp");
+                Reload();
             }
         }
 

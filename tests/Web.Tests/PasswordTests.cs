@@ -6,7 +6,6 @@ using TimesheetAppForm.Controllers;
 using TimesheetAppForm.Models.UserManagement.Model;
 using ValsaVex.Data;
 using ValsaVex.Db;
-using ValsaVex.Publicmodels.PublicModelInformation;
 using ValsaVex.Security.Data;
 using ValsaVex.Tests;
 using ValsaVex.Tool.UserAccountManagement;
@@ -153,15 +152,23 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W10_AppUsersResetLink_OpensTheForm_AndStoresTheNewPassword_Once()
+        public void W10_AppUsersResetMail_LinksToTheForm_ThatStoresTheNewPassword_Once()
         {
             string email;
             string userId = NewUser(out email);
-            // the token that SecurityDataManager.RequestUserPasswordResetEmailbyUserrecordnumber mails
-            string token = new UserAccountManager().IOSAppUserPasswordRequest(
-                new UserDetails() { UserName = userId, FirstName = "Fn" + userId, SurName = "Sur", Email = email }, Company);
-            string link = string.Format(ValsaVex.Tool.GlobalAppSettings.GlobalAppSettings.IOSApplicationhelpPasswordResetLink, token);
-            Assert.EndsWith("/UserManagement/UserRequestForPasswordChange?requestToken=" + token, link);
+            int record;
+            using (var client = ValsaVex.Tests.Database.Client())
+            {
+                record = client.Usrs.Single(x => x.UId == userId).Id;
+            }
+            // the site's images/ go into the mail (HostingEnvironment.MapPath)
+            Assert.Equal(ValsaVex.Tool.GlobalEnumeration.IOSUserPasswordOperation.OperationSuccessfull,
+                Site.Hosted(() => new ValsaVex.Security.SecurityDataManager().RequestUserPasswordResetEmailbyUserrecordnumber(record, email)));
+            string mail = Regex.Replace(Regex.Replace(Mail.To(email).Last(), "=\r?\n", ""), "=([0-9A-F]{2})", // quoted-printable
+                m => ((char)Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
+            var link = Regex.Match(mail, "href=\"[^\"]*/UserManagement/UserRequestForPasswordChange\\?requestToken=([0-9a-f-]{36})\"");
+            Assert.True(link.Success);
+            string token = link.Groups[1].Value;
 
             var controller = Site.Prepare(new UserManagementController(), "UserRequestForPasswordChange");
             var form = (IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(token, true)).Model;

@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using System.Configuration;
+using System.IO;
 using System.Reflection;
 using System.Web;
+using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
 
@@ -27,6 +29,31 @@ namespace Web.Tests
             controller.ControllerContext = new ControllerContext(context, routeData, controller);
             controller.Url = new SiteUrlHelper(new RequestContext(context, routeData));
             return controller;
+        }
+
+        /// <summary>
+        /// Runs library code that maps "~/" paths (HostingEnvironment.MapPath) as inside the site. Mono's MapPath
+        /// maps through HttpContext.Current's request, and that through the AppDomain data by which an ASP.NET host
+        /// names its application (".appVPath", ".appPath"; HttpRuntime reads them on every use). For the call they
+        /// name the site folder at "/" and HttpContext.Current is a request of it; afterwards the tests are outside
+        /// a host again.
+        /// </summary>
+        public static T Hosted<T>(Func<T> call)
+        {
+            AppDomain domain = AppDomain.CurrentDomain;
+            domain.SetData(".appVPath", "/");
+            domain.SetData(".appPath", Path.Combine(ValsaVex.Tests.Database.RepoRoot, "001_TimesheetAppForm", "src", "TimesheetAppForm") + Path.DirectorySeparatorChar);
+            try
+            {
+                HttpContext.Current = new HttpContext(new SimpleWorkerRequest("", "", TextWriter.Null));
+                return call();
+            }
+            finally
+            {
+                HttpContext.Current = null;
+                domain.SetData(".appVPath", null);
+                domain.SetData(".appPath", null);
+            }
         }
 
         private static bool configKept;
