@@ -2678,7 +2678,7 @@ namespace ValsaVex.Tool
                 if (visitedOnce) { body.AppendLine("</table></br>"); }
             }
 
-            if (_notifyObject._refnewcarriernetworkadded.Count() > 0)
+            if (_notifyObject._refnewcarrieradded.Count() > 0)
             {
                 var _refPlantemplates = _notifyObject._refnewcarrieradded;
                 visitedOnce = _refPlantemplates.Count > 0;
