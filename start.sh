@@ -146,9 +146,8 @@ cat > "$site/appSettings.run.config" <<EOF
 </appSettings>
 EOF
 
-# --- HOOK: schema creation. Create the PSUsers schema in the stand-in here (step written separately).
-
-# --- client activation: its folders, the blank template database, this run's server rows
+# --- the databases (PSUsers and the blank client template, by DbSetup, when missing), the folders of
+#     client activation and this run's server rows
 "$root/002_ValsaVex/ConfigureClient/prepare-run.sh" "$run" "$site" "$sql_port" "$port" > "$run/prepare-run.log" 2>&1 \
     || echo "start.sh: preparing client activation failed, account activation will not work (log: $run/prepare-run.log)" >&2
 

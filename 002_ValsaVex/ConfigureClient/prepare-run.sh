@@ -1,6 +1,7 @@
 #!/bin/bash
-# Prepares this machine for client activation (MakeClientTask -> ConfigureClient.exe); called by start.sh
-# once the central database exists in the SQL Server stand-in.
+# Prepares this machine for the site and client activation (MakeClientTask -> ConfigureClient.exe);
+# called by start.sh once the SQL Server stand-in listens:
+#   - the central database PSUsers (DbSetup, when missing);
 #   - the folders and files ConfigureClient's settings name (start.sh writes the settings):
 #     RUN/sqlbackup (BLANK_DB_CREATE_BAK_LOCATION), RUN/sqltemp (the servers' temp folder),
 #     RUN/clients with blank.zip (NETWORK_DIRECTORY: each client gets a copy of its folder);
@@ -30,7 +31,7 @@ for f in connectionStrings.config appSettings.run.config mailSettings.config; do
 done
 
 cs="Data Source=127.0.0.1,$sql_port;User ID=sa;Password=sa;Encrypt=false;ConnectRetryCount=0"
-# (DbSetup leaves a database that exists as it is: the schema step may have made PSUsers already)
+# (DbSetup leaves a database that exists as it is)
 mono "$here/../DbSetup/bin/DbSetup.exe" "$cs;Initial Catalog=PSUsers" $(ls "$src/Db/Schema/"*.sql | sort)
 mono "$here/../DbSetup/bin/DbSetup.exe" "$cs;Initial Catalog=ValsaVexBlank" $(ls "$src/Db/Schema/"*.sql | grep -v '/seed-' | sort)
 
