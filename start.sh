@@ -69,6 +69,12 @@ if [ -x "$root/stubs/patch-system-transactions.sh" ]; then
     export MONO_GAC_PREFIX="$run/gac${MONO_GAC_PREFIX:+:$MONO_GAC_PREFIX}"
 fi
 
+# The Windows time-zone id the code names (TimezoneService: "AUS Eastern Standard Time") added to a copy
+# of this machine's tz database; Mono reads the zones from TZDIR.
+mkdir -p "$run/zoneinfo"; ln -sfn /usr/share/zoneinfo/* "$run/zoneinfo/"
+ln -sfn /usr/share/zoneinfo/Australia/Melbourne "$run/zoneinfo/AUS Eastern Standard Time"
+export TZDIR="$run/zoneinfo"
+
 # --- SQL Server stand-in
 sql_port=$(free_port)
 if [ -d "$standin" ]; then

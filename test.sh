@@ -18,6 +18,12 @@ for p in tests/*/*.csproj; do build "$p"; done
 stubs/patch-system-transactions.sh "$run/gac" || exit 1
 export MONO_GAC_PREFIX="$run/gac"
 
+# The Windows time-zone id the code names (TimezoneService: "AUS Eastern Standard Time") added to a copy
+# of this machine's tz database; Mono reads the zones from TZDIR.
+mkdir -p "$run/zoneinfo"; ln -sfn /usr/share/zoneinfo/* "$run/zoneinfo/"
+ln -sfn /usr/share/zoneinfo/Australia/Melbourne "$run/zoneinfo/AUS Eastern Standard Time"
+export TZDIR="$run/zoneinfo"
+
 port=$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
 dotnet stubs/TdsStandin/bin/TdsStandin.dll "$port" "$run/data" > "$run/tds-standin.log" 2>&1 &
 standin=$!

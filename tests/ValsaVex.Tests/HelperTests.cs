@@ -259,8 +259,20 @@ namespace ValsaVex.Tests
             Assert.InRange((DateTimeOffset.UtcNow - now).TotalSeconds, 0, 5);
         }
 
-        // H12: FindDiffInHoursWithMelbourne and MelbourneTimezone use the Windows id
-        // "AUS Eastern Standard Time", which Mono on Linux does not know; only the listing runs here.
+        // H12: MelbourneTimezone uses the Windows id "AUS Eastern Standard Time", which test.sh adds to
+        // the tz database Mono reads (TZDIR).
+        [Fact]
+        public void TimezoneService_GivesTheHoursAheadOfMelbourne()
+        {
+            var now = DateTimeOffset.UtcNow;
+            var perth = TimeZoneInfo.FindSystemTimeZoneById("Australia/Perth").GetUtcOffset(now);
+            var melbourne = TimeZoneInfo.FindSystemTimeZoneById("Australia/Melbourne").GetUtcOffset(now);
+            Assert.Equal(perth - melbourne, TimezoneService.FindDiffInHoursWithMelbourne("Australia/Perth"));
+            Assert.Equal(TimeSpan.Zero, TimezoneService.FindDiffInHoursWithMelbourne(TimezoneService.MelbourneTimeZoneId));
+            Assert.Equal(TimeSpan.FromHours(10), TimezoneService.MelbourneTimezone.BaseUtcOffset);
+            Assert.Throws<TimeZoneNotFoundException>(() => TimezoneService.FindDiffInHoursWithMelbourne("Nowhere/Else"));
+        }
+
         [Fact]
         public void TimezoneService_ListsTheSystemTimeZones()
         {
