@@ -36,13 +36,16 @@ namespace Web.Tests
         /// maps through HttpContext.Current's request, and that through the AppDomain data by which an ASP.NET host
         /// names its application (".appVPath", ".appPath"; HttpRuntime reads them on every use). For the call they
         /// name the site folder at "/" and HttpContext.Current is a request of it; afterwards the tests are outside
-        /// a host again.
+        /// a host again. HttpContext.GetGlobalResourceObject reads the site's App_GlobalResources assembly, which
+        /// the host keeps in HttpContext.AppGlobalResourcesAssembly once it has built it.
         /// </summary>
         public static T Hosted<T>(Func<T> call)
         {
             AppDomain domain = AppDomain.CurrentDomain;
             domain.SetData(".appVPath", "/");
             domain.SetData(".appPath", Path.Combine(ValsaVex.Tests.Database.RepoRoot, "001_TimesheetAppForm", "src", "TimesheetAppForm") + Path.DirectorySeparatorChar);
+            FieldInfo globalResources = typeof(HttpContext).GetField("AppGlobalResourcesAssembly", BindingFlags.NonPublic | BindingFlags.Static);
+            globalResources.SetValue(null, Assembly.Load("App_GlobalResources"));
             try
             {
                 HttpContext.Current = new HttpContext(new SimpleWorkerRequest("", "", TextWriter.Null));
@@ -51,6 +54,7 @@ namespace Web.Tests
             finally
             {
                 HttpContext.Current = null;
+                globalResources.SetValue(null, null);
                 domain.SetData(".appVPath", null);
                 domain.SetData(".appPath", null);
             }
