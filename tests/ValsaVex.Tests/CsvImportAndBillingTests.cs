@@ -56,61 +56,6 @@ namespace ValsaVex.Tests
             return Path.Combine(dir, name);
         }
 
-        /// <summary>
-        /// The SMTP stand-in (stubs/SmtpCatcher) on a free loopback port, named in mailSettings.config
-        /// beside the test assembly's config, as the site's mail settings name its server (Mono's
-        /// SmtpClient ignores a pickup folder). Messages land in $VALSAVEX_MAIL_DIR (or a temp
-        /// folder); Dispose stops it and puts the settings back. Mono's RefreshSection does not read
-        /// a changed configSource file again, so the settings are reloaded through a fresh client
-        /// configuration system (as Database keeps one).
-        /// </summary>
-        private sealed class MailCatcher : IDisposable
-        {
-            private readonly Process process;
-            private readonly string config = Path.Combine(Path.GetDirectoryName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile), "mailSettings.config");
-            private readonly string settings;
-            public readonly string Dir;
-
-            public MailCatcher()
-            {
-                Dir = Environment.GetEnvironmentVariable("VALSAVEX_MAIL_DIR");
-                if (string.IsNullOrEmpty(Dir)) Dir = Path.Combine(Path.GetTempPath(), "valsavex-mail");
-                Directory.CreateDirectory(Dir);
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                string script = Path.Combine(Database.RepoRoot, "stubs", "SmtpCatcher", "smtp_catcher.py");
-                process = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}\" {1} \"{2}\"", script, port, Dir)) { UseShellExecute = false, RedirectStandardOutput = true });
-                process.StandardOutput.ReadLine(); // listening
-                settings = File.Exists(config) ? File.ReadAllText(config) : null;
-                File.WriteAllText(config, string.Format("<smtp deliveryMethod=\"Network\"><network host=\"127.0.0.1\" port=\"{0}\" /></smtp>", port));
-                Reload();
-            }
-
-            private static void Reload()
-            {
-                var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-                var client = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem");
-                if (field != null && client != null) field.SetValue(null, Activator.CreateInstance(client, true));
-                ConfigurationManager.RefreshSection("system.net/mailSettings/smtp");
-            }
-
-            /// <summary>The texts of the messages received that contain the text.</summary>
-            public string[] With(string text)
-            {
-                return Directory.GetFiles(Dir, "*.eml").Select(File.ReadAllText).Where(m => m.Contains(text)).ToArray();
-            }
-
-            public void Dispose()
-            {
-                process.Kill();
-                process.WaitForExit();
-                if (settings != null) File.WriteAllText(config, settings);
-                Reload();
-            }
-        }
-
         /// <summary>The billing helpers delete their input, so each test works on a copy.</summary>
         private static string CopyOf(string name)
         {
@@ -273,12 +218,10 @@ namespace ValsaVex.Tests
             var phones = VodafonePlanTemplateHelper.ImportPhoneMatrixTemplate(Copy("VodafonePhoneMatrix.csv", u), Client, note);
             Assert.True(VodafonePlanTemplateHelper.ImportPhoneMatrixCreateRelationShips(phones, Client, note));
             string summary;
-            using (var mail = new MailCatcher())
-            {
-                VodafonePlanTemplateHelper.CreatePlanTemplatePhoneAndTemplate(Copy("VodafoneProductPlanCode.csv", u), Client);
-                VodafonePlanTemplateHelper.ProcessRebateSystem(Copy("VodafoneRebate.csv", u), Client);
-                summary = mail.With("PX64-" + u).Single(m => m.Contains("Rebate File Upload Summary"));
-            }
+            Mail.EnsureStarted();
+            VodafonePlanTemplateHelper.CreatePlanTemplatePhoneAndTemplate(Copy("VodafoneProductPlanCode.csv", u), Client);
+            VodafonePlanTemplateHelper.ProcessRebateSystem(Copy("VodafoneRebate.csv", u), Client);
+            summary = Directory.GetFiles(Mail.Dir, "*.eml").Select(File.ReadAllText).Single(m => m.Contains("PX64-" + u) && m.Contains("Rebate File Upload Summary"));
 
             using (var db = Database.Client())
             {

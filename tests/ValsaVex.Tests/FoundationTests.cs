@@ -475,56 +475,21 @@ namespace ValsaVex.Tests
         [Fact]
         public void L51_email_is_delivered_to_the_exchange_server()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "mail-" + Tag(8));
-            Directory.CreateDirectory(dir);
-            Process catcher = StartSmtpCatcher(dir);
-            try
-            {
-                string tag = Tag(10);
-                var mail = new Email(GlobalAppSettings.SmtpEmailServerAddress, "sender@localhost", "Sender") { Subject = "s" + tag, Body = "body " + tag };
-                mail.Send("to@localhost", "cc@localhost");
-                var tyro = new EmailHelper(GlobalAppSettings.SmtpEmailServerAddress) { Subject = "tyro " + tag, Body = "tyro" };
-                tyro.SendTyroActivities("ops@localhost");
+            Mail.EnsureStarted();
+            string tag = Tag(10);
+            var mail = new Email(GlobalAppSettings.SmtpEmailServerAddress, "sender@localhost", "Sender") { Subject = "s" + tag, Body = "body " + tag };
+            mail.Send("to@localhost", "cc@localhost");
+            var tyro = new EmailHelper(GlobalAppSettings.SmtpEmailServerAddress) { Subject = "tyro " + tag, Body = "tyro" };
+            tyro.SendTyroActivities("ops@localhost");
 
-                var texts = Directory.GetFiles(dir, "*.eml").OrderBy(f => f, StringComparer.Ordinal).Select(File.ReadAllText).ToList();
-                Assert.Equal(2, texts.Count);
-                Assert.StartsWith("X-Envelope-To: to@localhost, cc@localhost", texts[0]);
-                Assert.Contains("body " + tag, texts[0]);
-                Assert.Matches("From: \"?Sender\"? <sender@localhost>", texts[0]);
-                Assert.StartsWith("X-Envelope-To: ops@localhost", texts[1]);
-                Assert.Contains("From: " + GlobalAppSettings.GlobalSenderEmailAddress, texts[1]);
-                Assert.Throws<ArgumentException>(() => new Email("", "sender@localhost"));
-                Assert.Throws<ArgumentException>(() => mail.Send(""));
-            }
-            finally
-            {
-                catcher.Kill();
-                catcher.WaitForExit();
-                Directory.Delete(dir, true);
-            }
-        }
-
-        /// <summary>
-        /// The SMTP stand-in (stubs/SmtpCatcher) on a free loopback port; mailSettings.config beside
-        /// the test assembly's config gives SmtpClient that port, as the site's mail settings do.
-        /// </summary>
-        private static Process StartSmtpCatcher(string dir)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string script = Path.Combine(Database.RepoRoot, "stubs", "SmtpCatcher", "smtp_catcher.py");
-            var process = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}\" {1} \"{2}\"", script, port, dir))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
-            process.StandardOutput.ReadLine();
-            string config = Path.Combine(Path.GetDirectoryName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile), "mailSettings.config");
-            File.WriteAllText(config, string.Format("<smtp deliveryMethod=\"Network\"><network host=\"127.0.0.1\" port=\"{0}\" /></smtp>", port));
-            ConfigurationManager.RefreshSection("system.net/mailSettings/smtp");
-            return process;
+            string sent = Mail.To("to@localhost").Single(t => t.Contains("body " + tag));
+            Assert.StartsWith("X-Envelope-To: to@localhost, cc@localhost", sent);
+            Assert.Matches("From: \"?Sender\"? <sender@localhost>", sent);
+            string activities = Mail.To("ops@localhost").Single(t => t.Contains("tyro " + tag));
+            Assert.StartsWith("X-Envelope-To: ops@localhost", activities);
+            Assert.Contains("From: " + GlobalAppSettings.GlobalSenderEmailAddress, activities);
+            Assert.Throws<ArgumentException>(() => new Email("", "sender@localhost"));
+            Assert.Throws<ArgumentException>(() => mail.Send(""));
         }
 
         // L53: UrlBuilder edits the page and the query string of a URL.

@@ -8,6 +8,7 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
+using ValsaVex.Tests;
 
 namespace Web.Tests
 {
