@@ -1,16 +1,20 @@
 using System;
 using System.Linq;
 using ValsaVex.Accounts;
+using ValsaVex.CardFile;
 using ValsaVex.Data;
+using ValsaVex.Purchasing;
+using ValsaVex.Purchasing.Data;
 using ValsaVex.Sales;
 using ValsaVex.Sales.Data;
+using ValsaVex.Security;
 using Xunit;
 
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L8 (JOBS.md): an accounting-export batch of a branch group's sales and its extract status,
-    /// through SaleInvoiceList, SummaryHelper and SaleSummary against the SQL Server stand-in.
+    /// L8 (JOBS.md): accounting-export batches of a branch group's sales (and their extract status)
+    /// and purchases, through SaleInvoiceList, PurchaseInvoiceList and the summaries against the stand-in.
     /// </summary>
     public class AccountingExportTests
     {
@@ -68,6 +72,23 @@ namespace ValsaVex.Tests
             {
                 Assert.All(db.SaleDetails.Where(d => d.Invoice == number).ToList(), d => Assert.Equal((int)ExtractStatus.Extracted, d.SaleExtractStatus));
             }
+        }
+
+        [Fact]
+        public void L8_purchase_batch_bills_the_suppliers_master()
+        {
+            var u = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var location = Stage.Branch("PB" + u, b => b.XeroGroupName = "G" + u).Name;
+            var day = new DateTime(2021, 9, 2);
+            new CustomerRelationManager(User.CreateSystemUser(), "Card File").AddSupplier(CustomerTests.NewSupplier("Bolt North " + u, "Trade", null, "Bolt Distributors " + u));
+            using (var db = Database.Client())
+            {
+                db.StockMovementAudits.InsertOnSubmit(new StockMovementAudits { Branch = location, PurDate = day, MovDate = day, SupplierId = "Bolt North " + u, SupplierInv = "INV" + u, AccBarcode = "BN" + u, AccType = "Bolt", PriceCost = 20m, Gst = 10m, IsMovExtracted = (int)ExtractStatus.Awaiting });
+                db.SubmitChanges();
+            }
+
+            var purchases = new PurchaseInvoiceList().GetAllByAccountingGroupNameDateRangeAndExtractionStatus("G" + u, day, day, ExtractStatus.Awaiting, false);
+            Assert.Equal("Bolt Distributors " + u, new PurchaseSummary(purchases).ToList().Single().Contact.Name);
         }
     }
 }

@@ -59,6 +59,10 @@ namespace ValsaVex.Tests
             Assert.Null(Crm().SearchCustomerId(id));
             Assert.Null(crm.SeachCustomerWithPaging("nobody" + u).Data);
             Assert.Throws<ArgumentException>(() => crm.AddCustomer("", "x", "", "", null));
+
+            // The card file's own add, with a name or with a company name only.
+            Assert.Equal("Hopper", Crm().SearchCustomerId(new ContactList().AddCustomer("Grace" + u, "Hopper")).Surname);
+            Assert.Equal("Hopper Co" + u, Crm().SearchCustomerId(new ContactList().AddCustomer(null, null, "Hopper Co" + u)).CoName);
         }
 
         [Fact]
@@ -111,7 +115,7 @@ namespace ValsaVex.Tests
             Assert.Throws<CpException>(() => crm.UpdateLoyaltyReward(int.MaxValue, rewarding, 1m));
         }
 
-        private static Supplier NewSupplier(string name, string type, SettlementOptions settlement = null, string master = "")
+        internal static Supplier NewSupplier(string name, string type, SettlementOptions settlement = null, string master = "")
         {
             return new Supplier { Name = name, Type = type, Address = "1 Road", Suburb = "Town", PostalCode = "2000", ContactName = "Sam", PhoneNo = "0200", FaxNo = "", EmailAddress = "", AccountName = "ACC", MasterSupplierName = master, SettlementOption = settlement };
         }
@@ -159,7 +163,9 @@ namespace ValsaVex.Tests
             Assert.Equal("Child2" + u, Crm().SearchSupplierBySupplierNumber(child).Name);
             Assert.Equal(7, Crm().GetSupplierSettlement("Child2" + u).Days);
 
-            Assert.Equal(2, Crm().DeleteSuppliers(new[] { master, child }));
+            Assert.True(Crm().DeleteSuppliers("Child2" + u));
+            Assert.Null(Crm().SearchSupplierBySupplierNumber(child));
+            Assert.Equal(1, Crm().DeleteSuppliers(new[] { master, child }));
             Assert.Null(Crm().SearchSupplierBySupplierNumber(master));
         }
     }

@@ -222,6 +222,16 @@ namespace ValsaVex.Tests
             var receipts = client.GetReceipts(invoice);
             Assert.Equal(new[] { okLine, slowLine }.OrderBy(x => x), receipts.Select(r => r.SaleDetailsCode).OrderBy(x => x));
             Assert.Contains(receipts.Single(r => r.SaleDetailsCode == okLine).CustomerLines, l => l.StartsWith("PIN: "));
+
+            // A refund invoice cancels the activated top-up; run again, the host's refusal is reported for the line.
+            using (var ctx = Database.Client())
+            {
+                ctx.SaleControls.InsertOnSubmit(new SaleControl { Invoice = invoice + 1, SaleDate = DateTime.Today, SaleLocation = code, SalesRep = "rep", CreatedBy = "test", ModifiedDateUTC = DateTimeOffset.UtcNow });
+                ctx.SaleDetails.InsertOnSubmit(new SaleDetails { Invoice = invoice + 1, BranchCode = (short)branch.Id, AccBarcode = "TOPUP10", AccDesc = "Top-up 10", SalePrice = -10m, RfndCode = okLine, ModifiedDateUTC = DateTimeOffset.UtcNow, SalesubDetails = new EntitySet<SalesSubDetails>(), MeasuredQty = 1, IsDocketPrinted = false });
+                ctx.SubmitChanges();
+            }
+            Assert.Equal("", client.Process(invoice + 1, Stage.Session()));
+            Assert.Contains("Top-up 10 cancellation failed.<br>Transaction already cancelled", client.Process(invoice + 1, Stage.Session()));
         }
     }
 

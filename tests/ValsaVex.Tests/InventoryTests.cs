@@ -92,6 +92,13 @@ namespace ValsaVex.Tests
 
             Assert.Equal(12m, Stored("B" + a).AccSalePrice);
             Assert.Equal(10m, Stored("B" + b).AccSalePrice);
+
+            // The update resets the product's own profile per branch; it adds none.
+            newer.LastModified = DateTime.Now.AddMinutes(10);
+            Assert.True(new InventoryDataManager("tester").CatalogueListForUpdate(new List<AccTypeList> { newer }));
+            using (var db = Database.Client())
+                Assert.All(db.AccTypeProfiles.Where(p => p.AccType == "Prod " + a).GroupBy(p => p.BranchProfileID).ToList(), g => Assert.Single(g));
+            Assert.Equal(1, new InventoryDataManager().GetCatalogueProfileByBranchCodeandTypeName(branchProfileId.ToString(), "Prod " + a).MinStock);
         }
 
         [Fact]
@@ -204,6 +211,8 @@ namespace ValsaVex.Tests
             var counts = Assert.Single(new ProductManager("tester").GetProductStockCountByBarcode("B" + t, branch));
             Assert.Equal(1, counts.TotalStockCount);
             Assert.Equal(2, counts.ReservedQuantity);
+            Assert.Equal(10m, counts.SalePrice);
+            Assert.Equal(4m, counts.PurchasePrice);
             // Only unreserved stock at the branch is offered for a new reservation.
             Assert.Single(new InventoryDataManager().getProductInfromationCountByBarcode("B" + t, 5, branch));
 
@@ -231,6 +240,14 @@ namespace ValsaVex.Tests
             Assert.True(pm.Bundle(new List<Product> { bundle }, new List<Product> { p2 }));
             Assert.Equal(p2.Id, Assert.Single(new BundleProductList().GetBundleProductsById(bundle.Id)).Id);
             Assert.Empty(new BundleProductList().GetAllByProducts(new[] { p1 }));
+
+            // Removing a product from one bundle leaves it in the others, and the manager goes on working.
+            var plus = AddProduct(NewProduct("P" + t));
+            Assert.True(pm.AddBundleProducts(new List<Product> { plus }, new List<Product> { p1, p2 }));
+            Assert.True(pm.DeleteBundleProducts(new List<Product> { plus }, new List<Product> { p2 }));
+            Assert.Equal(bundle.Id, Assert.Single(new BundleProductList().GetAllByProducts(new[] { p2 })).Id);
+            Assert.Equal(plus.Id, Assert.Single(new BundleProductList().GetAllByProducts(new[] { p1 })).Id);
+            Assert.True(pm.AddBundleProducts(new List<Product> { plus }, new List<Product> { p2 }));
 
             Assert.True(new InventoryDataManager("tester").DeleteBundles(new List<Product> { bundle }));
             Assert.Empty(new BundleProductList().GetBundleProductsById(bundle.Id));

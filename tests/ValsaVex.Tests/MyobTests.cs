@@ -5,6 +5,7 @@ using MYOB.AccountRight.SDK;
 using MYOB.AccountRight.SDK.Contracts;
 using MYOB.AccountRight.SDK.Contracts.Version2.GeneralLedger;
 using MYOB.AccountRight.SDK.Services.GeneralLedger;
+using MYOB.AccountRight.SDK.Services.Purchase;
 using MYOB.AccountRight.SDK.Services.Sale;
 using ValsaVex.Accounts;
 using ValsaVex.Accounts.Data;
@@ -81,9 +82,9 @@ namespace ValsaVex.Tests
             }, group);
         }
 
-        private Sales.Invoice Invoice(decimal price)
+        private Sales.Invoice Invoice(decimal price, string contact = "Walk-in")
         {
-            var invoice = new Sales.Invoice { Number = "S" + new Random().Next(1000000, 9999999), DatedOn = DateTime.Today, Contact = new CardFile.Contact { Name = "Walk-in" } };
+            var invoice = new Sales.Invoice { Number = "S" + new Random().Next(1000000, 9999999), DatedOn = DateTime.Today, Contact = new CardFile.Contact { Name = contact } };
             invoice.Details.Add(new Sales.InvoiceDetail("Phone case", price, taxPercentage: 10, purchasePrice: price / 2) { AccountReference = "Accessories" });
             invoice.Details.Add(new Sales.InvoiceDetail("Phone case", price, taxPercentage: 10, purchasePrice: price / 2) { AccountReference = "Accessories" });
             return invoice;
@@ -137,6 +138,29 @@ namespace ValsaVex.Tests
             Assert.Empty(errors);
             stored = new ServiceInvoiceService(ServiceHelper.APIConfiguration).GetRange(file, "$filter = Number eq '" + sale.Number + "'", login).Items.Single();
             Assert.Equal(10m, stored.BalanceDueAmount);
+
+            // Two sales to one walk-in name with a space share the default card it was stored under.
+            var counter = new[] { Invoice(15m, "Counter Sale"), Invoice(12m, "Counter Sale") };
+            Assert.Equal(counter, helper.IntegrateSales(counter, out errors).ToArray());
+            Assert.Empty(errors);
+            foreach (var c in counter)
+                Assert.Equal("DEF-CounterSale", new ServiceInvoiceService(ServiceHelper.APIConfiguration).GetRange(file, "$filter = Number eq '" + c.Number + "'", login).Items.Single().Customer.DisplayID);
+        }
+
+        [Fact]
+        public void L13_PurchaseFromAnUnknownSupplierIsBilledToItsDefaultCard()
+        {
+            LinkGroup();
+            var helper = new IntegrationHelper();
+            helper.Initalise(group);
+            var purchase = Invoice(33m, "Coastal Wholesale");
+            purchase.Contact = new CardFile.Supplier { Name = "Coastal Wholesale" };
+            List<string> errors;
+
+            Assert.Single(helper.IntegratePurchases(new[] { purchase }, out errors));
+            Assert.Empty(errors);
+            var bill = new ServiceBillService(ServiceHelper.APIConfiguration).GetRange(file, "$filter = SupplierInvoiceNumber eq '" + purchase.Number + "'", login).Items.Single();
+            Assert.Equal("DEF-CoastalWhol", bill.Supplier.DisplayID);
         }
 
         [Fact]

@@ -130,6 +130,14 @@ namespace ValsaVex.Tests
             Assert.Equal(added.Code, entity.Id);
             Assert.Equal(name, entity.Name);
             Assert.Equal(PayTypeGroup.OnAccount, entity.PayTypeGroup);
+
+            // SavePayType stores what the caller gave, and it is read back the same.
+            var voucher = new PayType { Name = "Gift Voucher" + name, OrderId = 7, BgColor = "Gold", PaymentGroup = "Vouchers", IsRefMandatory = true, SurchargeActive = true, SurchargeBarcode = "SUR", SurchargeType = SurchargeType.Percentage, SurchargeRate = 1.5, EFTPOSType = EFTPOSType.Integrated, PayTypeGroup = PayTypeGroup.EFTPOS };
+            new PaymentMaintenanceManager().SavePayType(voucher);
+            var saved = new PaymentMaintenanceManager().GetPayTypeByName(voucher.Name);
+            Assert.True(saved.Id > 0);
+            Assert.Equal(new object[] { voucher.Name, 7, "Gold", "Vouchers", true, true, "SUR", SurchargeType.Percentage, 1.5, EFTPOSType.Integrated, PayTypeGroup.EFTPOS },
+                new object[] { saved.Name, saved.OrderId, saved.BgColor, saved.PaymentGroup, saved.IsRefMandatory, saved.SurchargeActive, saved.SurchargeBarcode, saved.SurchargeType, saved.SurchargeRate, saved.EFTPOSType, saved.PayTypeGroup });
         }
 
         [Fact]

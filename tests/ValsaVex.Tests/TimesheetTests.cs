@@ -67,6 +67,7 @@ namespace ValsaVex.Tests
             Assert.Equal(170m, row.TotAmt);
             Assert.Equal("late left early", row.Notes);
             Assert.Equal(20m, mgr.PayRateByEmployeeNameAndCategory(emp, Ordinary).PayRate);
+            Assert.Equal(20m, Assert.Single(new TimeSheetDataManager().getEmployeePayRatesByEmployeeName(emp)).PayRate);
         }
 
         [Fact]

@@ -176,8 +176,10 @@ namespace ValsaVex.CardFile
                 Surname = lastName ?? string.Empty,
                 AccNumber = accountNumber,
                 CoName = companyName,
-                Notes = notes,
-                DateCreated = System.DateTime.Now
+                Notes = notes ?? string.Empty,
+                DateCreated = System.DateTime.Now,
+                ModifiedDate = System.DateTime.Now,
+                DateCreatedSecondary = System.DateTime.Now
             };
 
             CustomerRepository.Insert(dbCustomer);

@@ -1005,6 +1005,7 @@ namespace ValsaVex.CardFile
 
                 try
                 {
+                    dataContext.SubmitChanges();
                     scope.Complete();
                     return true;
 

@@ -411,8 +411,8 @@ namespace ValsaVex.Inventory
                         ProductCode = stokcountgroup.Key.SupProdCode,
                         SupplierName = stokcountgroup.Key.SupplierId,
                         Gst = stokcountgroup.Key.GST,
-                        SalePrice = stokcountgroup.Key.PriceCost,
-                        PurchasePrice = stokcountgroup.Key.PriceRrp,
+                        SalePrice = stokcountgroup.Key.PriceRrp,
+                        PurchasePrice = stokcountgroup.Key.PriceCost,
                         TotalStockCount = (listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode)).Where(i => i.ReservationNumber == null || i.ReservationNumber == string.Empty).Where(i => i.SalesRep.Trim() == branchname).Count(),
                         ReservedQuantity = (listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode)).Where(i => i.SalesRep.Trim() == branchname).Where(i => i.ReservationNumber != null).Count(),
                     }).OrderBy(m=>m.ProductName).ToList();

@@ -216,7 +216,7 @@ namespace ValsaVex.Inventory
                                 // Branches with a blank profile type are skipped.
                                 if (!(string.IsNullOrWhiteSpace(brancheId.ToString())) && (!string.IsNullOrWhiteSpace(branchtype)))
                                 {
-                                    var profileByBranch = GetCatalogueProfileByBranchCodeandTypeName(brancheId.ToString(), branchtype);
+                                    var profileByBranch = GetCatalogueProfileByBranchCodeandTypeName(brancheId.ToString(), cataloguetype);
                                     if (profileByBranch != null)
                                     {
                                         profileByBranch.MinStock =  1;
@@ -330,7 +330,7 @@ namespace ValsaVex.Inventory
                                         // The lookup queries the database and does not see
                                         // profiles queued earlier in this batch, so the same
                                         // branch and type can be queued twice.
-                                        var profileByBranch = GetCatalogueProfileByBranchCodeandTypeName(brancheId.ToString(), branchtype);
+                                        var profileByBranch = GetCatalogueProfileByBranchCodeandTypeName(brancheId.ToString(), cataloguetype);
                                         if (profileByBranch != null)
                                         {
                                             // An existing profile is reset to min 1 and max 5

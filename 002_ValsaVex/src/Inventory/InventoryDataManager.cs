@@ -91,23 +91,22 @@ namespace ValsaVex.Inventory
         }
 
         /// <summary>
-        /// Matches link rows by item id only and returns false when none match.
+        /// Matches link rows by bundle id and item id and returns false when none match.
         /// </summary>
         public bool DeleteBundleProducts(List<Product> bundles, List<Product> products)
         {
             var itemids = this.ExtractIds<AccTypeList>(products);
+            var bundleids = bundles.Select(b => b.Id).ToList();
+            var ctx = ClientContext;
 
-            using (var ctx = ClientContext)
-            {
-                var items = ctx.Bundles.Where(b => itemids.Contains(b.AccTypeListId)).ToList();
+            var items = ctx.Bundles.Where(b => bundleids.Contains(b.BundleAccTypeListId) && itemids.Contains(b.AccTypeListId)).ToList();
 
-                if (items.Count == 0)
-                    return false;
+            if (items.Count == 0)
+                return false;
 
-                ctx.GetTable(typeof(Bundle)).DeleteAllOnSubmit(items);
-                ctx.SubmitChanges();
-                return true;
-            }
+            ctx.GetTable(typeof(Bundle)).DeleteAllOnSubmit(items);
+            ctx.SubmitChanges();
+            return true;
         }
 
         /// <summary>

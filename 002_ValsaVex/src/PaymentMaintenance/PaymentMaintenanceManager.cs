@@ -77,8 +77,29 @@ namespace ValsaVex.PaymentMaintenance
         /// <returns></returns>
         private PayTypes EntityToData(PayType entityPayType)
         { 
-            // do not need to mapping
-            return new PayTypes();       
+            // The reverse of DataToEntity; the group's OnAccount and ZeroValue flags are stored as such.
+            PayTypes dataPayType = new PayTypes();
+            dataPayType.Code = entityPayType.Id;
+            dataPayType.PayType = entityPayType.Name;
+            dataPayType.CreditCardGroup = entityPayType.CreditCardGroup;
+            dataPayType.SeqNo = (byte)entityPayType.OrderId;
+            dataPayType.BigSize = entityPayType.BigSize;
+            dataPayType.BgColor = entityPayType.BgColor;
+            dataPayType.IsRefMandatory = entityPayType.IsRefMandatory;
+            dataPayType.PaymentGroup = entityPayType.PaymentGroup;
+
+            dataPayType.SurchargeActive = entityPayType.SurchargeActive;
+            dataPayType.SurchargeBarcode = entityPayType.SurchargeBarcode;
+            dataPayType.SurchargeType = entityPayType.SurchargeType.ToString();
+            dataPayType.SurchargeRate = (decimal)entityPayType.SurchargeRate;
+            dataPayType.Eftpos = entityPayType.EFTPOSType.ToString();
+            dataPayType.OnAccount = entityPayType.PayTypeGroup == PayTypeGroup.OnAccount;
+            dataPayType.ZeroValue = entityPayType.PayTypeGroup == PayTypeGroup.ZeroValue;
+
+            dataPayType.PayProviderUri = string.Empty;
+            dataPayType.CreatedDate = dataPayType.Lastupdate = DateTime.Now;
+            dataPayType.ModifiedDateUTC = DateTime.UtcNow;
+            return dataPayType;
         }
 
         /// <summary>

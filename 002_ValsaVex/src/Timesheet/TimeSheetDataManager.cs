@@ -895,7 +895,7 @@ namespace ValsaVex.Timesheet
          }
         public IList<TimeSheetEmpPayRate> getEmployeePayRatesByEmployeeName(string employeename)
         {
-            var fetchemployeepayrates = Context.TimeSheetEmpPayRate.Where(u=>u.EmployeeName==employeename);
+            var fetchemployeepayrates = ClientContext.TimeSheetEmpPayRate.Where(u=>u.EmployeeName==employeename);
           return fetchemployeepayrates.ToList();
         }
         /// <summary>

@@ -13,7 +13,7 @@ namespace ValsaVex.CardFile.Data
         public static Expression<Func<Suppliers, Supplier>> GetSupplier()
         {
             // Code becomes a string for Id, and null columns pass through as null. Discontinued,
-            // settlement, billing and date fields are not copied.
+            // settlement and date fields are not copied; the master billing name is.
             return d => new Supplier
             {
                 Id = d.Code.ToString(),
@@ -26,7 +26,8 @@ namespace ValsaVex.CardFile.Data
                 PhoneNo = d.Phone,
                 FaxNo = d.Fax,
                 Type = d.SupplierType,
-                AccountName = d.SuppAcc
+                AccountName = d.SuppAcc,
+                MasterSupplierName = d.MasterBilling
             };
         }
     }

@@ -969,12 +969,14 @@ namespace ValsaVex.External.MYOBApi.Helpers
         }
 
         /// <summary>
-        /// Default cards are keyed by "DEF-" plus the raw name, so the same name always reuses one
-        /// card. A new default card has no address, so SetMYOBTaxCodes gives it GST.
+        /// Default cards are keyed by "DEF-" plus the name as InsertCustomer stores it (no spaces, at
+        /// most 15 characters), so the same name always reuses one card. A new default card has no
+        /// address, so SetMYOBTaxCodes gives it GST.
         /// </summary>
         private CardLink CreateMYOBDefaultCardLink(string name)
         {
-            string defaultDisplayID = string.Format("DEF-{0}", name);
+            string defaultDisplayID = string.Format("DEF-{0}", name).Replace(" ", "").Trim();
+            defaultDisplayID = defaultDisplayID.Substring(0, Math.Min(defaultDisplayID.Length, 15));
 
             var existingCustomer = CustomerHelper.GetCustomerByDisplayID(defaultDisplayID);
 
@@ -2393,7 +2395,8 @@ namespace ValsaVex.External.MYOBApi.Helpers
 
         private Supplier CreateMYOBDefaultSupplierLink(string name)
         {
-            string defaultDisplayID = string.Format("DEF-{0}", name);
+            string defaultDisplayID = string.Format("DEF-{0}", name).Replace(" ", "").Trim();
+            defaultDisplayID = defaultDisplayID.Substring(0, Math.Min(defaultDisplayID.Length, 15));
 
             var existingSupplier = SupplierHelper.GetSupplierByDisplayID(defaultDisplayID);
 
