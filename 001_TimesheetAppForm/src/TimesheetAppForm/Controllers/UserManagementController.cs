@@ -138,6 +138,18 @@ namespace TimesheetAppForm.Controllers
         public ActionResult UserRequestForPasswordChange(IOSUserPasswordResetRequest passwordrequest)
         {
             IOSUserPasswordResetRequest IosUserRequest = passwordrequest;
+            if (!ModelState.IsValid)
+            {
+                return View(IosUserRequest);
+            }
+            if (string.IsNullOrWhiteSpace(IosUserRequest.LoginCode) || string.IsNullOrWhiteSpace(IosUserRequest.UserName)
+                || string.IsNullOrWhiteSpace(IosUserRequest.RequestTokenKey)
+                || string.IsNullOrEmpty(IosUserRequest.Password) || string.IsNullOrEmpty(IosUserRequest.ConfirmPassword))
+            {
+                IosUserRequest.ErrorMsg = Resources.AppCommon.AppPasswordrequestKey;
+                IosUserRequest.PasswordResetSuccessful = false;
+                return View(IosUserRequest);
+            }
             string clientLogincode = IosUserRequest.LoginCode.Trim();
             string userName = IosUserRequest.UserName.Trim();
             string userToken = IosUserRequest.RequestTokenKey.Trim();
