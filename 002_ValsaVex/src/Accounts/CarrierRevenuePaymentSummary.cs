@@ -117,7 +117,7 @@ namespace ValsaVex.Accounts
                     {
                         var payment = invoice.Payments[p];
 
-                        var paymentSaleDetailIds = entityData.Where(d => d.Key == typeof(SaleDetails).GetTableName()).SelectMany(d => d.Value).ToList();
+                        var paymentSaleDetailIds = payment.Data.Where(d => d.Key == typeof(SaleDetails).GetTableName()).SelectMany(d => d.Value).ToList();
                         if (paymentSaleDetailIds.Count == 0)
                             continue;
 
