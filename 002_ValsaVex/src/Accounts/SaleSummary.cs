@@ -158,7 +158,7 @@ namespace ValsaVex.Accounts
                 }
             }
 
-            using (TransactionScope transaction = new TransactionScope())
+            using (TransactionScope transaction = new TransactionScope(TransactionScopeOption.Required, TransactionManager.MaximumTimeout))
             {
                 int noOfSaleControlData = saleData == null ? 0 : saleData.Count;
 
@@ -255,7 +255,7 @@ namespace ValsaVex.Accounts
                                             saleMovementAudit.FIDate = DateTime.Now;
                                             saleMovementAudit.BranchName = invoice.Branch.Name;
                                             saleMovementAudit.BranchCode = invoice.Branch.Code;
-                                            saleMovementAudit.FIContact = invoice.Contact.Name;
+                                            saleMovementAudit.FIContact = invoice.Contact != null ? invoice.Contact.Name : string.Empty;
                                             saleMovementAudit.Invoice = saledetail.Invoice;
                                             saleMovementAudit.Carrier = saledetail.Carrier;
                                             saleMovementAudit.FIPurchasePrice = dtl.ExTaxPurchasePrice;
@@ -319,7 +319,7 @@ namespace ValsaVex.Accounts
                                         saleMovementAudit.FIDate = DateTime.Now;
                                         saleMovementAudit.BranchName = invoice.Branch.Name;
                                         saleMovementAudit.BranchCode = invoice.Branch.Code;
-                                        saleMovementAudit.FIContact = invoice.Contact.Name;
+                                        saleMovementAudit.FIContact = invoice.Contact != null ? invoice.Contact.Name : string.Empty;
                                         saleMovementAudit.Invoice = saledetail.Invoice;
                                         saleMovementAudit.Carrier = saledetail.Carrier;
                                         saleMovementAudit.FIPurchasePrice = dtl.ExTaxPurchasePrice;
@@ -441,7 +441,7 @@ namespace ValsaVex.Accounts
                                             saleMovementAuditTemp.FIDate = DateTime.Now;
                                             saleMovementAuditTemp.BranchName = invoice.Branch.Name;
                                             saleMovementAuditTemp.BranchCode = invoice.Branch.Code;
-                                            saleMovementAuditTemp.FIContact = invoice.Contact.Name;
+                                            saleMovementAuditTemp.FIContact = invoice.Contact != null ? invoice.Contact.Name : string.Empty;
                                             saleMovementAuditTemp.Invoice = saleMovementAudit.Invoice;
                                             saleMovementAuditTemp.Carrier = saleMovementAudit.Carrier;
                                             // This path records PurchasePrice, whereas the sales
@@ -503,7 +503,7 @@ namespace ValsaVex.Accounts
                                         saleMovementAuditTemp.FIDate = DateTime.Now;
                                         saleMovementAuditTemp.BranchName = invoice.Branch.Name;
                                         saleMovementAuditTemp.BranchCode = invoice.Branch.Code;
-                                        saleMovementAuditTemp.FIContact = invoice.Contact.Name;
+                                        saleMovementAuditTemp.FIContact = invoice.Contact != null ? invoice.Contact.Name : string.Empty;
                                         saleMovementAuditTemp.Invoice = saleMovementAudit.Invoice;
                                         saleMovementAuditTemp.Carrier = saleMovementAudit.Carrier;
                                         saleMovementAuditTemp.FIPurchasePrice = dtl.PurchasePrice;
