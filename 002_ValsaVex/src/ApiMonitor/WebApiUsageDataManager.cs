@@ -25,10 +25,9 @@ namespace ValsaVex.ApiMonitor
             // Expects exactly one user per login code: two matches throw here, and none leaves
             // null so the next line throws.
             var usercompany = _cxt.WebUsers.Where(d => d.LoginCode == loginCode).SingleOrDefault();
-            // Writes the caller's count plus one, for example 41 to 42. It is not an increment
-            // done in the database.
-            usercompany.ApiAccessCount = accesscount + 1;
-            _cxt.SubmitChanges();
+            // Adds one to the stored count in the database, for example 41 to 42, so concurrent
+            // requests and a stale caller count lose no increment.
+            _cxt.ExecuteCommand("UPDATE WebUsers SET ApiAccessCount = ApiAccessCount + 1 WHERE ID = {0}", usercompany.Id);
         }
     }
 }

@@ -29,8 +29,7 @@ namespace ValsaVex.ApiMonitor
 
         public void RecordApiAcessCount(WebUsers companydetails)
         {
-            // Uses the count held by the caller's WebUsers object. The stored value becomes that
-            // number plus one.
+            // Adds one to the stored count; the count held by the caller's WebUsers object is not used.
             webapidatamanager.UpdateApiAccessCount(companydetails.LoginCode, companydetails.ApiAccessCount);
         }
 
