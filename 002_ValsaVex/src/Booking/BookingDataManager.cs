@@ -311,8 +311,8 @@ namespace ValsaVex.Booking
             var listofitems = (from rsheader in cpcontext.BookingHeader
                                join resource in cpcontext.BookingResource
                                on rsheader.ResoruceHeaderID equals resource.ResourceCatID
-                               where (rsheader.ResourceHeaderName.ToLower() == resourceheadername.Trim())
-                               && (resource.ResourceName.ToLower() == resourceitemname.Trim())
+                               where (rsheader.ResourceHeaderName.ToLower() == resourceheadername.Trim().ToLower())
+                               && (resource.ResourceName.ToLower() == resourceitemname.Trim().ToLower())
                                select new
                                {
                                    rsheader,
@@ -343,7 +343,7 @@ namespace ValsaVex.Booking
             {
                 foreach (var item in namelistforcheckings)
                 {
-                    if (!namelist.Contains(item))
+                    if (!namelist.Contains(item.ToLower()))
                     {
                         listofnotexistingname.Add(item);
                     }
@@ -673,6 +673,10 @@ namespace ValsaVex.Booking
                 }
             }
             catch (Exception)
+            {
+                return null;
+            }
+            if (listofexistingheader == null)
             {
                 return null;
             }
