@@ -280,7 +280,7 @@ namespace ValsaVex.CardFile
             
             // Each space-separated word is also tried as a prefix of the name, company, trading
             // and mobile fields, so "ann smi" can match a surname starting with "smi".
-            var splitWords = text.Split(' ');
+            var splitWords = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (var word in splitWords)
             {
@@ -448,7 +448,6 @@ namespace ValsaVex.CardFile
                         supplier.SupplierType = "Trade";
                         supplier.Discontinued = sitem.Discontinued;
                         supplier.Suburb = sitem.Suburb;
-                        supplier.CreatedDate = DateTime.Now;
                         supplier.MasterBilling = sitem.MasterBilling;
                         supplier.SuppAcc = sitem.SuppAcc;
                         supplier.ModifiedDate = DateTime.Now;
