@@ -212,7 +212,6 @@ namespace ValsaVex.CardFile
                             customeritm.Country = DTOitm.Country;
                             customeritm.Notes = DTOitm.Notes;
                             customeritm.ModifiedDate = DateTime.Now;
-                            customeritm.DateCreated = DateTime.Now;
                             customeritm.DateCreatedSecondary = DateTime.Now;
                             vupdatecustomerlist.Add(customeritm);
                         }
@@ -284,7 +283,14 @@ namespace ValsaVex.CardFile
                     }
                     catch
                     {
-                        vcustomerlist.Add(item);
+                        if (dataManager.ClientContext.GetChangeSet().Inserts.Contains(item))
+                        {
+                            dataManager.ClientContext.Customers.DeleteOnSubmit(item);
+                        }
+                        else
+                        {
+                            vcustomerlist.Add(item);
+                        }
                     }
                 }
             }
@@ -623,7 +629,7 @@ namespace ValsaVex.CardFile
 
             int itemscount = pagequery.Count();
             int totalpage = (int)Math.Ceiling((double)itemscount / (double)pagesize);
-            int totalskip = itemscount < pagesize ? 0 : pagesize * (page);
+            int totalskip = itemscount < pagesize ? 0 : pagesize * (page - 1);
 
             return new PageResult<Data.Customers>(pagequery.Skip(totalskip).Take(pagesize).ToList(), page, pagesize, itemscount);
         }
