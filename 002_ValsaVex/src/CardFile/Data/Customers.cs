@@ -153,9 +153,11 @@ namespace ValsaVex.CardFile.Data
             // has an update check policy.
             if (this.Code <= 0)
             {
+                if (this.ModifiedDate == null) { this.ModifiedDate = DateTime.Now; }
+                if (this.DateCreatedSecondary == null) { this.DateCreatedSecondary = DateTime.Now; }
                 context.Customers.InsertOnSubmit(this);
             }
-            else if (context.Customers.Any(d => d.Code.Equals(this.Code)) == false)
+            else if (context.Customers.GetOriginalEntityState(this) == null && context.Customers.Any(d => d.Code.Equals(this.Code)))
             {
                 context.Customers.Attach(this, true);
             }
@@ -233,12 +235,12 @@ namespace ValsaVex.CardFile.Data
         }
 
         /// <summary>
-        /// This compares ModifiedDateUTC. It is cut to whole seconds with a zero offset, e.g.
-        /// 10:15:30.7 +00:00 compares as 10:15:30 +00:00, then tested &gt;= the argument.
+        /// This compares ModifiedDateUTC. It is cut to whole milliseconds with a zero offset, e.g.
+        /// 10:15:30.7 +00:00 compares as 10:15:30.700 +00:00, then tested &gt;= the argument.
         /// </summary>
         public static Expression<Func<Customers, bool>> isCreatedDateGreaterUTC(DateTimeOffset sysntemactiondateutc)
         {
-            return (o => o.ModifiedDateUTC != null && new DateTimeOffset(o.ModifiedDateUTC.Year, o.ModifiedDateUTC.Month, o.ModifiedDateUTC.Day, o.ModifiedDateUTC.Hour, o.ModifiedDateUTC.Minute, o.ModifiedDateUTC.Second, TimeSpan.Zero) >= sysntemactiondateutc);
+            return (o => o.ModifiedDateUTC != null && new DateTimeOffset(o.ModifiedDateUTC.Year, o.ModifiedDateUTC.Month, o.ModifiedDateUTC.Day, o.ModifiedDateUTC.Hour, o.ModifiedDateUTC.Minute, o.ModifiedDateUTC.Second, o.ModifiedDateUTC.Millisecond, TimeSpan.Zero) >= sysntemactiondateutc);
         }
     }
 
