@@ -10,7 +10,7 @@ namespace ValsaVex.CarrierRevenue.Data
     [Table(Name = "tblElteraCarrierRevenueImport")]
     public class tblElteraCarrierRevenueImport
     {
-        [Column(DbType = "int not null", IsDbGenerated = true)]
+        [Column(DbType = "int not null", IsPrimaryKey = true, IsDbGenerated = true)]
         public int ID { get; set; }
 
         [Column(DbType = "nvarchar(max) not null", UpdateCheck = UpdateCheck.Never)]
