@@ -113,12 +113,12 @@ namespace ValsaVex.Data
     //predicate for sales rep serach for xero item
     public static Expression<Func<SalesRepList, bool>> isCreatedDateGreaterUTC(System.DateTimeOffset systemactondateutc)
     {
-      // The stored value is rebuilt with a zero offset, so it is read as UTC and loses its
-      // fractional seconds. For example, 10:15:30.7 compares as 10:15:30 against the given time.
+      // The stored value is rebuilt with a zero offset, so it is read as UTC and keeps its
+      // milliseconds. For example, 10:15:30.7 compares as 10:15:30.700 against the given time.
       return (o => o.ModifiedDateUTC != null &&
                     new DateTimeOffset(o.ModifiedDateUTC.Year, o.ModifiedDateUTC.Month,
                     o.ModifiedDateUTC.Day, o.ModifiedDateUTC.Hour,
-                    o.ModifiedDateUTC.Minute, o.ModifiedDateUTC.Second, TimeSpan.Zero)
+                    o.ModifiedDateUTC.Minute, o.ModifiedDateUTC.Second, o.ModifiedDateUTC.Millisecond, TimeSpan.Zero)
                     >= systemactondateutc);
     }
 
