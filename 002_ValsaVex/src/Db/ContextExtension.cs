@@ -46,7 +46,7 @@ namespace ValsaVex.Db
 
 
             // The table and key names are written into the SQL text in brackets.
-            string sql = string.Format("DELETE FROM [{0}] WHERE [{1}] = ", tableName, keyName);
+            string sql = string.Format("DELETE FROM [{0}] WHERE [{1}] = ", tableName.Replace(".", "].["), keyName);
 
             // The value is passed as {0}, so ExecuteCommand sends it as a parameter.
             return table.Context.ExecuteCommand(sql + "{0}", value);
