@@ -264,7 +264,7 @@ namespace ValsaVex.External.Dynu
 
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create($@"{DynuAPIConfigHandler.DynuUpdateURL.TrimEnd("?")}?hostname={subDomainName}&myip={ipAddress}&username={DynuAPIConfigHandler.DynuUserId}&password={DynuAPIConfigHandler.DynuPassword}");
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create($@"{DynuAPIConfigHandler.DynuUpdateURL.TrimEnd("?")}?hostname={Uri.EscapeDataString(subDomainName)}&myip={Uri.EscapeDataString(ipAddress)}&username={Uri.EscapeDataString(DynuAPIConfigHandler.DynuUserId)}&password={Uri.EscapeDataString(DynuAPIConfigHandler.DynuPassword)}");
                 request.Method = "GET";
                 request.Headers.Add("Accept-Language", "en_US");
 
