@@ -254,8 +254,21 @@ namespace ValsaVex.External
 							response.HostTransactionId = detailTransactionId;
 							// After a timeout the gateway state is unknown, so a cancel is sent
 							// against our own client transaction id.
-							var cancelResponse = Cancel(invoiceNo.ToString(), detailTransactionId, item.BranchCode, false);
-							auditor.Log("UPDATE", "Sale-->Epay Timeout Cancel", string.Format("{0},{1},{2},{3},{4},Epay Result Text:{5}, Epay Host Transaction ID:{6}", invoiceNo, "Timeout Cancel", item.ProductCode, item.ProductName, epayPanId, cancelResponse.ResultText, cancelResponse.HostTransactionId), "Automatic", User.Create(session));
+							try
+							{
+								var cancelResponse = Cancel(invoiceNo.ToString(), detailTransactionId, item.BranchCode, false);
+								auditor.Log("UPDATE", "Sale-->Epay Timeout Cancel", string.Format("{0},{1},{2},{3},{4},Epay Result Text:{5}, Epay Host Transaction ID:{6}", invoiceNo, "Timeout Cancel", item.ProductCode, item.ProductName, epayPanId, cancelResponse.ResultText, cancelResponse.HostTransactionId), "Automatic", User.Create(session));
+							}
+							catch (Exception cancelEx)
+							{
+								auditor.Log("UPDATE", "Sale-->Epay Timeout Cancel", string.Format("{0},{1},{2},{3},{4},Epay Result Text:{5}", invoiceNo, "Timeout Cancel Failed", item.ProductCode, item.ProductName, epayPanId, cancelEx.Message), "Automatic", User.Create(session));
+							}
+						}
+						else if (response == null)
+						{
+							response = new Response();
+							response.ResultCode = 999;
+							response.ResultText = ex.Message;
 						}
 					}
 				}
@@ -267,8 +280,20 @@ namespace ValsaVex.External
 					{ //by using epay host transaction id
 						// The refund amount is sent as a positive value. For example, -20.00
 						// becomes 20.00.
-						response = Refund(epayTransactionId, item.ProductCode, item.UnitSalePrice * -1, detailTransactionId, item.BranchCode, epayPanId, item.EpayProductID, item.SaleLocation, item.SaleRep);
-						auditor.Log("UPDATE", "Sale-->Epay Refund", string.Format("{0},{1},{2},{3},{4},{5}", invoiceNo, "Refund", item.ProductCode, item.ProductName, epayPanId, string.Join(" ", response.Receipt.MerchantLines)), "Automatic", User.Create(session));
+						try
+						{
+							response = Refund(epayTransactionId, item.ProductCode, item.UnitSalePrice * -1, detailTransactionId, item.BranchCode, epayPanId, item.EpayProductID, item.SaleLocation, item.SaleRep);
+							auditor.Log("UPDATE", "Sale-->Epay Refund", string.Format("{0},{1},{2},{3},{4},{5}", invoiceNo, "Refund", item.ProductCode, item.ProductName, epayPanId, string.Join(" ", response.Receipt.MerchantLines)), "Automatic", User.Create(session));
+						}
+						catch (Exception ex)
+						{
+							if (response == null)
+							{
+								response = new Response();
+								response.ResultCode = 999;
+								response.ResultText = ex.Message;
+							}
+						}
 					}
 				}
 				if (response != null)
