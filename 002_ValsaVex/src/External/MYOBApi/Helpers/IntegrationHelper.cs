@@ -302,6 +302,7 @@ namespace ValsaVex.External.MYOBApi.Helpers
 
             successInvoices.AddRange(this.ExtractItemsFromList(successInv, invoices));
             successInvoices.AddRange(this.ExtractItemsFromList(successCred, invoices));
+            successInvoices = successInvoices.Distinct().ToList();
             errors.AddRange(GetAllInvoiceErrorMessages());
 
             // The generic message is added only when there were no successes and no recorded
@@ -2761,6 +2762,7 @@ namespace ValsaVex.External.MYOBApi.Helpers
             sb.AppendLine();
 
             WebResponse resp = webEx.Response;
+            if (resp == null) { return sb.ToString(); }
             Stream respStream = resp.GetResponseStream();
             Encoding ec = System.Text.Encoding.GetEncoding("utf-8");
 
@@ -2813,7 +2815,7 @@ namespace ValsaVex.External.MYOBApi.Helpers
 
                 case "ApiCommunicationException":
                     // The HTTP body of this exception sits in its inner WebException.
-                    message = FormatMessage((ex.InnerException as WebException));
+                    message = ex.InnerException is WebException ? FormatMessage((ex.InnerException as WebException)) : ex.Message;
                     break;
 
                 case "ApiOperationException":
