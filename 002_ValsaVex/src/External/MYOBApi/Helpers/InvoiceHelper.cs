@@ -43,7 +43,7 @@ namespace ValsaVex.External.MYOBApi.Helpers
         {
             var paymentService = new CustomerPaymentService(ServiceHelper.APIConfiguration, oauthKeyService: ServiceHelper.KeyService);
             // The invoice number is escaped, so a quote in it cannot close the literal early.
-            string filter = string.Format("$filter = Invoices/all(x: x/Number eq '{0}')", ServiceHelper.EscapeFilterValue(invoiceNo));
+            string filter = string.Format("$filter = Invoices/any(x: x/Number eq '{0}')", ServiceHelper.EscapeFilterValue(invoiceNo));
             // True only when at least one returned payment has a non-empty UID.
             return paymentService.GetRange(ServiceHelper.CurrentCompanyFile, filter, ServiceHelper.CurrentCompanyFileCredentials, orderBy: null).Items.ToList().Where(p=> p.UID != Guid.Empty).Any();
         }
