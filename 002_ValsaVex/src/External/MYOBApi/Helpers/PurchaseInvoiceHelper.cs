@@ -35,6 +35,10 @@ namespace ValsaVex.External.MYOBApi.Helpers
             {
                 filter = string.Format("$filter = Comment eq '{0}'", ServiceHelper.EscapeFilterValue(comment));
             }
+            else
+            {
+                return null;
+            }
             bill = billService.GetRange(ServiceHelper.CurrentCompanyFile, filter, ServiceHelper.CurrentCompanyFileCredentials, orderBy: null).Items.ToList().FirstOrDefault();
             return bill;
         }
@@ -55,6 +59,10 @@ namespace ValsaVex.External.MYOBApi.Helpers
             else if (!string.IsNullOrEmpty(comment))
             {
                 filter = string.Format("$filter = Comment eq '{0}'", ServiceHelper.EscapeFilterValue(comment));
+            }
+            else
+            {
+                return null;
             }
             bill = billService.GetRange(ServiceHelper.CurrentCompanyFile, filter, ServiceHelper.CurrentCompanyFileCredentials, orderBy: null).Items.ToList().FirstOrDefault();
             return bill;
