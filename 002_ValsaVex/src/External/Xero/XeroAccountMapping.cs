@@ -54,7 +54,8 @@ namespace ValsaVex.External.Xero
             var result = XeroAccountMapping.Parse(dbMapping);
 
             // Cache it up
-            cacheList.Add(result);
+            if (result != null)
+                cacheList.Add(result);
             return result;
         }
 
