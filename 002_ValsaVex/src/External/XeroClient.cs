@@ -1176,7 +1176,7 @@ namespace ValsaVex.External
                 {
                     foreach (List<Payment> partitionList in payments.PartitionToSize(100))
                     {
-                        createdPayments.AddRange(xeroCoreApi.Payments.Create(partitionList));
+                        createdPayments.AddRange(xeroCoreApi.Payments.SummarizeErrors(false).Create(partitionList));
                     }
                 }
                 else
@@ -1828,7 +1828,7 @@ namespace ValsaVex.External
             return string.Format("CreditNote#:{0};Date:{1};DueDate:{2};ContactName:{3};ExTaxTotal:{4}", new object[]{creditNote.Number
                                                                                                                                     ,creditNote.Date.Value.ToString(LogTextFormat.Date)
                                                                                                                                     ,creditNote.DueDate.Value.ToString(LogTextFormat.Date)
-                                                                                                                                    ,creditNote.Contact.Name
+                                                                                                                                    ,creditNote.Contact != null ? creditNote.Contact.Name : string.Empty
                                                                                                                                     ,total});
         }
 
