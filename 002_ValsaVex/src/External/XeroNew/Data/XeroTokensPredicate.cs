@@ -17,7 +17,7 @@ namespace ValsaVex.External.XeroNew.Data
         }
         public static Expression<Func<XeroTokens, bool>> IsTimesheetConnection()
         {
-            return d => d.IsTimesheetConnection == true;
+            return d => d.UserId.EndsWith(":T");
         }
     }
 }
