@@ -26,7 +26,7 @@ namespace ValsaVex.Inventory.Data
         [Column(UpdateCheck = UpdateCheck.Never, DbType = "int NOT NULL")]
         public int MaxStock { get; set; }
 
-        [Column(UpdateCheck = UpdateCheck.Never, DbType = "nvarchar(250) NOT NULL")]
+        [Column(UpdateCheck = UpdateCheck.Never, DbType = "bit NOT NULL")]
         public bool Discontinued { get; set; }
     }
 }
