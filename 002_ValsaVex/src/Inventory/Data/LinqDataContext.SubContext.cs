@@ -99,7 +99,7 @@ namespace ValsaVex.Inventory.Data
         /// No UpdateCheck is set, so the default applies; as the primary key it is in every update
         /// WHERE clause anyway.
         /// </summary>
-        [ColumnAttribute(Name = "ID", DbType = "int IDENTITY(1,1) NOT NULL", IsPrimaryKey = true)]
+        [ColumnAttribute(Name = "ID", DbType = "int IDENTITY(1,1) NOT NULL", IsPrimaryKey = true, IsDbGenerated = true)]
         public int ID
         {
             get;
