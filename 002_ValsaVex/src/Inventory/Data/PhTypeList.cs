@@ -38,10 +38,14 @@ namespace ValsaVex.Inventory.Data
         public decimal Gst { get; set; }
 
         [Column(Name = "RRP", UpdateCheck = UpdateCheck.Never, DbType = "decimal(14, 2) NULL")]
-        public decimal RRP { get; set; }
+        private decimal? _rrp = 0m;
+
+        public decimal RRP { get { return _rrp ?? 0m; } set { _rrp = value; } }
 
         [Column(Name = "PurchPrice", UpdateCheck = UpdateCheck.Never, DbType = "decimal(14,2) NULL")]
-        public decimal PurchPrice { get; set; }
+        private decimal? _purchPrice = 0m;
+
+        public decimal PurchPrice { get { return _purchPrice ?? 0m; } set { _purchPrice = value; } }
 
         [Column(UpdateCheck = UpdateCheck.Never, DbType = "varchar(50) NULL")]
         public string AccountRef { get; set; }
