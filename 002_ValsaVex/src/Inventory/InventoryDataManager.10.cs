@@ -24,9 +24,10 @@ namespace ValsaVex.Inventory
 
             CpContext context = this.ClientContext;
             DateTime? _startdate = DateTime.Parse(entrydatestart);
-            // The end bound is inclusive. A date with no time parses as midnight, so later entries
-            // on that day fall outside the range.
+            // The end bound is inclusive. A date with no time parses as midnight, so the whole of
+            // that day is included.
             DateTime? _enddate = DateTime.Parse(entrydateend);
+            DateTime? _enddateexclusive = _enddate.Value.TimeOfDay == TimeSpan.Zero ? _enddate.Value.AddDays(1) : (DateTime?)null;
             string _currentBranchName = branchname; 
             var testgroup =
                 context.Stocks.GroupBy(k => k.SalesRep, k => k.PhType).ToList();
@@ -38,7 +39,7 @@ namespace ValsaVex.Inventory
                     h =>
                         h.Imei != string.Empty && h.PhType != string.Empty
                            && h.SalesRep == branchname.Trim()
-                            && (h.ToRepDate >= _startdate && h.ToRepDate <= _enddate))
+                            && (h.ToRepDate >= _startdate && (h.ToRepDate <= _enddate || h.ToRepDate < _enddateexclusive)))
                         .GroupBy(h => new
                          {
                              BranchName = h.SalesRep,
@@ -78,9 +79,9 @@ namespace ValsaVex.Inventory
             if (checkgroup)
             {
                 // Branch values were trimmed in the projection. They are compared here with the
-                // name as passed, without trimming it.
+                // trimmed name as passed.
                 var selectphonelist =
-                    getgrouplist.Where(o => o.branch == _currentBranchName)
+                    getgrouplist.Where(o => o.branch == _currentBranchName.Trim())
                         .ToList();
                 if (selectphonelist != null && selectphonelist.Count() > 0)
                 {
