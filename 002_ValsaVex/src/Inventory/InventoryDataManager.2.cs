@@ -235,25 +235,23 @@ namespace ValsaVex.Inventory
                     {
                         string _productgroupname = _vUpdatedObjtoSave.ProdGroup.Trim();
                         // This matches type rows case-insensitively against the stored name and
-                        // rewrites them to its trimmed form. It runs before the incoming ProdGroup
-                        // is applied below, so the types keep the stored name, not the incoming
-                        // one.
+                        // rewrites them to the trimmed incoming name when the incoming row is newer,
+                        // otherwise to the trimmed stored name, so they follow the group below.
                         var _listofallAssignedTypes = _db.AccTypeLists.Where(n => n.ProdGroupId.ToLower() == _productgroupname.ToLower()).ToList();
                         if (_listofallAssignedTypes != null && _listofallAssignedTypes.Any())
                         {
                             foreach (var _eachitemtype in _listofallAssignedTypes)
                             {
-                                _eachitemtype.ProdGroupId = _productgroupname.Trim();
+                                _eachitemtype.ProdGroupId = (voldItemforUpdate.ModifiedDate > _vUpdatedObjtoSave.ModifiedDate ? voldItemforUpdate.ProdGroup : _productgroupname).Trim();
                                 _eachitemtype.LastModified = DateTime.Now;
                                 // Each type row is submitted on its own rather than in one batch.
                                 _db.SubmitChanges();
                             }
                         }
 
-                        // The incoming row wins only when it is newer. If it is older, only the
-                        // stored ModifiedDate is moved back to the incoming value; for example,
-                        // stored 10:05 and incoming 10:00 leaves 10:00 with no field changes.
-                        // Equal dates change nothing.
+                        // The incoming row wins only when it is newer. If it is older, the stored
+                        // ModifiedDate is kept; for example, stored 10:05 and incoming 10:00 leaves
+                        // 10:05 with no field changes. Equal dates change nothing.
                         if (voldItemforUpdate.ModifiedDate > _vUpdatedObjtoSave.ModifiedDate)
                         {
                             _vUpdatedObjtoSave.Cat0 = voldItemforUpdate.Cat0;
@@ -266,10 +264,6 @@ namespace ValsaVex.Inventory
                             _vUpdatedObjtoSave.IsBundle = voldItemforUpdate.IsBundle;
                             _vUpdatedObjtoSave.ModifiedDate = voldItemforUpdate.ModifiedDate;
 
-                        }
-                        else if (voldItemforUpdate.ModifiedDate < _vUpdatedObjtoSave.ModifiedDate)
-                        {
-                            _vUpdatedObjtoSave.ModifiedDate = voldItemforUpdate.ModifiedDate;
                         }
                         _db.SubmitChanges();
 
