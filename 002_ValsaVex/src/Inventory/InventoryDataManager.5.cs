@@ -39,8 +39,8 @@ namespace ValsaVex.Inventory {
                                        Gst = stokcountgroup.Key.GST,
                                        SalePrice = stokcountgroup.Key.PriceCost,
                                        PurchasePrice = stokcountgroup.Key.PriceRrp,
-                                       TotalStockCount = listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode).Where(i => i.ReservationNumber == null || i.ReservationNumber == string.Empty).Where(i => i.SalesRep.Trim() == branchname).Count(),
-                                       ReservedQuantity = listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode).Where(i => i.SalesRep.Trim() == branchname).Where(i => i.ReservationNumber != null).Count()
+                                       TotalStockCount = listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode).Where(i => i.ReservationNumber == null || i.ReservationNumber == string.Empty).Where(i => i.SalesRep.Trim() == branchname.Trim()).Count(),
+                                       ReservedQuantity = listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode).Where(i => i.SalesRep.Trim() == branchname.Trim()).Where(i => i.ReservationNumber != null && i.ReservationNumber != string.Empty).Count()
                                    }).OrderBy(m => m.ProductName).ToList();
             // The list is ordered by product name and is empty when no stock matches.
             return totalStockCount;
@@ -58,13 +58,17 @@ namespace ValsaVex.Inventory {
         public bool GetProductItemGroupItemByGroupName(string groupname) {
             CpContext context = ClientContext;
             using (TransactionScope scope = DataManager.CreateNoLockTransaction()) {
+                bool failed = false;
                 try {
                     // This is true when at least one include row matches the group name.
                     return (context.ProductItemGroupInclude.Where(ProductItemGroupIncludePredicate.IsGroupNameExists(groupname)).Count() > 0) ? true : false;
                 } catch (Exception) {
                     scope.Dispose();
+                    failed = true;
                 } finally {
-                    scope.Complete();
+                    if (!failed) {
+                        scope.Complete();
+                    }
                 }
                 return false;
             }
@@ -79,6 +83,7 @@ namespace ValsaVex.Inventory {
         public List<ProductExtraGroupItemInformation> GetProductItemGroupListAllocatedItemsByGroupName(string groupname) {
             CpContext context = ClientContext;
             using (TransactionScope scope = DataManager.CreateNoLockTransaction()) {
+                bool failed = false;
                 try {
                     // Only the requested name is trimmed. Stored group names are matched as
                     // stored, while the returned GroupName is trimmed.
@@ -109,8 +114,11 @@ namespace ValsaVex.Inventory {
 
                 } catch (Exception) {
                     scope.Dispose();
+                    failed = true;
                 } finally {
-                    scope.Complete();
+                    if (!failed) {
+                        scope.Complete();
+                    }
                 }
                 return null;
             }
@@ -125,6 +133,7 @@ namespace ValsaVex.Inventory {
         public List<ProductItemGroupInclude> GetProductItemGroupItemByGroupNameList(string groupname) {
             CpContext context = ClientContext;
             using (TransactionScope scope = DataManager.CreateNoLockTransaction()) {
+                bool failed = false;
                 try {
                     Table<ProductItemGroupInclude> ProductGroupItemList = context.ProductItemGroupInclude;
                     List<ProductItemGroupInclude> ProductGroupItems = ProductGroupItemList.Where(ProductItemGroupIncludePredicate.IsGroupNameExists(groupname)).ToList();
@@ -135,8 +144,11 @@ namespace ValsaVex.Inventory {
 
                 } catch (Exception) {
                     scope.Dispose();
+                    failed = true;
                 } finally {
-                    scope.Complete();
+                    if (!failed) {
+                        scope.Complete();
+                    }
                 }
                 return null;
 
@@ -185,6 +197,7 @@ namespace ValsaVex.Inventory {
             // This uses a plain TransactionScope rather than the no-lock scope used by the read
             // methods, because rows are written here.
             using (TransactionScope scope = new TransactionScope()) {
+                bool failed = false;
                 try {
                     List<ProductItemGroupInclude> NewProductGroupItemList = ProductGroupItemList;
                     List<int> productGroupCodes = NewProductGroupItemList.Select(o => o.Code).ToList();
@@ -212,6 +225,7 @@ namespace ValsaVex.Inventory {
                             if (scope != null) {
                                 scope.Dispose();
                             }
+                            failed = true;
                         }
 
                     }
@@ -220,8 +234,9 @@ namespace ValsaVex.Inventory {
                     if (scope != null) {
                         scope.Dispose();
                     }
+                    failed = true;
                 } finally {
-                    if (scope != null) {
+                    if (scope != null && !failed) {
                         scope.Complete();
                     }
                 }
@@ -240,6 +255,7 @@ namespace ValsaVex.Inventory {
         public ProductItemGroup ValidateProductItemGroupForEdit(int productitemcode, string productitemgroup) {
             CpContext context = ClientContext;
             using (TransactionScope scope = new TransactionScope()) {
+                bool failed = false;
                 try {
 
                     // SingleOrDefault throws when the predicate matches more than one group. A
@@ -251,8 +267,9 @@ namespace ValsaVex.Inventory {
 
                 } catch (Exception) {
                     scope.Dispose();
+                    failed = true;
                 } finally {
-                    if (scope != null) {
+                    if (scope != null && !failed) {
                         scope.Complete();
                     }
                 }
@@ -271,6 +288,7 @@ namespace ValsaVex.Inventory {
         public ProductItemGroupInclude GetProductItemGroupItemByGroupNameProductItemBarcode(string groupName, string productitembarcode) {
             CpContext context = ClientContext;
             using (TransactionScope scope = new TransactionScope()) {
+                bool failed = false;
                 try {
                     // SingleOrDefault throws when more than one include entry matches the name and
                     // barcode pair.
@@ -281,8 +299,11 @@ namespace ValsaVex.Inventory {
 
                 } catch (Exception) {
                     scope.Dispose();
+                    failed = true;
                 } finally {
-                    scope.Complete();
+                    if (!failed) {
+                        scope.Complete();
+                    }
                 }
                 return null;
             }
@@ -343,6 +364,7 @@ namespace ValsaVex.Inventory {
         public List<ProductItem> GetProductItemByBarcodeList(List<string> productitembarcodelist) {
             CpContext context = ClientContext;
             using (TransactionScope scope = DataManager.CreateNoLockTransaction()) {
+                bool failed = false;
                 try {
 
                     // Contains becomes a SQL IN list with one parameter per barcode. SQL Server
@@ -354,8 +376,11 @@ namespace ValsaVex.Inventory {
                     }
                 } catch (Exception) {
                     scope.Dispose();
+                    failed = true;
                 } finally {
-                    scope.Complete();
+                    if (!failed) {
+                        scope.Complete();
+                    }
                 }
                 return null;
             }
