@@ -52,9 +52,9 @@ namespace ValsaVex.Inventory
 
             if (query != null && query.Invoice > 0)
             {
-                // Drops the first three digits as the branch prefix and adds one to the rest, so
+                // Drops the branch code digits as the prefix and adds one to the rest, so
                 // 101245 gives 245 + 1 = 246 and then 101246.
-                invNum = (int.Parse(query.Invoice.ToString().Remove(0, 3))) + 1;
+                invNum = (int.Parse(query.Invoice.ToString().Remove(0, branchNumber.ToString().Length))) + 1;
 
                 return int.Parse(string.Format("{0}{1}", branchNumber, invNum));
             }
