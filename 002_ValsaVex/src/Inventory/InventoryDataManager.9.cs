@@ -26,7 +26,7 @@ namespace ValsaVex.Inventory
             // filter below. A branch with no listed phones still appears, with an empty
             // PhonesummaryDetails.
             var salelocationlistnames = (from n in db.Stocks
-                                         group n by new { n.SalesRep } into salelocationgroup
+                                         group n by new { SalesRep = n.SalesRep.Trim() } into salelocationgroup
                                          select new { SalesBranchName = salelocationgroup.Key.SalesRep.Trim() }).ToList();
 
             var phonelist = db.Stocks.Where(h => h.Imei != string.Empty && h.PhType != string.Empty);
