@@ -79,7 +79,8 @@ namespace ValsaVex.Inventory
                     // DeleteBundles returns false when a bundle has no links yet, which is not
                     // treated as an error here.
                     DeleteBundles(bundles);
-                    AddBundleProducts(bundles, products);
+                    if (!AddBundleProducts(bundles, products))
+                        return false;
                     tran.Complete();
                     return true;
                 }
