@@ -14,7 +14,13 @@ namespace ValsaVex.Maintenance.Data
         public int ID { get; set; }
 
         [Column(Name = "DateCreated", DbType = "smalldatetime NULL", CanBeNull = true, UpdateCheck = UpdateCheck.Never)]
-        public DateTime DateCreated { get; set; }
+        private DateTime? _dateCreated;
+
+        public DateTime DateCreated
+        {
+            get { return _dateCreated.GetValueOrDefault(); }
+            set { _dateCreated = value; }
+        }
 
         [Column(Name = "ModifiedDate", DbType = "datetime not null default(getdate())", UpdateCheck = UpdateCheck.Never)]
         public DateTime ModifiedDate { get; set; }
