@@ -36,6 +36,16 @@ namespace ValsaVex.Maintenance.Data
         public string ItemDescription { get; set; }
 
         [Column(Name = "Ship Qty", DbType = "nvarchar(max)", UpdateCheck = UpdateCheck.Never)]
+        private string ShippingQtyText
+        {
+            get { return ShippingQty.ToString(); }
+            set
+            {
+                int qty;
+                ShippingQty = int.TryParse(value, out qty) ? qty : 0;
+            }
+        }
+
         public int ShippingQty  { get; set; }
 
         [Column(Name = "Unit Price", DbType = "nvarchar(max)", UpdateCheck = UpdateCheck.Never)]
