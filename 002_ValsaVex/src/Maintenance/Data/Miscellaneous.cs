@@ -25,7 +25,9 @@ namespace ValsaVex.Maintenance.Data
         public string PhoneNumberRegEx { get; set; }
 
         [Column(Name = "Tax_Amnt", DbType = "money NULL", UpdateCheck = UpdateCheck.Never)]
-        public decimal TaxAmnt { get; set; }
+        private decimal? _taxAmnt;
+
+        public decimal TaxAmnt { get { return _taxAmnt ?? 0m; } set { _taxAmnt = value; } }
 
         #region Public Static Methods
 
