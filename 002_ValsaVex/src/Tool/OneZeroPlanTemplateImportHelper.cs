@@ -849,7 +849,7 @@ namespace ValsaVex.Tool
                 }
 
                 //PlanValue
-                var existingPlanValue = uploadList.Select(x => x.PlanValue ?? 0).Distinct().Except(context.PlanValue.Select(x => x.PlanValue).Distinct()).ToList();
+                var existingPlanValue = uploadList.Select(x => x.PlanValue ?? 0).Distinct().Except(context.PlanValue.Select(x => x.PlanValue ?? 0).Distinct()).ToList();
                 // Templates without a PRP5 value count as 0. Float values are compared exactly.
                 if (existingPlanValue.Count() > 0)
                 {

@@ -1283,7 +1283,7 @@ namespace ValsaVex.Tool
                 #region Create and update Plan values
                 // A template without a Monthly Access Fee contributes 0, so 0 is added as a plan
                 // value if it is missing.
-                var _planvalues = listofproposedplantemplate.Select(x => x.PlanValue.HasValue ? x.PlanValue.GetValueOrDefault() : 0).Distinct().Except(_context.PlanValue.Select(x => x.PlanValue).Distinct()).ToList();
+                var _planvalues = listofproposedplantemplate.Select(x => x.PlanValue.HasValue ? x.PlanValue.GetValueOrDefault() : 0).Distinct().Except(_context.PlanValue.Select(x => x.PlanValue ?? 0).Distinct()).ToList();
                 if (_planvalues.Count() > 0)
                 {
                     foreach (var _item in _planvalues)

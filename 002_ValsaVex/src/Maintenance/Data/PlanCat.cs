@@ -40,6 +40,6 @@ namespace ValsaVex.Maintenance.Data
         /// Stored as a single-precision real, so values carry float rounding.
         /// </summary>
         [Column(Name = "PlanValue", DbType = "real NULL", UpdateCheck = UpdateCheck.Never)]
-        public float PlanValue { get; set; }
+        public float? PlanValue { get; set; }
     }
 }
