@@ -61,7 +61,13 @@ namespace ValsaVex.Maintenance.Data
         public Nullable<DateTime> DateModified { get; set; }
 
         [Column(Name = "UserDefined", DbType = "bit NULL", UpdateCheck = UpdateCheck.Never)]
-        public bool UserDefined { get; set; }
+        private Nullable<bool> _userDefined;
+
+        public bool UserDefined
+        {
+            get { return _userDefined ?? false; }
+            set { _userDefined = value; }
+        }
 
         [Column(Name = "CreatedBy", DbType = "nvarchar(8) NULL", UpdateCheck = UpdateCheck.Never)]
         public string CreatedBy { get; set; }
