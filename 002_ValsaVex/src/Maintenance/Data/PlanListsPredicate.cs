@@ -58,15 +58,15 @@ namespace ValsaVex.Maintenance.Data
     {
         public static Expression<Func<PlanLists, PhonePlan>> GetPhonePlan()
         {
-            // The casts need non-null AirTimeMin and Term, so a row with either null can't be
+            // A null AirTimeMin or Term is read as the type default, so every row can be
             // materialized.
             Expression<Func<PlanLists, PhonePlan>> expression
                 = d => new PhonePlan
                 {
                     Id = d.Code,
                     Name = d.Plan,
-                    Value = (decimal)d.AirTimeMin,
-                    Term = (int)d.Term,
+                    Value = (decimal)(d.AirTimeMin ?? 0),
+                    Term = (int)(d.Term ?? 0),
                     Type = d.PlanType,
                     CategoryName = d.PlanCat,
                     NetworkType = d.NetworkType,
