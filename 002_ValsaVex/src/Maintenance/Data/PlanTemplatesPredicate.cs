@@ -64,7 +64,7 @@ namespace ValsaVex.Maintenance.Data
 
         public static Expression<Func<PlanTemplates, bool>> CategoryNameLike(string name)
         {
-            return (d => d.PlanType.Contains(name));
+            return (d => d.PlanCat.Contains(name));
         }
 
         /// <summary>
