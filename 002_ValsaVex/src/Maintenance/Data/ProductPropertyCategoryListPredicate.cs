@@ -35,8 +35,8 @@ namespace ValsaVex.Maintenance.Data
         //Check the Last Modified Date..
         public static Expression<Func<ProductPropertyCategoryList, bool>> isLastModifiedDateGreate(DateTime? modifieddatetime)
         {
-            // This keeps rows modified at or before the argument. A null argument matches no rows.
-            return l => l.ModifiedDate <= modifieddatetime;
+            // This keeps rows modified at or after the argument. A null argument matches no rows.
+            return l => l.ModifiedDate >= modifieddatetime;
         }
 
         //Check the Modified Date in UTC
