@@ -33,7 +33,7 @@ namespace ValsaVex.Maintenance.Data
         }
         public static System.Linq.Expressions.Expression<Func<PropertyCategory, bool>> isLastModifiedDateGreate(DateTime lastupdateddate)
         {
-            return o => (o.ModifiedDate <= lastupdateddate);
+            return o => (o.ModifiedDate >= lastupdateddate);
         }
         public static System.Linq.Expressions.Expression<Func<PropertyCategory, bool>> isModifieddateGreaterUTC(DateTimeOffset systemctiondateutc)
         {
