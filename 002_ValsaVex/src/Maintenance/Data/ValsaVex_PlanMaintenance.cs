@@ -517,9 +517,9 @@ namespace ValsaVex.Maintenance.Data
 
         public static Expression<Func<ProductComboAllocation, bool>> isLastModifiedDateGreate(DateTime modifieddate)
         {
-            // Keeps rows updated on or before modifieddate. Rows with a null LastUpdated are
+            // Keeps rows updated on or after modifieddate. Rows with a null LastUpdated are
             // excluded here too.
-            return k => k.LastUpdated <= modifieddate;
+            return k => k.LastUpdated >= modifieddate;
         }
 
         public static Expression<Func<ProductComboAllocation, bool>> isComboProductBarCodeExists(string comboproductbarcode)
