@@ -98,10 +98,10 @@ namespace ValsaVex.Maintenance
                     {
                         addbranchinformation = new SalesRepList
                         {
-                            Name = string.IsNullOrWhiteSpace(branchinformation.Name.Trim()) ? "" : branchinformation.Name.Trim(),
-                            PCode = string.IsNullOrWhiteSpace(branchinformation.PCode.Trim())?"": branchinformation.PCode.Trim(),
-                            Address = string.IsNullOrWhiteSpace(branchinformation.Address.Trim())?"":branchinformation.Address.Trim(),
-                            Contact = string.IsNullOrWhiteSpace(branchinformation.Contact.Trim())?"":branchinformation.Contact.Trim(),
+                            Name = string.IsNullOrWhiteSpace(branchinformation.Name) ? "" : branchinformation.Name.Trim(),
+                            PCode = string.IsNullOrWhiteSpace(branchinformation.PCode)?"": branchinformation.PCode.Trim(),
+                            Address = string.IsNullOrWhiteSpace(branchinformation.Address)?"":branchinformation.Address.Trim(),
+                            Contact = string.IsNullOrWhiteSpace(branchinformation.Contact)?"":branchinformation.Contact.Trim(),
                             DealerCode = string.IsNullOrWhiteSpace(branchinformation.DealerCode)?"":branchinformation.DealerCode.Trim(),
                             Discontinued = branchinformation.Discontinued,
                             DtFmt = string.IsNullOrWhiteSpace(branchinformation.DtFmt)? "dd/mm/yyyy" : branchinformation.DtFmt.Trim(),
@@ -375,8 +375,8 @@ namespace ValsaVex.Maintenance
             ProductItemGroupInclude addincludeentry = productitemgroupitem;
 
             // SubmitChanges enlists in this ambient scope. The insert and its log row therefore
-            // commit together only if the scope is completed. A return inside the try runs the
-            // finally before the using block disposes the scope.
+            // commit together only if the scope is completed. The scope is completed in the try
+            // just before the return, and the using block then disposes it.
             using (TransactionScope trans = new TransactionScope())
             {
                 try
@@ -392,15 +392,12 @@ namespace ValsaVex.Maintenance
                     }
                     // A Code of zero after saving means no key was assigned, and the caller gets
                     // null.
+                    trans.Complete();
                     return addincludeentry.Code > 0 ? addincludeentry : null;
                 }
                 catch (Exception ex)
                 {
                     trans.Dispose();
-                }
-                finally
-                {
-                    trans.Complete();
                 }
             }
             return null;
@@ -437,17 +434,13 @@ namespace ValsaVex.Maintenance
                             context.SubmitChanges();
                         }
 
+                        trans.Complete();
                         return true;
                     }
                 }
                 catch (Exception ex)
                 {
                     trans.Dispose();
-                }
-                finally
-                {
-                    if (trans != null)
-                        trans.Complete();
                 }
             }
             return false;
@@ -465,15 +458,12 @@ namespace ValsaVex.Maintenance
                     addproductincludeitemgroup.ModifiedDateUTC = (DateTimeOffset)DateTime.UtcNow;
                     context.ProductItemGroupInclude.InsertOnSubmit(addproductincludeitemgroup);
                     context.SubmitChanges();
+                    trans.Complete();
                     return addproductincludeitemgroup;
                 }
                 catch (Exception ex)
                 {
                     trans.Dispose();
-                }
-                finally
-                {
-                    trans.Complete();
                 }
             }
             return null;
@@ -509,13 +499,13 @@ namespace ValsaVex.Maintenance
                         context.LogFiles.InsertOnSubmit(logentry);
                         context.SubmitChanges();
                     }
+                    trans.Complete();
                     return updtgroup;
                 }
                 catch (Exception ex)
                 {
                     trans.Dispose();
                 }
-                finally { if (trans != null) trans.Complete(); }
 
             }
             return null;
