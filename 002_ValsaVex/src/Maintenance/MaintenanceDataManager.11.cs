@@ -28,6 +28,7 @@ namespace ValsaVex.Maintenance
             CpContext context = this.ClientContext;
             using (TransactionScope transactionScope = new TransactionScope())
             {
+                bool scopeFailed = false;
                 try
                 {
 
@@ -113,12 +114,16 @@ namespace ValsaVex.Maintenance
                 }
                 catch (Exception ex)
                 {
+                    scopeFailed = true;
                     transactionScope.Dispose();
                     return false;
                 }
                 finally
                 {
-                    transactionScope.Complete();
+                    if (!scopeFailed)
+                    {
+                        transactionScope.Complete();
+                    }
                 }
             }
             return false;
@@ -136,6 +141,7 @@ namespace ValsaVex.Maintenance
 
             using (TransactionScope transactionScope = new TransactionScope())
             {
+                bool scopeFailed = false;
 
                 try
                 {
@@ -173,12 +179,16 @@ namespace ValsaVex.Maintenance
                 }
                 catch (Exception ex)
                 {
+                    scopeFailed = true;
                     transactionScope.Dispose();
                     return null;
                 }
                 finally
                 {
-                    transactionScope.Complete();
+                    if (!scopeFailed)
+                    {
+                        transactionScope.Complete();
+                    }
                 }
 
                 return null;
@@ -200,6 +210,7 @@ namespace ValsaVex.Maintenance
             CpContext context = this.ClientContext;
             using (TransactionScope transactionScope = new TransactionScope())
             {
+                bool scopeFailed = false;
                 try
                 {
 
@@ -255,9 +266,17 @@ namespace ValsaVex.Maintenance
                     }
 
                 }
+                catch
+                {
+                    scopeFailed = true;
+                    throw;
+                }
                 finally
                 {
-                    transactionScope.Complete();
+                    if (!scopeFailed)
+                    {
+                        transactionScope.Complete();
+                    }
 
                 }
             }
@@ -272,6 +291,7 @@ namespace ValsaVex.Maintenance
 
             using (TransactionScope transactionScope = new TransactionScope())
             {
+                bool scopeFailed = false;
 
 
                 try
@@ -313,12 +333,13 @@ namespace ValsaVex.Maintenance
                 }
                 catch (Exception ex)
                 {
+                    scopeFailed = true;
                     transactionScope.Dispose();
                     return null;
                 }
                 finally
                 {
-                    if (transactionScope != null)
+                    if (transactionScope != null && !scopeFailed)
                     {
                         transactionScope.Complete();
                     }
@@ -343,6 +364,7 @@ namespace ValsaVex.Maintenance
 
             using (TransactionScope transactionScope = new TransactionScope())
             {
+                bool scopeFailed = false;
 
                 try
                 {
@@ -392,9 +414,17 @@ namespace ValsaVex.Maintenance
                     }
 
                 }
+                catch
+                {
+                    scopeFailed = true;
+                    throw;
+                }
                 finally
                 {
-                    transactionScope.Complete();
+                    if (!scopeFailed)
+                    {
+                        transactionScope.Complete();
+                    }
                 }
             }
             return null;
@@ -418,6 +448,7 @@ namespace ValsaVex.Maintenance
 
             using (TransactionScope transactionScope = new TransactionScope())
             {
+                bool scopeFailed = false;
 
                 try
                 {
@@ -476,12 +507,16 @@ namespace ValsaVex.Maintenance
 
                 catch (Exception ex)
                 {
+                    scopeFailed = true;
                     transactionScope.Dispose();
                     return null;
                 }
                 finally
                 {
-                    transactionScope.Complete();
+                    if (!scopeFailed)
+                    {
+                        transactionScope.Complete();
+                    }
                 }
 
             }
@@ -498,6 +533,7 @@ namespace ValsaVex.Maintenance
 
             using (TransactionScope transactionScope = new TransactionScope())
             {
+                bool scopeFailed = false;
 
                 try
                 {
@@ -612,12 +648,16 @@ namespace ValsaVex.Maintenance
                 }
                 catch (Exception ex)
                 {
+                    scopeFailed = true;
                     transactionScope.Dispose();
                     return null;
                 }
                 finally
                 {
-                    transactionScope.Complete();
+                    if (!scopeFailed)
+                    {
+                        transactionScope.Complete();
+                    }
                 }
             }
             return null;
@@ -637,6 +677,7 @@ namespace ValsaVex.Maintenance
 
             using (TransactionScope transactionScope = new TransactionScope())
             {
+                bool scopeFailed = false;
 
                 try
                 {
@@ -736,12 +777,16 @@ namespace ValsaVex.Maintenance
                 }
                 catch (Exception ex)
                 {
+                    scopeFailed = true;
                     transactionScope.Dispose();
                     return null;
                 }
                 finally
                 {
-                    transactionScope.Complete();
+                    if (!scopeFailed)
+                    {
+                        transactionScope.Complete();
+                    }
                 }
 
             }
