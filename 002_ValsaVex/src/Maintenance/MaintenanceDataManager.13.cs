@@ -289,7 +289,8 @@ namespace ValsaVex.Maintenance
             {
                 ParentBarCode = parentbarcode,
                 ComboParentCode = parentid,
-                ComboShortName = comboproductbarcode
+                ComboProductBarCode = comboproductbarcode,
+                ComboShortName = comboshorttext
 
             };
             db.ProductComboAllocation.InsertOnSubmit(pca);
