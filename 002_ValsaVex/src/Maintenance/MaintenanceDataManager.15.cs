@@ -125,6 +125,7 @@ namespace ValsaVex.Maintenance
                 {
                     // Leaving the scope without Complete rolls back every update made inside it.
                     transactionScope.Dispose();
+                    throw;
                 }
             }
         }
@@ -169,7 +170,7 @@ namespace ValsaVex.Maintenance
                                                         HowNote = drh.HowNote,
                                                         Notes = drh.Note,
                                                         CreatedBy = drh.CreatedBy,
-                                                        ReconciliationDate = drh.Createddate,
+                                                        ReconciliationDate = drh.ReconciliationDate == null ? DateTime.Now : (DateTime)drh.ReconciliationDate,
                                                         ShiftNumber = drh.Shift == null ? (short)0 : (short)drh.Shift,
                                                         ShiftStatus = drh.ShiftStatus,
                                                         ShiftTimes = drh.ShiftTimes,
@@ -487,14 +488,14 @@ namespace ValsaVex.Maintenance
             var dreconcileoutstandingreports = dOLReport.ToList();
             if (dreconcileoutstandingreports != null && dreconcileoutstandingreports.Count > 0)
             {
-                // Each group assigns the totals rather than adding to them, so the values returned
-                // are those of the last group read.
+                // Each group adds its sums to the totals, so the values returned cover every
+                // group read.
                 foreach (var aid in dOLReport)
                 {
                     decimal tsaleprice = aid.totSalePrice;
                     decimal tpaymentamount = aid.totPayAmt;
-                    daily.TotalOutStanding.TotalPayAmount = tpaymentamount;
-                    daily.TotalOutStanding.TotalSalePrice = tsaleprice;
+                    daily.TotalOutStanding.TotalPayAmount += tpaymentamount;
+                    daily.TotalOutStanding.TotalSalePrice += tsaleprice;
 
                 }
             }
