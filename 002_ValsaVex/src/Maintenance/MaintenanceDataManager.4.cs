@@ -485,7 +485,7 @@ namespace ValsaVex.Maintenance
 
                 //update the table AccTypeLists 
                 var accproductid = clientcontext.AccTypeLists.Where(k => k.ProdGroupId.ToLower() == groupname.ToLower()).ToList();
-                if (accproductid != null && accproductid.Any())
+                if (prodgroup != null && prodgroup.GroupId > 0 && accproductid != null && accproductid.Any())
                 {
                     // Each account type is submitted on its own inside the scope. An exception
                     // here propagates before Complete, so the group delete and its logs roll back
@@ -501,9 +501,9 @@ namespace ValsaVex.Maintenance
 
                 //completed transaction
                 transaction.Complete();
-                // True only after Complete has run. A lookup, delete or unlink failure throws
-                // instead of returning false.
-                isdeleteOn = true;
+                // True only after Complete has run and a group was deleted. A lookup, delete or
+                // unlink failure throws instead of returning false.
+                isdeleteOn = prodgroup != null && prodgroup.GroupId > 0;
             }            
             return isdeleteOn;
         }
