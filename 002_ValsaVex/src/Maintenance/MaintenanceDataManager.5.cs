@@ -562,9 +562,9 @@ namespace ValsaVex.Maintenance
         {
             int result = 0;
             var db = ClientContext;
-            // Account types are matched here on Description, while UpdateAccCat0Descriptions
-            // matches them on Cat0. A null description throws on Trim.
-            result = db.AccTypeLists.Where(g => g.Description == description.Trim()).Count();
+            // Account types are matched here on Cat0, as in UpdateAccCat0Descriptions.
+            // A null description throws on Trim.
+            result = db.AccTypeLists.Where(g => g.Cat0 == description.Trim()).Count();
             if (result == 0)
             {
                 // Product groups are counted only when no account type matched, so the result is
