@@ -543,6 +543,7 @@ namespace ValsaVex.Maintenance
                 Dps = paymentType.Dps,
                 CreditCardGroup = paymentType.CreditCardGroup,
                 Eftpos = paymentType.Eftpos,
+                IsEFTPPOSRestActive = paymentType.IsEFTPPOSRestActive,
                 IsRefMandatory = paymentType.IsRefMandatory,
                 OnAccount = paymentType.OnAccount,
                 PinpadInternalPrinterEnable = paymentType.PinpadInternalPrinterEnable,
