@@ -4,6 +4,7 @@ namespace ValsaVex.Net
 {
     using System;
     using System.Net.Mail;
+    using System.Threading;
     using System.Threading.Tasks;
 
     /// <summary>
@@ -15,6 +16,11 @@ namespace ValsaVex.Net
         /// SMTP客户端
         /// </summary>
         private SmtpClient smtpClient;
+
+        /// <summary>
+        /// 异步发送的互斥锁
+        /// </summary>
+        private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// 初始化<see cref="Email"/>类的新实例
@@ -109,16 +115,24 @@ namespace ValsaVex.Net
         /// <exception cref="System.ArgumentException"><paramref name="addresses"/>为 null、空字符或只含空白字符</exception> 
         public async Task SendeMail(string addresses, string ccaddresses = null)
         {
-            this.To.Clear();
-            this.To.Add(addresses);
-
-            if (!string.IsNullOrWhiteSpace(ccaddresses))
+            await this.sendLock.WaitAsync();
+            try
             {
-                this.CC.Clear();
-                this.CC.Add(ccaddresses);
-            }
+                this.To.Clear();
+                this.To.Add(addresses);
 
-            this.smtpClient.SendAsync(this, null);
+                if (!string.IsNullOrWhiteSpace(ccaddresses))
+                {
+                    this.CC.Clear();
+                    this.CC.Add(ccaddresses);
+                }
+
+                await this.smtpClient.SendMailAsync(this);
+            }
+            finally
+            {
+                this.sendLock.Release();
+            }
         }
     }
 }
