@@ -127,7 +127,10 @@ namespace ValsaVex.PaymentMaintenance
             // stored text must match a member name exactly.
             entityPayType.SurchargeType = (SurchargeType)Enum.Parse(typeof(SurchargeType), dataPayType.SurchargeType);
             entityPayType.SurchargeRate = (double)dataPayType.SurchargeRate;
-            entityPayType.EFTPOSType = (EFTPOSType)Enum.Parse(typeof(EFTPOSType), dataPayType.Eftpos);
+            if (dataPayType.Eftpos != null)
+            {
+                entityPayType.EFTPOSType = (EFTPOSType)Enum.Parse(typeof(EFTPOSType), dataPayType.Eftpos);
+            }
 
             // Order decides the group: rates come first, then on account, zero value, card
             // terminal, and cash last. For example, a pay type with two rate rows that is also on
