@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Serialization;
 
 namespace ValsaVex.PaymentMaintenance.PxPay
@@ -30,14 +31,14 @@ namespace ValsaVex.PaymentMaintenance.PxPay
         public decimal Amount { get; set; }
 
         /// <summary>
-        /// Always written with two decimals in the current culture. For example, 12.5 becomes
+        /// Always written with two decimals in the invariant culture. For example, 12.5 becomes
         /// "12.50" and 3.456 becomes "3.46".
         /// </summary>
         [XmlElement("AmountInput")]
         public string AmountString
         {
-            get { return string.Format("{0:0.00}", Amount); }
-            set { Amount = decimal.Parse(value); }
+            get { return string.Format(CultureInfo.InvariantCulture, "{0:0.00}", Amount); }
+            set { Amount = decimal.Parse(value, CultureInfo.InvariantCulture); }
         }
 
         [XmlElement("TxnId")]
