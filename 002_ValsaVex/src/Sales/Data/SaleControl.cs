@@ -208,7 +208,7 @@ namespace ValsaVex.Sales.Data
         {
             var ctx = ClientContext;
 
-            if (!ctx.SaleControls.Any(d => d.Code.Equals(Code)))
+            if (ctx.SaleControls.GetOriginalEntityState(this) == null && ctx.SaleControls.Any(d => d.Code.Equals(Code)))
             {
                 ctx.SaleControls.Attach(this);
             }
@@ -225,11 +225,18 @@ namespace ValsaVex.Sales.Data
             {
                 ctx.SaleControls.InsertOnSubmit(this);
             }
-            else if (!ctx.SaleControls.Any(d => d.Code.Equals(Code)))
+            else if (ctx.SaleControls.GetOriginalEntityState(this) == null)
             {
-                // Attach with asModified true needs every column to have UpdateCheck.Never or a
-                // version column. Giving any column another check makes this throw.
-                ctx.SaleControls.Attach(this, true);
+                if (ctx.SaleControls.Any(d => d.Code.Equals(Code)))
+                {
+                    // Attach with asModified true needs every column to have UpdateCheck.Never or a
+                    // version column. Giving any column another check makes this throw.
+                    ctx.SaleControls.Attach(this, true);
+                }
+                else
+                {
+                    ctx.SaleControls.InsertOnSubmit(this);
+                }
             }
 
             ctx.SubmitChanges();
