@@ -38,6 +38,8 @@ namespace ValsaVex.Sales.Data
             // NULL.
             SystemStatus = 0;
             StatusId = 0;
+            MeasuredQty = decimal.Zero;
+            IsDocketPrinted = false;
 
             // With the backing set null, the getter returns null, so callers must check before
             // reading child rows.
@@ -746,11 +748,11 @@ namespace ValsaVex.Sales.Data
         }
 
         /// <summary>
-        /// Takes one of three paths. Code of 0 or less inserts. A positive Code with no matching
-        /// row is attached as modified, so SubmitChanges writes every column as an UPDATE;
-        /// Attach(entity, true) is accepted only because every column has UpdateCheck.Never. A
-        /// positive Code with a matching row attaches nothing, so changes are written only if this
-        /// context already tracks the object.
+        /// Takes one of three paths. Code of 0 or less inserts. A positive Code on an object this
+        /// context does not track is attached as modified when its row exists, so SubmitChanges
+        /// writes every column as an UPDATE; Attach(entity, true) is accepted only because every
+        /// column has UpdateCheck.Never. With no such row it is inserted. An object this context
+        /// already tracks is only submitted.
         /// </summary>
         public void Save()
         {
@@ -759,8 +761,13 @@ namespace ValsaVex.Sales.Data
             // a code of 0 or less means a new record
             if (this.Code <= 0)
                 db.SaleDetails.InsertOnSubmit(this);
-            else if (!db.SaleDetails.Any(d => d.Code.Equals(this.Code)))
-                db.SaleDetails.Attach(this, true);
+            else if (db.SaleDetails.GetOriginalEntityState(this) == null)
+            {
+                if (db.SaleDetails.Any(d => d.Code.Equals(this.Code)))
+                    db.SaleDetails.Attach(this, true);
+                else
+                    db.SaleDetails.InsertOnSubmit(this);
+            }
             // After an insert, LINQ to SQL writes the database-generated key back into Code. A
             // later Save on the same object then skips the insert branch.
             db.SubmitChanges();
