@@ -307,7 +307,7 @@ namespace ValsaVex.Sales.Data
 
         public object Clone()
         {
-            return new SalesSubDetails();
+            return this.MemberwiseClone();
         }
     }
 
