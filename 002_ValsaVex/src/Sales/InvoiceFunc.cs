@@ -292,7 +292,7 @@ public class InvoiceFunc
 
         /// <summary>
         /// Only Awaiting changes anything. Each invoice's Details is replaced in place with its
-        /// Awaiting lines, and invoices with no lines are dropped. Any other status returns the
+        /// Awaiting lines, and invoices with no lines or no Awaiting lines are dropped. Any other status returns the
         /// same invoices in a new list.
         /// </summary>
         public static List<Invoice> FilterInvoiceDetailsWithExtractStatus(
@@ -345,10 +345,14 @@ public class InvoiceFunc
                     }
                     
 
-                    // When no line is Awaiting, all lines are kept rather than leaving the invoice
-                    // empty.
+                    // When no product or plan line matches, all lines are kept rather than leaving
+                    // the invoice empty; the invoice is excluded when no line at all is Awaiting.
                     if (temp.Count == 0)
                     {
+                        if (!details.Any(dt => dt.Item is ProductStock && ((ProductStock)dt.Item).ExtractStatus == status))
+                        {
+                            exclInvoiceNumbers.Add(invoice.Number);
+                        }
                         temp = details.ToList();
                     }
 
