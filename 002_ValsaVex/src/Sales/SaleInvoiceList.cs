@@ -286,8 +286,8 @@ namespace ValsaVex.Sales
                 }
 
                 var invoiceNumbers = saleDetails.Select(SaleDetailsSelector.GetInvoiceNumber().Compile()).Distinct().ToList();
-                // Here the branch filter runs in the query itself, together with each chunk of
-                // invoice numbers.
+                // Here the branch filter is passed with the invoice numbers and applied to each
+                // fetched chunk.
                 var saleControlData = GetSaleControlDataByInvoiceNumbers(invoiceNumbers, SaleControlPredicate.BranchNamesAre(branchNames));
                 if (saleControlData == null || saleControlData.Count == 0)
                 {
@@ -567,13 +567,16 @@ namespace ValsaVex.Sales
                     // apply Distinct before calling.
                     var sub = numbers.Skip(skiped).Take(MAX_CONDITION).ToList();
                     IList<SaleControl> temp = null;
-                    // Extra predicates are combined with each chunk's invoice number condition in
-                    // the same query.
+                    // Extra predicates are applied in memory to each chunk's rows, so they add no
+                    // query parameters.
                     if (predicates.Length > 0)
                     {
                         var lists = predicates.ToList();
-                        lists.Add(SaleControlPredicate.InvoiceNumbersAre(sub));
-                        temp = SaleControlRepository.SelectAll(lists.ToArray());
+                        temp = SaleControlRepository.SelectAll(SaleControlPredicate.InvoiceNumbersAre(sub));
+                        foreach (var predicate in lists)
+                        {
+                            temp = temp.Where(predicate.Compile()).ToList();
+                        }
                     }
                     else
                     {
@@ -898,10 +901,10 @@ namespace ValsaVex.Sales
 
                 // get detail id from au
                 var saleMovementAuditSaleDetailId = audit.SaleDetailsId;
-                // A detail with the same Id is replaced by one rebuilt from the grouped audit, as
-                // a product line carrying the audit's account reference, amount and transaction
-                // type.
-                var detail = invoice.Details.ToList().Where(dt => dt.Id == saleMovementAuditSaleDetailId).FirstOrDefault();
+                // A loaded detail with the same Id is replaced by one rebuilt from the grouped
+                // audit, as a product line carrying the audit's account reference, amount and
+                // transaction type.
+                var detail = invoice.Details.ToList().Where(dt => dt.Id == saleMovementAuditSaleDetailId && (dt.Data == null || dt.Data.Count == 0)).FirstOrDefault();
                 if (detail != null)
                 {
                     // remove old item
