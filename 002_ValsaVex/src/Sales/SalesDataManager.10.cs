@@ -66,6 +66,11 @@ namespace ValsaVex.Sales
                         // The customer is overwritten only when the stored ModifiedDate is earlier
                         // than the incoming DateModified. customercode is still set when the
                         // overwrite is skipped.
+                        if (sq == null)
+                        {
+                            transactionscope.Dispose();
+                            return string.Empty;
+                        }
                         if (sq.ModifiedDate < c.DateModified)
                         {
                             sq.Name = c.FirstName;
@@ -174,6 +179,11 @@ namespace ValsaVex.Sales
                 var invc = client.SaleControls.Where(SaleControlPredicate.InvoiceNumberIs(invoiceheader.ToString())).SingleOrDefault();
                 // The header is rewritten only when the incoming LastUpdated is later. The line
                 // item below is processed either way.
+                if (invc == null)
+                {
+                    transactionscope.Dispose();
+                    return string.Empty;
+                }
                 if (invc.LastUpdated < salesentrydetails.LastUpdated)
                 {
                     //edit
@@ -462,6 +472,11 @@ namespace ValsaVex.Sales
                         // The customer is overwritten only when its stored UTC modified time is
                         // strictly before the start of this call. Both values pass through the
                         // same helper so they are compared alike.
+                        if (sq == null)
+                        {
+                            transactionscope.Dispose();
+                            return string.Empty;
+                        }
                         if (DateTimeDayOfMonthHelper.DateTimeOffsetHelper(sq.ModifiedDateUTC) < DateTimeDayOfMonthHelper.DateTimeOffsetHelper(datefrom))
                         {
                             sq.Name = c.FirstName;
@@ -583,6 +598,11 @@ namespace ValsaVex.Sales
                 #region Editing
                 var invc = client.SaleControls.Where(SaleControlPredicate.InvoiceNumberIs(invoiceheader.ToString())).SingleOrDefault();
                 // Uses <= so a header stamped exactly at the cut-off is still edited.
+                if (invc == null)
+                {
+                    transactionscope.Dispose();
+                    return string.Empty;
+                }
                 if (DateTimeDayOfMonthHelper.DateTimeOffsetHelper(invc.ModifiedDateUTC) <= DateTimeDayOfMonthHelper.DateTimeOffsetHelper(datefrom))
                 {
                     //edit
