@@ -158,6 +158,11 @@ namespace ValsaVex.Sales
                     {
                         //edit
                         customerentry = context.Customers.Where(CardFile.Data.CustomersPredicate.IdIs(_entity.Code)).SingleOrDefault();
+                        if (customerentry == null)
+                        {
+                            tscope.Dispose();
+                            return 0;
+                        }
                         CustomerIdLine = _entity.Code;
 
                         //update
