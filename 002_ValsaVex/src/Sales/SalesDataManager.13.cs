@@ -153,6 +153,11 @@ namespace ValsaVex.Sales
                             var customerforupdate = context.Customers
                                 .Where(CustomersPredicate.IdIs(customerInformation.Code))
                                 .SingleOrDefault();
+                            if (customerforupdate == null)
+                            {
+                                ts.Dispose();
+                                return 0;
+                            }
                             customercode = customerInformation.Code;
                             customerforupdate.Name = customerInformation.FirstName;
                             customerforupdate.Surname = customerInformation.LastName;
