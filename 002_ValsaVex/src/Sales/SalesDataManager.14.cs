@@ -225,7 +225,7 @@ namespace ValsaVex.Sales
                 catch (Exception ex)
                 {
                     scope.Dispose();
-                    new ApplicationException("LogEntryListAdd " + ex.Message);
+                    throw new ApplicationException("LogEntryListAdd " + ex.Message);
 
                 }
 
@@ -364,7 +364,7 @@ namespace ValsaVex.Sales
                 catch (Exception ex)
                 {
                     scope.Dispose();
-                    new ApplicationException("LogEntryListAdd " + ex.Message);
+                    throw new ApplicationException("LogEntryListAdd " + ex.Message);
 
                 }
 
