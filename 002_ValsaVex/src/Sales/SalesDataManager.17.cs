@@ -665,11 +665,11 @@ namespace ValsaVex.Sales
             {
                 int invoicenumber = model.Invoice;
 
-                // The first three characters are taken as the branch prefix, and only the rest is
+                // The digits of the branch code are taken as the branch prefix, and only the rest is
                 // the running number. For branch 101 with a highest invoice of 10142, "42" is left
-                // and 43 is returned. For an invoice of exactly three digits the rest is empty,
+                // and 43 is returned. For an invoice made of the branch code alone the rest is empty,
                 // and Int32.Parse throws.
-                string modelinvoice = invoicenumber.ToString().Remove(0, 3);
+                string modelinvoice = invoicenumber.ToString().Remove(0, branchcode.ToString().Length);
 
                 invoicenumber = Int32.Parse(modelinvoice) + 1;
 
