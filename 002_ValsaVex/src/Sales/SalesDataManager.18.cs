@@ -125,7 +125,7 @@ namespace ValsaVex.Sales
                         GST = ((DBNull.Value == gst) ? decimal.Zero : (decimal)gst),
                         PayType = ((DBNull.Value == paytype) ? "" : (string)paytype),
                         PayTypeCount = ((DBNull.Value == paytypecount) ? 1 : (int)paytypecount),
-                        MeasuredQty = ((decimal)measuredqty),
+                        MeasuredQty = ((DBNull.Value == measuredqty) ? decimal.Zero : (decimal)measuredqty),
                         Discount = ((DBNull.Value == discount) ? decimal.Zero : (decimal)discount)                     
                     });
  
@@ -144,7 +144,7 @@ namespace ValsaVex.Sales
                 {
                     var branchName = branch.BranchName;
                     // ItemCount counts sale rows for the branch, not summed quantities.
-                    var totalcount = salesProductResponse.Where(u => u.BranchName == branchName).Count();
+                    var totalcount = salesProductResponse.Where(u => u.BranchName.Trim() == branchName).Count();
                     var salessalesReportInformation = new SalesReportInformation();
                     salessalesReportInformation.BranchName = branchName;
                     salessalesReportInformation.ItemCount = totalcount;
@@ -159,7 +159,7 @@ namespace ValsaVex.Sales
                     // this pre-made slot.
                     salessalesReportInformation.SalesProducSummary[0] = new ProductSummary { Total = 0 };
                     int productlistcount = 0;
-                    string previousProductdescription = string.Empty;
+                    string previousProductdescription = null;
                     
                     foreach (var description in groupbydescriptionlist)
                     {
@@ -167,28 +167,28 @@ namespace ValsaVex.Sales
                         // The index advances only when a description differs from the one before
                         // it. The first pass just records the description, so entries fill slots
                         // 0, 1, 2 in list order.
-                        if (!String.IsNullOrWhiteSpace(previousProductdescription) && descriptionsingle != previousProductdescription)
+                        if (previousProductdescription != null && descriptionsingle != previousProductdescription)
                         {
                             productlistcount++;
                             previousProductdescription = descriptionsingle;
                             salessalesReportInformation.SalesProducSummary[productlistcount] = new ProductSummary { };
                         }
 
-                        if (string.IsNullOrEmpty(previousProductdescription))
+                        if (previousProductdescription == null)
                         {
                             previousProductdescription = descriptionsingle;
                         }
 
                         var productdescriptionlist = salesProductResponse
-                                     .Where(b=>b.BranchName==branchName)
-                                     .Where(b => b.ProductDescription == descriptionsingle)
+                                     .Where(b=>b.BranchName.Trim()==branchName)
+                                     .Where(b => b.ProductDescription.Trim() == descriptionsingle)
                                      .ToList();
-                        var total  = salesProductResponse.Where(b => b.BranchName == branchName)
-                                     .Where(b => b.ProductDescription == descriptionsingle)
+                        var total  = salesProductResponse.Where(b => b.BranchName.Trim() == branchName)
+                                     .Where(b => b.ProductDescription.Trim() == descriptionsingle)
                                      .Count();
 
-                        var totalsaleprice = salesProductResponse.Where(b => b.BranchName == branchName)
-                                     .Where(i => i.ProductDescription == descriptionsingle).Sum(i => (i.MeasuredQty * i.SalePrice));
+                        var totalsaleprice = salesProductResponse.Where(b => b.BranchName.Trim() == branchName)
+                                     .Where(i => i.ProductDescription.Trim() == descriptionsingle).Sum(i => (i.MeasuredQty * i.SalePrice));
                         salessalesReportInformation.SalesProducSummary[productlistcount].Total = total;
                         salessalesReportInformation.SalesProducSummary[productlistcount].TotalSaleValue = totalsaleprice;
                         salessalesReportInformation.SalesProducSummary[productlistcount].ProductDescription = descriptionsingle;
