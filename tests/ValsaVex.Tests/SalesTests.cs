@@ -175,8 +175,8 @@ namespace ValsaVex.Tests
             Assert.Equal("Cash", p1.SalesItemProductInformationlist.Single().PayType);
             Assert.DoesNotContain(data.GetProductSalesBySaleDateRange(day, day.AddHours(23).AddMinutes(59), "999"), r => r.BranchName == location);
 
-            // Performance report (view Reporting.Sale), by branch: midnight to midnight of the next day.
-            var byBranch = data.GetSalesPerformanceBySearchCriteria(new SalesPerformaceSearchCriteria { StartDate = day, EndDate = day.AddDays(1), ReportArea = ValsaVex.Tool.GlobalEnumeration.SalesPerformanceArea.Branch })
+            // Performance report (view Reporting.Sale), by branch: the end date's whole day is in the range.
+            var byBranch = data.GetSalesPerformanceBySearchCriteria(new SalesPerformaceSearchCriteria { StartDate = day, EndDate = day, ReportArea = ValsaVex.Tool.GlobalEnumeration.SalesPerformanceArea.Branch })
                 .Single(r => r.Category == location);
             Assert.Equal(2, byBranch.Quantity);
             Assert.Equal(45m, byBranch.SalesPrice);

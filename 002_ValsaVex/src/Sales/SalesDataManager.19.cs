@@ -23,7 +23,7 @@ namespace ValsaVex.Sales
         {
             var cpContext = ClientContext;
             var startdate = DateTimeDayOfMonthHelper.AddTimeStartOfDate(searchCriteria.StartDate);
-            var enddate = DateTimeDayOfMonthHelper.AddTimeStartOfDate(searchCriteria.EndDate);
+            var enddate = DateTimeDayOfMonthHelper.AddTimeStartOfDate(searchCriteria.EndDate).AddDays(1).AddTicks(-1);
             IEnumerable<SaleView> query = null;
             // Only the date filter runs in the database. AsEnumerable makes the grouping and sums
             // below run in memory over the filtered rows.
