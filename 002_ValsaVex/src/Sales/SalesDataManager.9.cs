@@ -69,6 +69,13 @@ namespace ValsaVex.Sales
                     {
                         Customers customer_data_old = db_Context.Customers.Where(CustomersPredicate.IdIs(CustomerInformation.Code)).SingleOrDefault();
 
+                        if (customer_data_old == null)
+                        {
+                            scope.Dispose();
+
+                            return string.Empty;
+                        }
+
                         // The invoice is linked to this customer even when the timestamp check
                         // below skips the update. CustomerCode stays zero when no customer is
                         // sent.
@@ -207,6 +214,13 @@ namespace ValsaVex.Sales
                 // The header is found by the invoice number in text form, for example 1042 as
                 // "1042".
                 result_outobj = db_Context.SaleControls.Where(SaleControlPredicate.InvoiceNumberIs(InvoiceNumber.ToString())).SingleOrDefault();
+
+                if (result_outobj == null)
+                {
+                    scope.Dispose();
+
+                    return string.Empty;
+                }
 
                 // Unlike the customer and line checks, equality passes here, so a header stamped
                 // exactly at the reference time is still overwritten.
