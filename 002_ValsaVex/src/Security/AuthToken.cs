@@ -40,7 +40,8 @@ namespace ValsaVex.Security
 
             if (this.IsValid() & updateLogTime)
             {
-                data.PsLogTime = DateTime.Now;
+                LogTime = DateTime.Now;
+                data.PsLogTime = LogTime;
                 data.Save();
             }
         }
@@ -73,6 +74,9 @@ namespace ValsaVex.Security
             int timeDiff = 0;
             if (int.TryParse(data.PsTmDif, out timeDiff))
                 TimeDiffInMins = timeDiff;
+
+            if (data.PsLogTime != null)
+                LogTime = (DateTime)data.PsLogTime;
         }
 
 
