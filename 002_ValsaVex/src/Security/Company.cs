@@ -143,6 +143,7 @@ namespace ValsaVex.Security
 
         #region Serializable
         public Company(SerializationInfo info, StreamingContext context)
+            : this()
         {
             this.Apiaccesscount = (int)info.GetValue(CompanySerializationInfoName.ApiAccessCount, typeof(int));
             this.Apimaxrequestperday = (int)info.GetValue(CompanySerializationInfoName.ApiMaxRequestPerDay, typeof(int));
