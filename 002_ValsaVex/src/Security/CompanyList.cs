@@ -7,6 +7,7 @@ namespace ValsaVex.Security
     public class CompanyList
     {
         private DbRepository<WebUsers> webuserRepository = null;
+        private static readonly object connectionNameLock = new object();
 
         public CompanyList()
         {
@@ -63,24 +64,31 @@ namespace ValsaVex.Security
                 return company;
             }
 
-            string connectionName = DbFactory.Instance.ClientConnectionName;
-            DbFactory.Instance.ClientConnectionName = code;
-
-            var repo = new DbRepository<ValsaVex.Data.Setup>(
-                DbFactory.Instance.CreateClientDataContext());
-
-            ValsaVex.Data.Setup setup = null;
-            using (DataManager.CreateNoLockTransaction())
+            lock (connectionNameLock)
             {
-                setup = repo.SelectFirst();
-            }
+                string connectionName = DbFactory.Instance.ClientConnectionName;
+                DbFactory.Instance.ClientConnectionName = code;
+                try
+                {
+                    var repo = new DbRepository<ValsaVex.Data.Setup>(
+                        DbFactory.Instance.CreateClientDataContext());
 
-            if (setup != null)
-            {
-                company.Name = setup.CoName;
-            }
+                    ValsaVex.Data.Setup setup = null;
+                    using (DataManager.CreateNoLockTransaction())
+                    {
+                        setup = repo.SelectFirst();
+                    }
 
-            DbFactory.Instance.ClientConnectionName = connectionName;
+                    if (setup != null)
+                    {
+                        company.Name = setup.CoName;
+                    }
+                }
+                finally
+                {
+                    DbFactory.Instance.ClientConnectionName = connectionName;
+                }
+            }
             return company;
         }
     }
