@@ -57,7 +57,13 @@ namespace ValsaVex.Security.Data
         public int TimeDifference { get; set; }
 
         [Column(Name = "SalesTax", DbType = "money NULL", UpdateCheck = UpdateCheck.Never)]
-        public decimal SalesTax { get; set; }
+        private decimal? salesTax;
+
+        public decimal SalesTax
+        {
+            get { return this.salesTax.GetValueOrDefault(); }
+            set { this.salesTax = value; }
+        }
 
         [Column(Name = "Contact", DbType = "nvarchar (50) NULL", UpdateCheck = UpdateCheck.Never)]
         public string Contact { get; set; }
