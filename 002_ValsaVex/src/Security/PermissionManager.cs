@@ -25,6 +25,8 @@ namespace ValsaVex.Security
         private static Dictionary<string, Dictionary<string, Dictionary<string, 
             List<int>>>> permissionList = new Dictionary<string, Dictionary<string, 
                 Dictionary<string, List<int>>>>();
+
+        private static readonly object permissionListLock = new object();
    
         private SecurityDataManager dataManager;
         #region Constructors
@@ -145,9 +147,16 @@ namespace ValsaVex.Security
                 return false;
             }
 
-            this.SaveToCache(user, userAccessData);
+            if (!string.IsNullOrWhiteSpace(accessrole))
+            {
+                this.SaveToCache(user.Company.Code, accessrole, userAccessData);
+            }
+            else
+            {
+                this.SaveToCache(user, userAccessData);
+            }
 
-            return this.GetFromCache(user, permission).Contains(accessValue);
+            return this.GetFromCache(user, permission, accessrole).Contains(accessValue);
         }
 
         public List<ScreenSecurity> GetTheMainSecurityMainCollection()
@@ -174,7 +183,7 @@ namespace ValsaVex.Security
         {
             string companyCode = user.Company.Code.ToLower();
             string groupName = string.Empty;
-            if (string.IsNullOrEmpty(accessrole))
+            if (string.IsNullOrWhiteSpace(accessrole))
             {
                   groupName = user.GroupName.ToUpper();
             }
@@ -187,22 +196,25 @@ namespace ValsaVex.Security
 
         private List<int> GetFromCache(string companyCode, string groupName, string accessPage)
         {
-            companyCode = companyCode.ToLower();
-            if (this[companyCode] != null)
+            lock (permissionListLock)
             {
-                groupName = groupName.ToUpper();
-                var dict = (Dictionary<string, Dictionary<string, List<int>>>)this[companyCode];
-                if (dict.ContainsKey(groupName))
+                companyCode = companyCode.ToLower();
+                if (this[companyCode] != null)
                 {
-                    accessPage = accessPage.ToUpper();
-                    var userGroupDic = dict[groupName];
-                    if (userGroupDic.ContainsKey(accessPage))
+                    groupName = groupName.ToUpper();
+                    var dict = (Dictionary<string, Dictionary<string, List<int>>>)this[companyCode];
+                    if (dict.ContainsKey(groupName))
                     {
-                        return userGroupDic[accessPage];
+                        accessPage = accessPage.ToUpper();
+                        var userGroupDic = dict[groupName];
+                        if (userGroupDic.ContainsKey(accessPage))
+                        {
+                            return userGroupDic[accessPage];
+                        }
                     }
                 }
+                return null;
             }
-            return null;
         }
 
         private void SaveToCache(User user, List<UserAccess> userAccessData)
@@ -219,24 +231,27 @@ namespace ValsaVex.Security
                 return;
             }
 
-            companyCode = companyCode.ToLower();
-            var dict = (Dictionary<string, Dictionary<string, List<int>>>)this[companyCode];
+            lock (permissionListLock)
+            {
+                companyCode = companyCode.ToLower();
+                var dict = (Dictionary<string, Dictionary<string, List<int>>>)this[companyCode];
 
-            groupName = groupName.ToUpper();
-            if (!dict.ContainsKey(groupName))
-            {
-                dict.Add(groupName, new Dictionary<string, List<int>>());
-            }
-            var key = userAccessData.Select(d => d.AccessPage).Distinct().SingleOrDefault().ToUpper();
-            var value = userAccessData.Select(d => d.AccessFunc).Distinct().ToList();
+                groupName = groupName.ToUpper();
+                if (!dict.ContainsKey(groupName))
+                {
+                    dict.Add(groupName, new Dictionary<string, List<int>>());
+                }
+                var key = userAccessData.Select(d => d.AccessPage).Distinct().SingleOrDefault().ToUpper();
+                var value = userAccessData.Select(d => d.AccessFunc).Distinct().ToList();
 
-            if (!dict[groupName].ContainsKey(key))
-            {
-                dict[groupName].Add(key, value);
-            }
-            else
-            {
-                dict[groupName][key] = value;
+                if (!dict[groupName].ContainsKey(key))
+                {
+                    dict[groupName].Add(key, value);
+                }
+                else
+                {
+                    dict[groupName][key] = value;
+                }
             }
         }
 
