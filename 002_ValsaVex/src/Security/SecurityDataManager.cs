@@ -753,7 +753,7 @@ namespace ValsaVex.Security
                         if (srep != null)
                         {
                             srep.PCode = branchItem.BranchCode;
-                            srep.Name = branchItem.BranchName;
+                            srep.Name = usrfullname;
                             srep.Address = userdetail.Address;
                             srep.Email = userdetail.Email;
                             srep.Suburb = userdetail.Suburb;
@@ -824,7 +824,7 @@ namespace ValsaVex.Security
                 //setting branchallocation detail
                 IList<SalesRepList> salesrepallocatedlist = this.getBranchListAllocatedForEmployeeByFullName(usrfullname);
                 IList<Branch> overallbranch = this.GetAllBranchInformation();
-                bool haschildallocation = salesrepallocatedlist.Any();
+                bool haschildallocation = salesrepallocatedlist != null && salesrepallocatedlist.Any();
                 if (haschildallocation)
                 {
                     SalesRepList srepitem = salesrepallocatedlist[0];
