@@ -45,7 +45,7 @@ namespace ValsaVex.Storage
                         return string.Empty;
                     }
 
-                    this._appPath = HttpContext.Current.Request.ApplicationPath;
+                    this._appPath = HttpContext.Current.Request.ApplicationPath?.TrimEnd('/');
                 }
 
                 return this._appPath;
