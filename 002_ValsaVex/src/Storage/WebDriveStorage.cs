@@ -171,10 +171,10 @@ namespace ValsaVex.Storage
             // The layout is {url}/{verb}/{token}/, then optional argument segments, then the path.
             sb.AppendFormat("{0}/{1}/{2}/", this.WebDriveUrl, verb, this.CurrentToken);
             
-            // Args go only into thumbnail and view links. Example with token "T", Args {"x"} and
+            // Args go into every link. Example with token "T", Args {"x"} and
             // Path "d\\f.pdf": view gives "{url}/view/T/x/d/f.pdf", download gives
-            // "{url}/get/T/d/f.pdf".
-            if (verb != Verb.Download)
+            // "{url}/get/T/x/d/f.pdf".
+            if (this.Args != null)
             {
                 // The bound is computed once. Null Args give zero iterations.
                 for (int i = this.Args == null ? 0 : this.Args.Length, j = 0; j < i; j++)
