@@ -23,7 +23,7 @@ namespace ValsaVex.Tests
             Database.EnsureCreated();
             using (var db = Database.Client())
             {
-                // TimeSheetCat has no key in its mapping, so the one "Ordinary Hours" category goes in by SQL.
+                // The categories go in by SQL with the fixed ids the tests use.
                 if (!db.TimeSheetCategory.Any(c => c.DefaultCategory == "Ordinary Hours"))
                     db.ExecuteCommand("INSERT INTO TimeSheetCat (ID, TSCat, DefaultCategory) VALUES ({0}, {1}, {2})", 1, Ordinary, "Ordinary Hours");
                 if (!db.TimeSheetCategory.Any(c => c.TSCat == "Annual Leave"))

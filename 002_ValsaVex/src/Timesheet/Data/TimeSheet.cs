@@ -113,7 +113,7 @@ namespace ValsaVex.Timesheet.Data
     [Table(Name = "TimeSheetCat")]
     public class TimeSheetCat : DataManager
     {
-        [Column(Name = "ID", DbType = "int NOT NULL")]
+        [Column(Name = "ID", DbType = "int NOT NULL", IsPrimaryKey = true, IsDbGenerated = true)]
         public int ID { get; set; }
         [Column(Name = "TSCat", DbType = "nvarchar(30) NULL")]
         public string TSCat { get; set; }
