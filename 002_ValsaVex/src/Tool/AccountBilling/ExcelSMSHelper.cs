@@ -15,7 +15,7 @@ namespace ValsaVex.Tool.AccountBilling {
                 foreach (string[] line in csv.RowEnumerator) {
                     // Row 1 is the header, so only rows from 2 on are read, and each needs at
                     // least nine fields.
-                    if (csv.RowIndex > 1) {
+                    if (csv.RowIndex > 1 && line.Length >= 9) {
                         ExcelSMS sms = new ExcelSMS();
                         sms.MessageID = line[0];
                         sms.CreationDate = line[1];
