@@ -141,6 +141,10 @@ namespace ValsaVex.Tool.CompanyRegistration
                     errStr = "Account already verified & activated.";
                     return "Account already verified & activated.";
                 }
+                if (info.LoginCode.ToLower() != pendingItem.LoginCode.ToLower())
+                {
+                    return "Invalid account verification request. Can't continue.";
+                }
 
                 bool accountLoginAlreadyActive = Context.WebUsers.Where(x => x.LoginCode.ToLower() == pendingItem.LoginCode.ToLower()).Count() > 0;
                 if (accountLoginAlreadyActive)
