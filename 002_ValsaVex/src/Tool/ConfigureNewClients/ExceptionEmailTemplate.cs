@@ -35,7 +35,7 @@ namespace ValsaVex.Tool.ConfigureNewClients
                     AddInternetPct = oConfig.AddInternetPct??"",
                     TempAddFixedPct = oConfig.TempAddFixedPct??"",
                     DataSourceConfig = oConfig.DataSourceConfig??"",
-                    XMLElementConfig = oConfig.XMLElementConfig.Replace("<", "&lt, ").Replace(">", "&gt, ")??"",
+                    XMLElementConfig = (oConfig.XMLElementConfig??"").Replace("<", "&lt, ").Replace(">", "&gt, "),
                     BlankDBLocation = oConfig.BlankDB_SourceLocation??""
                 };
 
