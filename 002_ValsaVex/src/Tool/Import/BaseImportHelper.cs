@@ -125,7 +125,7 @@ namespace ValsaVex.Tool.Import
             // duplicate. Matching is exact and case-sensitive.
             var duplicatedPrimaryKeyList = allLinesFromImportFile.GroupBy(x => x.ElementAt(primaryKeyIndex)).Where(x => x.Count() > 1).Select(x => x.Key);
             if (duplicatedPrimaryKeyList.Count() > 0)
-                throw new System.ApplicationException(string.Format("{0}{3}duplicate primary key [{1}] found: \n{2}", Path.GetFileName(filePath), allLinesFromImportFile.ElementAt(0).ElementAt(primaryKeyIndex), string.Join(separatorString, duplicatedPrimaryKeyList), separatorString));
+                throw new System.ApplicationException(string.Format("{0}{3}duplicate primary key [{1}] found: \n{2}", Path.GetFileName(filePath), System.Net.WebUtility.HtmlEncode(allLinesFromImportFile.ElementAt(0).ElementAt(primaryKeyIndex)), string.Join(separatorString, duplicatedPrimaryKeyList.Select(x => System.Net.WebUtility.HtmlEncode(x))), separatorString));
         }
 
         protected void CheckAllLinesColumnValueLengthExceed(IEnumerable<IEnumerable<string>> allLinesFromImportFile, List<ColumnMapping> columnMappingList)
