@@ -312,7 +312,7 @@ namespace ValsaVex.Tool
                     {
                         // A count above the distinct count means a value repeats within the file,
                         // e.g. 5 values with 4 distinct.
-                        List<string> containsDash = list.AsQueryable().SelectByName<T, string>(item.FieldName).ToList();
+                        List<string> containsDash = list.AsQueryable().SelectByName<T, string>(item.FieldName).Where(x => !string.IsNullOrEmpty(x)).ToList();
                         if (containsDash.Count() > containsDash.Distinct().Count())
                         {
                             errorMessage.Add(item.FriendlyName);
@@ -352,8 +352,8 @@ namespace ValsaVex.Tool
                     // Each file row is joined to stored rows on equal values of this unique
                     // column. Pairs with the same primary key (ignoring case) are a row meeting
                     // itself and are discarded. Any pair left means the value already belongs to a
-                    // different stored row. The join compares strings with case, and Join skips
-                    // null keys, so empty values never clash.
+                    // different stored row. The join compares strings with case, Join skips
+                    // null keys and empty values are filtered out, so empty values never clash.
                     foreach (var col in uniqueColumns)//For each configed column check if the entity has same values in db.
                     {
                         var same = csvInfo.Join(dbAccTypeList, csvItem => csvItem.GetType().GetProperties().Where(x => x.Name.ToLower() == col.FieldName.ToLower()).FirstOrDefault().GetValue(csvItem, null) as string, dbItem => dbItem.GetType().GetProperties().Where(x => x.Name.ToLower() == col.FieldName.ToLower()).FirstOrDefault().GetValue(dbItem, null) as string, (csvItem, dbItem) => new AccTypeListInfo()
@@ -365,7 +365,7 @@ namespace ValsaVex.Tool
                             dbPrimary = dbItem.GetType().GetProperties().Where(x => x.Name.ToLower() == hasPrimaryKey.FieldName.ToLower()).FirstOrDefault().GetValue(dbItem, null) as string
                             ,
                             dbColToCheck = dbItem.GetType().GetProperties().Where(x => x.Name.ToLower() == col.FieldName.ToLower()).FirstOrDefault().GetValue(dbItem, null) as string
-                        }).Where(x => x.csvPrimary.ToLower() != x.dbPrimary.ToLower() /*如果同个primay key一样 则原概率更新了 现在只管cross primary的*/ ).ToList();
+                        }).Where(x => x.csvPrimary.ToLower() != x.dbPrimary.ToLower() /*如果同个primay key一样 则原概率更新了 现在只管cross primary的*/ && !string.IsNullOrEmpty(x.csvColToCheck)).ToList();
                         if (same.Count > 0)
                         {
                             // The clashing file values are passed to the caller in the exception
