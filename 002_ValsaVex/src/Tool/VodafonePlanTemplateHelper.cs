@@ -249,7 +249,7 @@ namespace ValsaVex.Tool
 
                             if (string.IsNullOrWhiteSpace(values[item.ColunmnIndex].ToString()))
                             {
-                                _lackDates.Add(reader.RowIndex, new List<string> { item.FriendlyName });
+                                AddLackDate(_lackDates, reader.RowIndex, item.FriendlyName);
                             }
                         }
 
@@ -261,7 +261,7 @@ namespace ValsaVex.Tool
                             // ahead of any type error.
                             if (string.IsNullOrWhiteSpace(values[item.ColunmnIndex]))
                             {
-                                _lackDates.Add(reader.RowIndex, new List<string> { item.FriendlyName });
+                                AddLackDate(_lackDates, reader.RowIndex, item.FriendlyName);
                             }
                         }
 
@@ -269,7 +269,7 @@ namespace ValsaVex.Tool
                         {
                             if (string.IsNullOrWhiteSpace(values[item.ColunmnIndex]))
                             {
-                                _lackDates.Add(reader.RowIndex, new List<string> { item.FriendlyName });
+                                AddLackDate(_lackDates, reader.RowIndex, item.FriendlyName);
                             }
                         }
 
@@ -277,7 +277,7 @@ namespace ValsaVex.Tool
                         {
                             if (string.IsNullOrWhiteSpace(values[item.ColunmnIndex]))
                             {
-                                _lackDates.Add(reader.RowIndex, new List<string> { item.FriendlyName });
+                                AddLackDate(_lackDates, reader.RowIndex, item.FriendlyName);
                             }
                         }
 
@@ -286,7 +286,7 @@ namespace ValsaVex.Tool
                         {
                             if (string.IsNullOrWhiteSpace(values[item.ColunmnIndex]))
                             {
-                                _lackDates.Add(reader.RowIndex, new List<string>() { item.FriendlyName });
+                                AddLackDate(_lackDates, reader.RowIndex, item.FriendlyName);
                             }
                         }
 
@@ -589,7 +589,6 @@ namespace ValsaVex.Tool
                                         {
                                             //Save the data to the plantemplate and phonelist
                                             db.SubmitChanges();
-                                            tran.Complete();
                                         }
                                         catch (Exception exp)
                                         {
@@ -609,6 +608,7 @@ namespace ValsaVex.Tool
                                 }
                             }
                         } //Step 8 : Change the Rebate data in plantemplate
+                        tran.Complete();
 
                         //Step 9 : Notification Send to the corporate users regarding the update changes
                         RebateRelatedNotification(productCodeNotFound, noTemplateFoundForProductCode, rebateChangedList, logincode);
@@ -1423,6 +1423,7 @@ namespace ValsaVex.Tool
                             UpdatedBy = string.Empty
                         };
                         _context.PlanLists.InsertOnSubmit(_plantemplate);
+                        listoftemplates.Add(_plantemplate);
                         _context.SubmitChanges();
                         notification._refnewplansadded.Add(_plantemplate);
                     }
@@ -1439,6 +1440,15 @@ namespace ValsaVex.Tool
 
 
         #region Utilities
+
+        private static void AddLackDate(Dictionary<long, List<string>> lackDates, long rowIndex, string friendlyName)
+        {
+            if (!lackDates.ContainsKey(rowIndex))
+            {
+                lackDates.Add(rowIndex, new List<string>());
+            }
+            lackDates[rowIndex].Add(friendlyName);
+        }
 
         private static Tuple<bool, string> CheckRequiredField(IEnumerable<string> requiredFieldList, IEnumerable<string> existedFieldList)
         {
@@ -2441,6 +2451,7 @@ namespace ValsaVex.Tool
                                 catch (Exception exp)
                                 {
                                     Console.WriteLine(exp.Message);
+                                    context.PlanTemplates.DeleteAllOnSubmit(_listItem);
                                     NormalNotification(string.Format("Vodafone Plantemplate Error On Save PlanTemplates.InsertAllOnSubmit {0}", logincode), exp.Message);
                                 }
                             }
