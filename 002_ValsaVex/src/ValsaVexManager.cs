@@ -235,14 +235,15 @@ namespace ValsaVex
         public int GetCompanyUsedQuota(string code)
         {
             ExtensionMethods.ThrowIfNullOrEmpty<ArgumentException>(code, "code is null or empty");
-            return (int)this.dataManager.GetCompanyUsedQuota(code);
+            return (int)Math.Min(this.dataManager.GetCompanyUsedQuota(code), int.MaxValue);
         }
 
         public int GetCompanyDiskQuota(string code)
         {
             ExtensionMethods.ThrowIfNullOrEmpty<ArgumentException>(code, "code is null or empty"); 
             // The stored value is multiplied by 1024*1024. For example, 5 gives 5,242,880.
-            return (int)this.dataManager.GetCompanyDiskQuota(code)*1024*1024;
+            long quota = (long)this.dataManager.GetCompanyDiskQuota(code) * 1024 * 1024;
+            return (int)Math.Min(quota, int.MaxValue);
         }		
 		
         /// <summary>
