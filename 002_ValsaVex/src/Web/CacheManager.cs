@@ -96,8 +96,8 @@ namespace ValsaVex.Web
         /// <returns>Storage value.</returns>
         public object Get(HttpApplicationState applicationState, string key, params object[] args)
         {
-            // The name is "key.hash". For example, key "topic" with args whose hash codes add up
-            // to 255 gives "topic.FF", and no args gives "topic.0".
+            // The name is "key.hash". For example, key "topic" with a single arg whose hash code
+            // is 255 gives "topic.FF", and no args gives "topic.0".
             string appName = GetUniqueName(key, args);
 
             // Reading does not lock application state; a missing name returns null.
@@ -182,19 +182,20 @@ namespace ValsaVex.Web
         /// <returns>A hash value to be use as a key to the states. </returns>
         public string GetUniqueName(params object[] args)
         {
-            // Hash codes are added together, so order does not matter: args (a, b) and (b, a) give
-            // the same name. Different args can also add up to the same sum and share a name.
+            // Hash codes are sorted and joined with '-', so args (a, b) and (b, a) give the same
+            // name, and distinct integer args, e.g. (1, 4) and (2, 3), give distinct names.
             int intResult = 0;
+            string[] parts = new string[args.Length];
 
             for (int i = 0; i < args.Length; i++)
             {
-                // A null argument throws NullReferenceException. The sum wraps around on overflow
-                // in the default unchecked context.
-                intResult += args[i].GetHashCode();
+                // A null argument throws NullReferenceException.
+                parts[i] = args[i].GetHashCode().ToString("X");
             }
+            Array.Sort(parts, StringComparer.Ordinal);
 
-            // Hex of the signed sum: -1 prints as "FFFFFFFF", and an empty args array gives "0".
-            return intResult.ToString("X");
+            // Hex of each signed hash code: -1 prints as "FFFFFFFF", and an empty args array gives "0".
+            return args.Length == 0 ? intResult.ToString("X") : String.Join("-", parts);
         }
 
         /// <summary>
