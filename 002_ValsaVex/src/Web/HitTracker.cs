@@ -142,10 +142,11 @@ namespace ValsaVex.Web
         public static Type Decode(string custodian)
         {
             //convert from Base 64 String to Byte
-            Byte[] decodedBytes = Convert.FromBase64String(custodian);
+            Byte[] decodedBytes = Convert.FromBase64String(custodian.Replace(' ', '+'));
 
             //Convert Byte into chara and whola string will be this.
-            return Type.GetType(Encoding.UTF8.GetString(decodedBytes));
+            string typeName = Encoding.UTF8.GetString(decodedBytes);
+            return Type.GetType(typeName) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
         }
 
         /// <summary>
@@ -157,9 +158,8 @@ namespace ValsaVex.Web
         {
             //Encode each character from this whole String into byte
             byte[] encodedBytes = Encoding.UTF8.GetBytes(custodian.FullName);
-            // Only FullName is encoded, without the assembly name. Type.GetType in Decode then
-            // finds only types in the calling assembly or mscorlib; any other type decodes to
-            // null, and the CustodianType setter rejects it.
+            // Only FullName is encoded, without the assembly name. Decode looks it up in the
+            // calling assembly and mscorlib, then in the other loaded assemblies.
             return Convert.ToBase64String(encodedBytes);
         }
 
