@@ -53,9 +53,8 @@ namespace ValsaVex.Web
 			// outside the success range throws WebException.
 			HttpWebResponse response = (HttpWebResponse)instance.GetResponse();
 
-			// The body is always read as Windows-1252, whatever charset the server declares and
-			// even though the request is sent as UTF-8.
-			using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding(1252)))
+			// The body is read as UTF-8, matching the encoding the request is sent in.
+			using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
 			{
 				responseAsString = reader.ReadToEnd();
 				// The response is closed inside the using block, so the connection is released
