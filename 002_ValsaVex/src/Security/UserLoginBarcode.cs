@@ -102,24 +102,27 @@ namespace ValsaVex.Security
 
             string clientConnectionName = DbFactory.Instance.ClientConnectionName;
             DbFactory.Instance.ClientConnectionName = this.Company.Code;
-
-
-            int uId = this.User.Id;
-            string uUsername = this.User.Username;
-            bool hasUId = uId > 0;
-            bool hasUUsername = !string.IsNullOrEmpty(uUsername);
-
-            var uList = new UserList();
-            if (hasUId)
+            try
             {
-                this.User = uList.GetById(uId);
-            }
-            else if (hasUUsername)
-            {
-                this.User = uList.GetByUsername(uUsername);
-            }
+                int uId = this.User.Id;
+                string uUsername = this.User.Username;
+                bool hasUId = uId > 0;
+                bool hasUUsername = !string.IsNullOrEmpty(uUsername);
 
-            DbFactory.Instance.ClientConnectionName = clientConnectionName;
+                var uList = new UserList();
+                if (hasUId)
+                {
+                    this.User = uList.GetById(uId);
+                }
+                else if (hasUUsername)
+                {
+                    this.User = uList.GetByUsername(uUsername);
+                }
+            }
+            finally
+            {
+                DbFactory.Instance.ClientConnectionName = clientConnectionName;
+            }
         }
 
         public static UserLoginBarcode Parse(User user)
