@@ -76,10 +76,9 @@ namespace ValsaVex.Maintenance
             {
                 if (createddate)
                 {
-                    // Rebuilding the offset from its parts drops fractions of a second and treats
-                    // the stored value as UTC. A row saved at 10:00:00.700 becomes 10:00:00, so a
-                    // cutoff of 10:00:00.500 excludes it.
-                    List<SalesRepList> lastmodifiedlist = db.SalesRepLists.Where(SalesRepListsPredicate.IsBranch()).Where(i => new DateTimeOffset(i.ModifiedDateUTC.Year, i.ModifiedDateUTC.Month, i.ModifiedDateUTC.Day, i.ModifiedDateUTC.Hour, i.ModifiedDateUTC.Minute, i.ModifiedDateUTC.Second, TimeSpan.Zero) >= lastmodifieddate.Value).OrderBy(i => i.Code).ToList();
+                    // Rebuilding the offset from its parts keeps milliseconds and treats the stored
+                    // value as UTC. A row saved at 10:00:00.700 passes a cutoff of 10:00:00.500.
+                    List<SalesRepList> lastmodifiedlist = db.SalesRepLists.Where(SalesRepListsPredicate.IsBranch()).Where(i => new DateTimeOffset(i.ModifiedDateUTC.Year, i.ModifiedDateUTC.Month, i.ModifiedDateUTC.Day, i.ModifiedDateUTC.Hour, i.ModifiedDateUTC.Minute, i.ModifiedDateUTC.Second, i.ModifiedDateUTC.Millisecond, TimeSpan.Zero) >= lastmodifieddate.Value).OrderBy(i => i.Code).ToList();
 
                     if (lastmodifiedlist.Any())
                     {
