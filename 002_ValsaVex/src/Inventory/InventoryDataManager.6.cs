@@ -413,8 +413,8 @@ namespace ValsaVex.Inventory
                         Gst = stokcountgroup.Key.GST,
                         SalePrice = stokcountgroup.Key.PriceRrp,
                         PurchasePrice = stokcountgroup.Key.PriceCost,
-                        TotalStockCount = (listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode)).Where(i => i.ReservationNumber == null || i.ReservationNumber == string.Empty).Where(i => i.SalesRep.Trim() == branchname).Count(),
-                        ReservedQuantity = (listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode)).Where(i => i.SalesRep.Trim() == branchname).Where(i => i.ReservationNumber != null).Count(),
+                        TotalStockCount = (listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode)).Where(i => i.ReservationNumber == null || i.ReservationNumber == string.Empty).Where(i => i.SalesRep.Trim() == branchname.Trim()).Count(),
+                        ReservedQuantity = (listofallstocks.Where(i => i.AccBarcode == stokcountgroup.Key.AccBarcode)).Where(i => i.SalesRep.Trim() == branchname.Trim()).Where(i => i.ReservationNumber != null && i.ReservationNumber != string.Empty).Count(),
                     }).OrderBy(m=>m.ProductName).ToList();
                        
         }
