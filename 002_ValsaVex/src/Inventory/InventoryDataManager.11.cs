@@ -20,10 +20,11 @@ namespace ValsaVex.Inventory
              // Parse uses the current culture and throws on null or unreadable dates.
              var _startdate = DateTime.Parse(entrydatestart);
              var _enddate = DateTime.Parse(entrydateend);
+             DateTime? _enddateexclusive = _enddate.TimeOfDay == TimeSpan.Zero ? _enddate.AddDays(1) : (DateTime?)null;
              var branch = branchname;
-             // Both date bounds are inclusive, and a date-only end value means midnight. Only the
+             // Both date bounds are inclusive, and a date-only end value covers that whole day. Only the
              // parameter is trimmed, not the stored SalesRep.
-             var productSummaryfilter = ClientContext.Stocks.Where(i => i.SalesRep == branchname.Trim() && i.AccBarcode != string.Empty && i.AccBarcode != null &&  (i.ToRepDate >= _startdate && i.ToRepDate <= _enddate ));
+             var productSummaryfilter = ClientContext.Stocks.Where(i => i.SalesRep == branchname.Trim() && i.AccBarcode != string.Empty && i.AccBarcode != null &&  (i.ToRepDate >= _startdate && (i.ToRepDate <= _enddate || i.ToRepDate < _enddateexclusive)));
 
              var query2 = from i in productSummaryfilter
                         group i by new
