@@ -19,7 +19,7 @@ namespace ValsaVex.Inventory
                                                
             // One entry per distinct SalesRep, trimmed, drives the outer loop.
             var salesrepName = (from l in context.Stocks
-                                  group l by new { l.SalesRep } into groupsalesrepname
+                                  group l by new { SalesRep = l.SalesRep.Trim() } into groupsalesrepname
                                   select new
                                   {
                                       SaleBranchName = groupsalesrepname.Key.SalesRep.Trim()
@@ -34,7 +34,7 @@ namespace ValsaVex.Inventory
                              group i by new { i.SalesRep, i.AccType, i.AccBarcode, i.SupProdCode, i.PriceCost, i.PriceRrp, i.ToRepDate,i.GST, i.PurDate } into groupproductlist
                              select new
                              {
-                                 BranchName =  groupproductlist.Key.SalesRep,
+                                 BranchName =  groupproductlist.Key.SalesRep.Trim(),
                                  ProductType = groupproductlist.Key.AccType,
                                  ProductBarCode = groupproductlist.Key.AccBarcode,
                                  ProductSupplierCode = groupproductlist.Key.SupProdCode,
