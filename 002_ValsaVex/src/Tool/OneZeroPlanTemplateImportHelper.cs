@@ -816,6 +816,7 @@ namespace ValsaVex.Tool
                         foundItem.CreatedBy = "import";
                         foundItem.UpdatedBy = "import";
                         context.PlanLists.InsertOnSubmit(foundItem);
+                        existingPlanList.Add(foundItem);
                     }
                 }
 
