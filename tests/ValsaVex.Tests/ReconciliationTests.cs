@@ -72,6 +72,7 @@ namespace ValsaVex.Tests
             Assert.Equal(new[] { master, master, 0, 0 }, invoices.Select(MasterCodeOf).ToArray());
             // Reconciliation sums: the day's sales and payments of this till only.
             Assert.Equal(50m, opened.OtherPayments.TotalSalePrice);
+            Assert.Equal(50m, opened.TotalOutStanding.TotalSalePrice);
             Assert.Equal(30m, opened.ReconciliationPayDetails.Single(p => p.PayType == "EFTPOS").PayAmount);
             Assert.Equal(20m, opened.ReconciliationPayDetails.Single(p => p.PayType == "Cash").PayAmount);
             Assert.True(opened.ReconciliationPayDetails.All(p => p.ReconConcilePayDetailCode > 0));

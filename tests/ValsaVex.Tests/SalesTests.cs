@@ -78,6 +78,21 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
+        public void Invoice_numbers_of_a_two_digit_branch_run_on_after_its_code()
+        {
+            var manager = new SalesManager("tester", "12", "Sales");
+            var location = NewLocation();
+            var numbers = new[] { Line("C1", 10m), Line("C2", 10m) }.Select(line =>
+            {
+                var sale = Sale(location, DateTime.Today, line);
+                sale.BranchCode = line.BranchCode = "12";
+                return manager.CreateSalesInvoiceWithItemsV2(sale);
+            }).ToList();
+            Assert.StartsWith("12", numbers[0]);
+            Assert.Equal(int.Parse(numbers[0]) + 1, int.Parse(numbers[1]));
+        }
+
+        [Fact]
         public void L1_create_refund_void_and_delete_an_invoice()
         {
             var manager = Manager();

@@ -151,6 +151,23 @@ namespace Web.Tests
         }
 
         [Fact]
+        public void ValidateEmailId_WithTheKeyOfAnotherRegistration_SaysTheRequestIsInvalid_AndChangesNeither()
+        {
+            string code = RegistrationTests.Unique("ka"), other = RegistrationTests.Unique("kb");
+            RegistrationTests.SignUp(code, code + "@example.com");
+            RegistrationTests.SignUp(other, other + "@example.com");
+
+            ClientVerificationDetails posted = Activate(Open(KeyOf(other)), KeyOf(code), "newpass1");
+            Assert.Equal(Invalid, posted.ErrorMsg);
+            Assert.False(posted.ProcessCompleted);
+            using (var db = Database.Central())
+            {
+                Assert.False(db.PendingUserValidation.Single(x => x.LoginCode == code).IsActivated);
+                Assert.Equal("secret1", db.UsrMain.Single(x => x.LoginCode == other).Psw);
+            }
+        }
+
+        [Fact]
         public void Activation_WhenTheProvisioningProgramIsMissing_IsRolledBack()
         {
             string code = RegistrationTests.Unique("rb");

@@ -176,8 +176,14 @@ namespace Web.Tests
             Assert.Equal(userId, form.UserName);
             Assert.Equal(Company, form.LoginCode);
 
+            // a wrong captcha leaves the password as it was
             controller = Site.Prepare(new UserManagementController(), "UserRequestForPasswordChange");
+            controller.ModelState.AddModelError("ReCaptcha", "Incorrect captcha answer.");
             form.Password = form.ConfirmPassword = "App-pass2";
+            Assert.False(((IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(form)).Model).PasswordResetSuccessful);
+            Assert.Equal("old", Password(userId));
+
+            controller = Site.Prepare(new UserManagementController(), "UserRequestForPasswordChange");
             var done = (IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(form)).Model;
             Assert.True(done.PasswordResetSuccessful, done.ErrorMsg);
             Assert.True(ValsaVex.Tool.Helper.HashValueHelper.CheckHashValueText("app-pass2", ValsaVex.Tool.GlobalEnumeration.HashAlgorithm.SHA512, Password(userId)));
