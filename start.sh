@@ -1,5 +1,5 @@
 #!/bin/bash
-# Starts the web app (001_TimesheetAppForm) on http://127.0.0.1:PORT and what it needs:
+# Starts the web app (TimesheetAppForm) on http://127.0.0.1:PORT and what it needs:
 #   - the SQL Server stand-in (stubs/TdsStandin) on a free loopback port, data in .run/data/;
 #   - connectionStrings.config of the site (beside Web.config), pointing PSUsers at that port;
 #   - Debian's mono-fastcgi-server4 (on 127.0.0.1:PORT+1000) behind nginx (config in .run/).
@@ -10,7 +10,7 @@ set -euo pipefail
 root=$(cd "$(dirname "$0")" && pwd)
 port=${1:-8080}
 fcgi_port=$((port + 1000))
-site=$root/001_TimesheetAppForm/src/TimesheetAppForm
+site=$root/TimesheetAppForm/src/TimesheetAppForm
 run=$root/.run
 standin=$root/stubs/TdsStandin
 mkdir -p "$run" "$run/data"
@@ -53,13 +53,13 @@ for tool in mono fastcgi-mono-server4 nginx; do
 done
 
 # --- build the web app (and the library it references) if needed
-if stale "$site/bin/TimesheetAppForm.dll" "$site" "$root/001_TimesheetAppForm/src/Resources" "$root/002_ValsaVex/src" "$root/AspNetMvc.props"; then
+if stale "$site/bin/TimesheetAppForm.dll" "$site" "$root/TimesheetAppForm/src/Resources" "$root/ValsaVex/src" "$root/AspNetMvc.props"; then
     dotnet build "$site/TimesheetAppForm.csproj" -nologo -v:q
 fi
 # the console program client activation starts (ConfigureClient), and DbSetup for the blank template
 for p in ConfigureClient DbSetup; do
-    if stale "$root/002_ValsaVex/$p/bin/$p.exe" "$root/002_ValsaVex/$p" "$root/002_ValsaVex/src"; then
-        dotnet build "$root/002_ValsaVex/$p/$p.csproj" -nologo -v:q
+    if stale "$root/ValsaVex/$p/bin/$p.exe" "$root/ValsaVex/$p" "$root/ValsaVex/src"; then
+        dotnet build "$root/ValsaVex/$p/$p.csproj" -nologo -v:q
     fi
 done
 
@@ -132,14 +132,14 @@ cat > "$site/appSettings.run.config" <<EOF
 <appSettings>
   <add key="ios.application.resetpasswordlink" value="http://127.0.0.1:$port/UserManagement/UserRequestForPasswordChange?requestToken={0}" />
   <!-- client activation: the task (TaskScheduler stand-in) starts ConfigureClient.exe as this user;
-       ConfigureClient.exe reads this file too (002_ValsaVex/ConfigureClient/prepare-run.sh) -->
-  <add key="ValsaVex.ClientCreation.ApplicationPath" value="$root/002_ValsaVex/ConfigureClient/bin/ConfigureClient.exe" />
+       ConfigureClient.exe reads this file too (ValsaVex/ConfigureClient/prepare-run.sh) -->
+  <add key="ValsaVex.ClientCreation.ApplicationPath" value="$root/ValsaVex/ConfigureClient/bin/ConfigureClient.exe" />
   <add key="ValsaVex.ClientCreation.UserName" value="$(id -un)" />
   <add key="ValsaVex.ClientCreation.UserPassword" value="not-used-by-the-stand-in" />
   <add key="BLANK_DB_CREATE_BAK_LOCATION" value="$run/sqlbackup" />
   <add key="NETWORK_DIRECTORY" value="$run/clients" />
   <add key="CONFIG_FILEPATH" value="$site/connectionStrings.config" />
-  <add key="BATCH_FILEPATH" value="$root/002_ValsaVex/ConfigureClient/push-config.sh" />
+  <add key="BATCH_FILEPATH" value="$root/ValsaVex/ConfigureClient/push-config.sh" />
   <!-- the Dynu DNS API stand-in (stubs/DynuApi) -->
   <add key="DynuBaseUrl" value="http://127.0.0.1:$dynu_port/" />
   <add key="DynuUpdateUrl" value="http://127.0.0.1:$dynu_port/nic/update" />
@@ -154,7 +154,7 @@ EOF
 
 # --- the databases (PSUsers and the blank client template, by DbSetup, when missing), the folders of
 #     client activation and this run's server rows
-"$root/002_ValsaVex/ConfigureClient/prepare-run.sh" "$run" "$site" "$sql_port" "$port" > "$run/prepare-run.log" 2>&1 \
+"$root/ValsaVex/ConfigureClient/prepare-run.sh" "$run" "$site" "$sql_port" "$port" > "$run/prepare-run.log" 2>&1 \
     || echo "start.sh: preparing client activation failed, account activation will not work (log: $run/prepare-run.log)" >&2
 
 # --- nginx in front of fastcgi-mono-server4; bin/, obj/ and App_* answer 404

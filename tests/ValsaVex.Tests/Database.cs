@@ -18,7 +18,7 @@ namespace ValsaVex.Tests
 
         public static string SchemaDir
         {
-            get { return Path.Combine(RepoRoot, "002_ValsaVex", "src", "Db", "Schema"); }
+            get { return Path.Combine(RepoRoot, "ValsaVex", "src", "Db", "Schema"); }
         }
 
         public static string RepoRoot
@@ -26,7 +26,7 @@ namespace ValsaVex.Tests
             get
             {
                 var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "002_ValsaVex")))
+                while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "ValsaVex")))
                 {
                     dir = dir.Parent;
                 }

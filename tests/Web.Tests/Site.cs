@@ -44,7 +44,7 @@ namespace Web.Tests
         {
             AppDomain domain = AppDomain.CurrentDomain;
             domain.SetData(".appVPath", "/");
-            domain.SetData(".appPath", Path.Combine(ValsaVex.Tests.Database.RepoRoot, "001_TimesheetAppForm", "src", "TimesheetAppForm") + Path.DirectorySeparatorChar);
+            domain.SetData(".appPath", Path.Combine(ValsaVex.Tests.Database.RepoRoot, "TimesheetAppForm", "src", "TimesheetAppForm") + Path.DirectorySeparatorChar);
             FieldInfo globalResources = typeof(HttpContext).GetField("AppGlobalResourcesAssembly", BindingFlags.NonPublic | BindingFlags.Static);
             globalResources.SetValue(null, Assembly.Load("App_GlobalResources"));
             try

@@ -7,7 +7,7 @@
 -- Source); ServerTempFolder the folder the blank template's backup is moved to for the restore;
 -- ServerIP of a web server the address its version.txt is read from; ApiBaseUri the address mailed
 -- to the client. The values below are those of a run on the default ports: start.sh sets this
--- run's port and folders (002_ValsaVex/ConfigureClient/prepare-run.sh).
+-- run's port and folders (ValsaVex/ConfigureClient/prepare-run.sh).
 -- =============================================================================================
 INSERT INTO dbo.ServerDetails (ServerIP, IsDBServer, SqlInstanceName, SqlDataSource, SqlRptServAdd, SqlRptClientDir, IndustryCode, ServerTempFolder, ServerDBFolder, ServerFileIP, isEnabled, ApiBaseUri)
 VALUES ('127.0.0.1', 1, '', '127.0.0.1,1433', '', '', 'tim', '.run/sqltemp', '.run/data', '127.0.0.1', 1, '');
