@@ -13,7 +13,7 @@ using Xunit;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L8 (JOBS.md): accounting-export batches of a branch group's sales (and their extract status)
+    /// Accounting-export batches of a branch group's sales (and their extract status)
     /// and purchases, through SaleInvoiceList, PurchaseInvoiceList and the summaries against the stand-in.
     /// </summary>
     public class AccountingExportTests
@@ -31,7 +31,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L8_batch_a_groups_sales_and_mark_them_extracted()
+        public void Batch_a_groups_sales_and_mark_them_extracted()
         {
             var group = "G" + Guid.NewGuid().ToString("N").Substring(0, 10);
             var location = SalesTests.NewLocation();
@@ -75,7 +75,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L8_purchase_batch_bills_the_suppliers_master()
+        public void Purchase_batch_bills_the_suppliers_master()
         {
             var u = Guid.NewGuid().ToString("N").Substring(0, 8);
             var location = Stage.Branch("PB" + u, b => b.XeroGroupName = "G" + u).Name;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ValsaVex.Tests
 {
-    /// <summary>L17 booking resources (BookingManager) and L18 repairs (RepairDataManager).</summary>
+    /// <summary>Booking resources (BookingManager) and repairs (RepairDataManager).</summary>
     public class BookingRepairTests
     {
         public BookingRepairTests()
@@ -28,9 +28,9 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L17_headers_and_items_are_created_looked_up_and_edited()
+        public void Headers_and_items_are_created_looked_up_and_edited()
         {
-            string u = Issue7Data.Tag(), rooms = "rooms" + u, cars = "cars" + u;
+            string u = BranchTestData.Tag(), rooms = "rooms" + u, cars = "cars" + u;
             var bm = new BookingManager();
 
             var header = bm.CreateResourceHeader(new TblResourceHeader { ResourceHeaderName = rooms, ResourceHeaderDescription = "Rooms", ResourceColour = "blue", CreatedDate = DateTime.Now, LastUpdated = DateTime.Now });
@@ -65,9 +65,9 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L17_validation_finds_taken_header_and_item_names()
+        public void Validation_finds_taken_header_and_item_names()
         {
-            string u = Issue7Data.Tag(), rooms = "rooms" + u;
+            string u = BranchTestData.Tag(), rooms = "rooms" + u;
             var bm = new BookingManager();
             bm.AddResourceInformationCollection(new List<ResourceAssociation>
             {
@@ -102,9 +102,9 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L18_repair_is_saved_with_its_parts_and_the_customer_status_is_kept_per_rep()
+        public void Repair_is_saved_with_its_parts_and_the_customer_status_is_kept_per_rep()
         {
-            string u = Issue7Data.Tag();
+            string u = BranchTestData.Tag();
             int customer = new Random().Next(100000, 999999);
             var rdm = new RepairDataManager();
 
@@ -130,9 +130,9 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L18_repair_references_disclaimers_and_the_default_status_are_listed()
+        public void Repair_references_disclaimers_and_the_default_status_are_listed()
         {
-            string u = Issue7Data.Tag();
+            string u = BranchTestData.Tag();
             using (var db = Database.Client())
             {
                 db.ExecuteCommand("INSERT INTO RefRepairRef (ReferenceType, ReferenceName) VALUES ({0}, {1})", "Fault", "Screen" + u.Substring(0, 4));

@@ -11,8 +11,8 @@ using Xunit;
 
 namespace ValsaVex.Tests
 {
-    /// <summary>Rows the issue-7 tests share: the run's company and branches made as the program makes them.</summary>
-    internal static class Issue7Data
+    /// <summary>Rows the branch, booking, purchasing and timesheet tests share: the run's company and branches made as the program makes them.</summary>
+    internal static class BranchTestData
     {
         private static readonly object gate = new object();
         private static readonly Random random = new Random();
@@ -67,7 +67,7 @@ namespace ValsaVex.Tests
     }
 
     /// <summary>
-    /// L35 branches and sales reps, L37 company setup, disclaimers, menus and licence menus.
+    /// Branches and sales reps, company setup, disclaimers, menus and licence menus.
     /// </summary>
     public class BranchSetupTests
     {
@@ -78,10 +78,10 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L35_branch_is_added_looked_up_and_edited()
+        public void Branch_is_added_looked_up_and_edited()
         {
-            string name = "Branch " + Issue7Data.Tag();
-            var added = Issue7Data.NewBranch(name);
+            string name = "Branch " + BranchTestData.Tag();
+            var added = BranchTestData.NewBranch(name);
             var vvm = new ValsaVexManager();
 
             Assert.True(added.Code > 0);
@@ -105,14 +105,14 @@ namespace ValsaVex.Tests
             Assert.Equal(name + " North", new ValsaVexManager().GetBranchName(added.PCode));
             Assert.Equal("2 High St", new ValsaVexManager().GetBranch(added.PCode).Address);
             Assert.False(new BranchList().IsValidBranchName(name));
-            Assert.Null(new MaintenanceDataManager().EditBranch(new SalesRepList { PCode = Issue7Data.NewCode(), Name = "none" }));
+            Assert.Null(new MaintenanceDataManager().EditBranch(new SalesRepList { PCode = BranchTestData.NewCode(), Name = "none" }));
         }
 
         [Fact]
-        public void L35_sales_reps_share_the_branch_code_but_are_not_branches()
+        public void Sales_reps_share_the_branch_code_but_are_not_branches()
         {
-            var branch = Issue7Data.NewBranch();
-            string rep = "Rep " + Issue7Data.Tag();
+            var branch = BranchTestData.NewBranch();
+            string rep = "Rep " + BranchTestData.Tag();
             var added = new MaintenanceManager().AddNewBranchInformation(new SalesRepList { Name = rep, PCode = branch.PCode, Discontinued = false, Email = "rep@mail.test" });
 
             Assert.True(added.Code > 0);
@@ -122,14 +122,14 @@ namespace ValsaVex.Tests
             Assert.DoesNotContain(new BranchList().GetAll(), b => b.Name == rep);
             Assert.Equal(branch.Name, new ValsaVexManager().GetBranchName(branch.PCode));
             Assert.False(new BranchList().IsValidBranchName(rep));
-            Assert.False(new ValsaVexManager().IsValidBranchCode(Issue7Data.NewCode()));
+            Assert.False(new ValsaVexManager().IsValidBranchCode(BranchTestData.NewCode()));
         }
 
         [Fact]
-        public void L37_disclaimer_lines_come_from_the_branch_else_from_the_company_in_order()
+        public void Disclaimer_lines_come_from_the_branch_else_from_the_company_in_order()
         {
-            string type = "Repair" + Issue7Data.Tag();
-            var branch = Issue7Data.NewBranch();
+            string type = "Repair" + BranchTestData.Tag();
+            var branch = BranchTestData.NewBranch();
             using (var db = Database.Client())
             {
                 db.RefDisclaimers.InsertAllOnSubmit(new[]
@@ -154,7 +154,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L37_company_setup_is_read_and_a_blank_contact_detail_is_flagged()
+        public void Company_setup_is_read_and_a_blank_contact_detail_is_flagged()
         {
             using (var db = Database.Client())
             {
@@ -201,9 +201,9 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L37_licence_menu_items_are_listed_per_licence_group()
+        public void Licence_menu_items_are_listed_per_licence_group()
         {
-            string group = "Group" + Issue7Data.Tag();
+            string group = "Group" + BranchTestData.Tag();
             using (var central = Database.Central())
             {
                 central.ExecuteCommand("INSERT INTO tblAccessLicenseMenuAvailability (id, LicenseGroupName, LicenseMenuItem, LicenseSubMenuParentItemID) VALUES ({0}, {1}, {2}, {3})", 1, group, "Sales", 0);

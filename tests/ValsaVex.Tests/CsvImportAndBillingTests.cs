@@ -21,9 +21,9 @@ using Xunit;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// Jobs L29-L32 and L47 on the small CSV files in Data/: CSV reading, validation and billing
+    /// The small CSV files in Data/: CSV reading, validation and billing
     /// SQL, and the imports that write to the client database (the SQL Server stand-in) under the
-    /// login code "client", the connection string the jobs open by that name.
+    /// login code "client", the connection string the imports open by that name.
     /// </summary>
     public class CsvImportAndBillingTests
     {
@@ -94,10 +94,10 @@ namespace ValsaVex.Tests
             Assert.Equal("She said \"hi\"", rows[3][4]);
         }
 
-        // ---- L47 billing files ----
+        // ---- billing files ----
 
         [Fact]
-        public void L47_DpsCreditCard_file_gives_one_update_per_row_and_is_deleted()
+        public void DpsCreditCard_file_gives_one_update_per_row_and_is_deleted()
         {
             var path = CopyOf("DpsCreditCard.csv");
 
@@ -112,7 +112,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L47_DpsCreditCard_row_with_missing_column_is_refused_with_its_line_and_file_kept()
+        public void DpsCreditCard_row_with_missing_column_is_refused_with_its_line_and_file_kept()
         {
             var path = CopyOf("DpsCreditCard_MissingColumn.csv");
 
@@ -124,7 +124,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L47_WestpacDirectDebit_file_gives_updates()
+        public void WestpacDirectDebit_file_gives_updates()
         {
             var sql = new WestPacDDFileHelper(CopyOf("WestpacDirectDebit.csv")).GenerateUpdateQuery();
 
@@ -136,7 +136,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L47_SmsUsage_bills_accounts_with_more_than_one_message()
+        public void SmsUsage_bills_accounts_with_more_than_one_message()
         {
             var lines = Lines(new ExcelSMSHelper(Data("SmsUsage.csv")).GenerateUpdateQuery("2024-05-31"));
 
@@ -149,10 +149,10 @@ namespace ValsaVex.Tests
             Assert.Equal(0.44, double.Parse(lines[1].Substring(lines[1].LastIndexOf('=') + 1), CultureInfo.InvariantCulture), 6);
         }
 
-        // ---- L29 Vodafone ----
+        // ---- Vodafone ----
 
         [Fact]
-        public void L29_Vodafone_plan_template_file_passes_validation()
+        public void Vodafone_plan_template_file_passes_validation()
         {
             Assert.True(VodafonePlanTemplateHelper.ValidateImportVodaFoneFile(Data("VodafonePlanTemplate.csv")));
             Assert.True(VodafonePlanTemplateHelper.ValidateVodaFoneImportMatrixData(Data("VodafonePhoneMatrix.csv")));
@@ -160,7 +160,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L29_Vodafone_row_with_missing_column_is_refused_with_its_row_number()
+        public void Vodafone_row_with_missing_column_is_refused_with_its_row_number()
         {
             var ex = Assert.Throws<ApplicationException>(() => VodafonePlanTemplateHelper.ValidateImportVodaFoneFile(Data("VodafonePlanTemplate_MissingColumn.csv")));
 
@@ -168,7 +168,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L29_Vodafone_plan_templates_land_with_their_plans_and_lookups_and_a_reimport_updates_in_place()
+        public void Vodafone_plan_templates_land_with_their_plans_and_lookups_and_a_reimport_updates_in_place()
         {
             string u = U();
             var note = new CompleteNotification();
@@ -210,7 +210,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L29_phone_matrix_plan_phones_and_rebate_sheet_set_prices_and_mail_a_summary()
+        public void Phone_matrix_plan_phones_and_rebate_sheet_set_prices_and_mail_a_summary()
         {
             string u = U(), x = "Phone X 64GB " + u, y = "Phone Y 128GB " + u;
             var note = new CompleteNotification();
@@ -246,10 +246,10 @@ namespace ValsaVex.Tests
             Assert.Contains("No Plantemplate Found For Product Code PY128-" + u, summary);
         }
 
-        // ---- L30 OneZero ----
+        // ---- OneZero ----
 
         [Fact]
-        public void L30_OneZero_file_passes_validation_and_short_row_is_refused_with_its_row_number()
+        public void OneZero_file_passes_validation_and_short_row_is_refused_with_its_row_number()
         {
             Assert.True(OneZeroPlanTemplateImportHelper.ValidateImportFile(Data("OneZeroPlanTemplate.csv")));
 
@@ -258,7 +258,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L30_OneZero_templates_land_with_their_plans_and_lookups()
+        public void OneZero_templates_land_with_their_plans_and_lookups()
         {
             string u = U(), path = Copy("OneZeroPlanTemplate.csv", u);
 
@@ -289,10 +289,10 @@ namespace ValsaVex.Tests
             }
         }
 
-        // ---- L31 column-mapped plan template import ----
+        // ---- column-mapped plan template import ----
 
         [Fact]
-        public void L31_PlanTemplateImport_validates_a_good_file()
+        public void PlanTemplateImport_validates_a_good_file()
         {
             var helper = new ValsaVex.PlanTemplateImport.PlanTemplateImportHelper();
             var args = new ImportEventArgs("NoSuchLogin", Data("PlanTemplateImport.csv"), ColumnMappingPool.GetColumnMappingListOfPlanTemplateImport(), "tester", DateTime.Today);
@@ -301,7 +301,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L31_plan_template_import_lands_rows_and_Update_applies_the_previewed_commission()
+        public void Plan_template_import_lands_rows_and_Update_applies_the_previewed_commission()
         {
             string u = U();
             var plan = new PlanTemplates { PhType = "Sim Only", PlanType = "L31 plan " + u, Carrier = "L31", PlanTemplateCode = "L31-" + u, CommissionId = "TAG40-" + u, ContractPeriod = 24, Commission = 10m };
@@ -342,7 +342,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L31_PlanTemplateImport_validation_runs_before_import_and_names_the_short_row()
+        public void PlanTemplateImport_validation_runs_before_import_and_names_the_short_row()
         {
             string u = U();
 
@@ -353,7 +353,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L31_non_numeric_ATTRIBUTE3_is_cleared_to_zero_on_every_data_row()
+        public void Non_numeric_ATTRIBUTE3_is_cleared_to_zero_on_every_data_row()
         {
             var helper = new ValsaVex.PlanTemplateImport.PlanTemplateImportHelper();
             var mapping = new List<ColumnMapping> { new ColumnMapping { FieldName = "ATTRIBUTE3", FriendlyName = "ATTRIBUTE3", ColumnIndex = 1 } };
@@ -366,10 +366,10 @@ namespace ValsaVex.Tests
             Assert.Equal("0", result[2][1]);
         }
 
-        // ---- L32 generic import into the client tables ----
+        // ---- generic import into the client tables ----
 
         [Fact]
-        public void L32_generic_import_refuses_a_short_row_then_writes_items_and_their_lookups()
+        public void Generic_import_refuses_a_short_row_then_writes_items_and_their_lookups()
         {
             SeedAccTypeListReportFields();
             string u = U(), path = Copy("AccTypeListImport.csv", u);

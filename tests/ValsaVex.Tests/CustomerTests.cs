@@ -10,7 +10,7 @@ using Xunit;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L21 customers and loyalty, L22 suppliers, through CustomerRelationManager and
+    /// Customers and loyalty, and suppliers, through CustomerRelationManager and
     /// CustomerDataManager; the loyalty update runs dbo.usp_cp_Sale_Loyalty_Update in the stand-in.
     /// </summary>
     public class CustomerTests
@@ -31,7 +31,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L21_customer_is_added_found_updated_and_removed()
+        public void Customer_is_added_found_updated_and_removed()
         {
             string u = U();
             var crm = Crm();
@@ -66,7 +66,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L21_sync_inserts_new_customers_and_updates_known_ones()
+        public void Sync_inserts_new_customers_and_updates_known_ones()
         {
             string u = U();
             int known = Crm().AddCustomer("Old" + u, "One", "", "", null);
@@ -84,7 +84,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L21_loyalty_adds_quantity_and_spend_per_product_group_for_rewarding_products_only()
+        public void Loyalty_adds_quantity_and_spend_per_product_group_for_rewarding_products_only()
         {
             string u = U(), group = "grp" + u, rewarding = "lp" + u, plain = "np" + u;
             using (var db = Database.Client())
@@ -121,7 +121,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L22_supplier_is_added_with_its_type_suffix_and_a_duplicate_is_refused()
+        public void Supplier_is_added_with_its_type_suffix_and_a_duplicate_is_refused()
         {
             string u = U();
             var crm = Crm();
@@ -140,7 +140,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L22_rename_onto_another_supplier_is_refused_and_settlement_falls_back_to_the_master()
+        public void Rename_onto_another_supplier_is_refused_and_settlement_falls_back_to_the_master()
         {
             string u = U();
             var crm = Crm();

@@ -12,7 +12,7 @@ using Xunit;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L52 (and issue 3's checks): DbFactory, DbRepository, ContextExtension, DataManager's no-lock
+    /// DbFactory, DbRepository, ContextExtension, DataManager's no-lock
     /// TransactionScope, through the library's own classes against the SQL Server stand-in.
     /// </summary>
     public class DataAccessTests
@@ -32,7 +32,7 @@ namespace ValsaVex.Tests
             }
         }
 
-        // L52: insert with IDENTITY, query, update with optimistic concurrency, delete by key.
+        // Insert with IDENTITY, query, update with optimistic concurrency, delete by key.
         [Fact]
         public void Repository_round_trip_with_identity_concurrency_check_and_delete()
         {
@@ -67,7 +67,7 @@ namespace ValsaVex.Tests
             }
         }
 
-        // L52: a no-lock scope that completes commits; one that doesn't rolls back.
+        // A no-lock scope that completes commits; one that doesn't rolls back.
         [Fact]
         public void NoLockTransaction_commits_when_completed_and_rolls_back_otherwise()
         {
@@ -85,7 +85,7 @@ namespace ValsaVex.Tests
             Assert.Null(FindError(rolledBack));
         }
 
-        // L52: a catalog that doesn't exist is reported as missing, not created on the fly.
+        // A catalog that doesn't exist is reported as missing, not created on the fly.
         [Fact]
         public void Missing_catalog_is_reported_as_missing()
         {
@@ -99,7 +99,7 @@ namespace ValsaVex.Tests
             }
         }
 
-        // L52: DataManager reads WebUsers from the central database and the rest from the client one.
+        // DataManager reads WebUsers from the central database and the rest from the client one.
         [Fact]
         public void DataManager_routes_WebUsers_to_the_central_database()
         {

@@ -127,7 +127,7 @@ namespace ValsaVex.Tests
     }
 
     /// <summary>
-    /// L6 (JOBS.md): e-pay top-ups through EpayClient against the e-pay host stand-in.
+    /// E-pay top-ups through EpayClient against the e-pay host stand-in.
     /// </summary>
     public class EpayTests : IClassFixture<EpayHostFixture>
     {
@@ -141,7 +141,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L6_PurchaseThenRefundAndCancelByClientId()
+        public void PurchaseThenRefundAndCancelByClientId()
         {
             var code = EpayBranch();
             var client = new EpayClient();
@@ -167,7 +167,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L6_LoadNeedsTheBranchsEpayLogin()
+        public void LoadNeedsTheBranchsEpayLogin()
         {
             var code = "EP" + Stage.Unique();
             Stage.Branch(code, b => { b.EpayUsername = "epay-user"; b.EpayPassword = "epay-pass"; });
@@ -179,7 +179,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L6_ProcessActivatesLinesAndCancelsATimedOutTopUp()
+        public void ProcessActivatesLinesAndCancelsATimedOutTopUp()
         {
             var code = EpayBranch();
             var branch = new ValsaVexManager().GetBranch(code);
@@ -236,7 +236,7 @@ namespace ValsaVex.Tests
     }
 
     /// <summary>
-    /// L7 (JOBS.md): gift card activation, unload, refund and its reversal through GiftCardClient
+    /// Gift card activation, unload, refund and its reversal through GiftCardClient
     /// against the gift card service stand-in.
     /// </summary>
     public class GiftCardTests : IClassFixture<GiftCardHostFixture>
@@ -262,7 +262,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L7_ActivateUnloadRefundAndCancelRefund()
+        public void ActivateUnloadRefundAndCancelRefund()
         {
             var barcode = "GIFT50" + Stage.Unique(4);
             Stage.Product(barcode, 50m, "Gift card 50", giftCard: true);
@@ -289,7 +289,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L7_UnloadRefusedWhenTheBalanceIsNotTheSalePrice()
+        public void UnloadRefusedWhenTheBalanceIsNotTheSalePrice()
         {
             var barcode = "GIFT20" + Stage.Unique(4);
             var other = "GIFT25" + Stage.Unique(4);
@@ -310,7 +310,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L7_TimedOutActivationIsUndone()
+        public void TimedOutActivationIsUndone()
         {
             var barcode = "GIFT30" + Stage.Unique(4);
             Stage.Product(barcode, 30m, "Gift card 30", giftCard: true);

@@ -36,7 +36,7 @@ using UserDetails = ValsaVex.Publicmodels.PublicModelInformation.UserDetails;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// Foundation jobs L38-L41, L45, L49-L51, L53 (JOBS.md) through the library's entry classes
+    /// The library's foundation classes (login, permissions, licences, API tokens, logs, uploads, reports, mail, web helpers) through its entry classes
     /// against the SQL Server stand-in. The company whose client database the run's "client"
     /// connection string names logs in under the login code "client": the library switches to a
     /// company's database by using its login code as the connection-string name.
@@ -136,10 +136,10 @@ namespace ValsaVex.Tests
             return new HttpContext(new HttpRequest("page.aspx", "http://localhost/pos/page.aspx", ""), new HttpResponse(new StringWriter()));
         }
 
-        // L38: company + user login, token (cookie) issued, token authenticates, logout ends it;
+        // Company + user login, token (cookie) issued, token authenticates, logout ends it;
         // WebUsers.LC counts the company's tokens (licence counting).
         [Fact]
-        public void L38_login_issues_a_token_that_authenticates_and_logout_ends_it()
+        public void Login_issues_a_token_that_authenticates_and_logout_ends_it()
         {
             var usr = NewUser("Sales");
             var branch = NewBranch();
@@ -167,9 +167,9 @@ namespace ValsaVex.Tests
             Assert.Equal(usedAtLogin - 1, new AccountManager().GetNoOfLicensesUsed(Client));
         }
 
-        // L38: wrong company password, wrong user password and unknown tokens get no user.
+        // Wrong company password, wrong user password and unknown tokens get no user.
         [Fact]
-        public void L38_wrong_passwords_and_unknown_tokens_are_refused()
+        public void Wrong_passwords_and_unknown_tokens_are_refused()
         {
             var usr = NewUser("Sales");
             var auth = new Authentication();
@@ -179,10 +179,10 @@ namespace ValsaVex.Tests
             Assert.False(new AuthToken(Guid.NewGuid().ToString()).IsValid());
         }
 
-        // L38: a group restricted to network ranges logs in only from inside them; a company denied
+        // A group restricted to network ranges logs in only from inside them; a company denied
         // login is refused before anything else.
         [Fact]
-        public void L38_ip_restricted_group_and_denied_company_are_refused()
+        public void Ip_restricted_group_and_denied_company_are_refused()
         {
             string group = "G" + Tag(8);
             using (var client = Database.Client())
@@ -198,10 +198,10 @@ namespace ValsaVex.Tests
             Assert.Equal(UserStatus.SystemDenied, user.Verify("10.1.2.3"));
         }
 
-        // L39: a group's screen permissions decide, are copied to another group, and a group
+        // A group's screen permissions decide, are copied to another group, and a group
         // with members can't be deleted.
         [Fact]
-        public void L39_group_permissions_are_checked_copied_and_the_group_deleted()
+        public void Group_permissions_are_checked_copied_and_the_group_deleted()
         {
             string from = "P" + Tag(8), to = "Q" + Tag(8);
             var who = new User { Username = "admin", Company = new Company { Code = Client } };
@@ -232,10 +232,10 @@ namespace ValsaVex.Tests
             Assert.Empty(new SecurityDataManager().GetAllUserAccess(from));
         }
 
-        // L39: a new user gets a password stored as a salted hash of its lower-cased text, checked
+        // A new user gets a password stored as a salted hash of its lower-cased text, checked
         // at login; the user is then deleted.
         [Fact]
-        public void L39_created_user_gets_a_hashed_password_and_is_deleted()
+        public void Created_user_gets_a_hashed_password_and_is_deleted()
         {
             string tag = Tag(7), uid = "n" + tag;
             var data = new SecurityDataManager();
@@ -252,10 +252,10 @@ namespace ValsaVex.Tests
             Assert.Null(FindUser(uid));
         }
 
-        // L40: the licence check stays in force: a company whose licences are all in use is refused
+        // The licence check stays in force: a company whose licences are all in use is refused
         // (a user already logged in keeps the session), and so is one behind on payment.
         [Fact]
-        public void L40_company_out_of_licences_or_behind_on_payment_is_refused()
+        public void Company_out_of_licences_or_behind_on_payment_is_refused()
         {
             string code = "L" + Tag(9);
             using (var central = Database.Central())
@@ -279,10 +279,10 @@ namespace ValsaVex.Tests
             Assert.Equal(UserStatus.None, accounts.Verify(new User { Company = company }));
         }
 
-        // L40: the first payment ends the trial and sets the next due date a month after joining;
+        // The first payment ends the trial and sets the next due date a month after joining;
         // each later payment moves it on a month.
         [Fact]
-        public void L40_payments_end_the_trial_and_move_the_due_date_on()
+        public void Payments_end_the_trial_and_move_the_due_date_on()
         {
             string code = "T" + Tag(9);
             var trial = NewCompany(code, 1, 0);
@@ -300,10 +300,10 @@ namespace ValsaVex.Tests
             Assert.Equal(first.DateJoined.AddMonths(1).AddMonths(1), CentralCompany(code).NextPayDate);
         }
 
-        // L41: online access tokens, the web-API request log, usage counting and the global settings
+        // Online access tokens, the web-API request log, usage counting and the global settings
         // split into public and private ones.
         [Fact]
-        public void L41_api_token_request_log_usage_count_and_global_settings()
+        public void Api_token_request_log_usage_count_and_global_settings()
         {
             var auth = new Authentication();
             string key = Guid.NewGuid().ToString("N");
@@ -338,9 +338,9 @@ namespace ValsaVex.Tests
             Assert.Equal("127.0.0.1", GlobalAppSettings.SmtpEmailServerAddress);
         }
 
-        // L45: activity log entries (data manager, auditor, log entry builder) and the error log.
+        // Activity log entries (data manager, auditor, log entry builder) and the error log.
         [Fact]
-        public void L45_activity_audit_and_error_log_entries()
+        public void Activity_audit_and_error_log_entries()
         {
             string tag = Tag(12);
             new LogDataManager().LogEntry(LogAction.ChangePassword, ScreenType.UserMaintenance, "  " + tag + "a ", "why", "bob");
@@ -372,10 +372,10 @@ namespace ValsaVex.Tests
             }
         }
 
-        // L49: an upload is listed with its audit, counted in the used quota, linked for download
+        // An upload is listed with its audit, counted in the used quota, linked for download
         // and thumbnails, and deleted again (also unlinking a branch logo that used it).
         [Fact]
-        public void L49_upload_is_listed_linked_counted_and_deleted()
+        public void Upload_is_listed_linked_counted_and_deleted()
         {
             string tag = Tag(8), path = "logos\\" + tag + ".png";
             var who = new User { Username = "uploader", Company = new Company { Code = Client } };
@@ -415,10 +415,10 @@ namespace ValsaVex.Tests
             }
         }
 
-        // L49: Flow.js chunks are written to files, found in name order, streamed out, and cleared
+        // Flow.js chunks are written to files, found in name order, streamed out, and cleared
         // into the AUDIT folder.
         [Fact]
-        public void L49_flow_chunks_are_written_found_streamed_and_cleared()
+        public void Flow_chunks_are_written_found_streamed_and_cleared()
         {
             string dir = Path.Combine(Path.GetTempPath(), "flow-" + Tag(8)) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(dir + "AUDIT");
@@ -449,9 +449,9 @@ namespace ValsaVex.Tests
             }
         }
 
-        // L50: a saved report query is fetched by report id and run against the client database.
+        // A saved report query is fetched by report id and run against the client database.
         [Fact]
-        public void L50_saved_report_sql_is_fetched_and_run()
+        public void Saved_report_sql_is_fetched_and_run()
         {
             string tag = Tag(12);
             int id = new Random().Next(100000, int.MaxValue);
@@ -470,10 +470,10 @@ namespace ValsaVex.Tests
             Assert.Equal("Change Password", table.Rows[0]["Action"]);
         }
 
-        // L51: e-mails go to the SMTP server that the ExchangeServer setting names (here the SMTP
+        // E-mails go to the SMTP server that the ExchangeServer setting names (here the SMTP
         // stand-in on this machine), with recipients and CC.
         [Fact]
-        public void L51_email_is_delivered_to_the_exchange_server()
+        public void Email_is_delivered_to_the_exchange_server()
         {
             Mail.EnsureStarted();
             string tag = Tag(10);
@@ -492,9 +492,9 @@ namespace ValsaVex.Tests
             Assert.Throws<ArgumentException>(() => mail.Send(""));
         }
 
-        // L53: UrlBuilder edits the page and the query string of a URL.
+        // UrlBuilder edits the page and the query string of a URL.
         [Fact]
-        public void L53_url_builder_changes_page_and_query()
+        public void Url_builder_changes_page_and_query()
         {
             var url = new UrlBuilder("http://localhost:8080/shop/Topic.aspx?Mode=x&id=1");
             Assert.Equal("Topic.aspx", url.PageName);
@@ -508,9 +508,9 @@ namespace ValsaVex.Tests
             Assert.Equal("http://localhost:8080/shop/Item.aspx", url.ToString());
         }
 
-        // L53: CacheManager keeps session values under key + arguments (in any order).
+        // CacheManager keeps session values under key + arguments (in any order).
         [Fact]
-        public void L53_cache_manager_keeps_session_values_per_key_and_arguments()
+        public void Cache_manager_keeps_session_values_per_key_and_arguments()
         {
             var context = FakeHttpContext();
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
@@ -534,10 +534,10 @@ namespace ValsaVex.Tests
             public string Echo { get; set; }
         }
 
-        // L53: a request object is posted as XML and the XML answer read back, against a local
+        // A request object is posted as XML and the XML answer read back, against a local
         // HTTP listener.
         [Fact]
-        public void L53_request_is_posted_as_xml_and_the_xml_answer_read()
+        public void Request_is_posted_as_xml_and_the_xml_answer_read()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

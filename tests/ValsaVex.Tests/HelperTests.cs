@@ -22,13 +22,12 @@ using ScreenType = ValsaVex.Tool.GlobalEnumeration.GlobalEnumerationSettings.Scr
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// Helper jobs H1-H16 (JOBS.md): the library's pure helpers, no database.
+    /// The library's pure helpers, no database.
     /// </summary>
     public class HelperTests
     {
         private static DateTime D(string text) { return DateTime.Parse(text, CultureInfo.InvariantCulture); }
 
-        // H1
         [Fact]
         public void Calculator_SplitsTaxInclusiveAmount()
         {
@@ -36,7 +35,7 @@ namespace ValsaVex.Tests
             Assert.Equal(100m, Calculator.CalculateExTaxAmount(115m, 15m));
         }
 
-        // H2: the day-0 path keeps the time; a given day is clamped to the month and moved a month
+        // The day-0 path keeps the time; a given day is clamped to the month and moved a month
         // on when it is not after the start date.
         [Theory]
         [InlineData("2024-01-31 10:30", 1, 0, "2024-02-29 10:30")]
@@ -48,7 +47,6 @@ namespace ValsaVex.Tests
             Assert.Equal(D(expected), D(from).Add(new MonthSpan(months, day)));
         }
 
-        // H3
         [Fact]
         public void Pagination_SlicesTheRequestedPage()
         {
@@ -60,7 +58,6 @@ namespace ValsaVex.Tests
             Assert.Throws<ArgumentNullException>(() => new Pagination().Slice<int>(null));
         }
 
-        // H4
         [Fact]
         public void PartitionToSize_SplitsInOrderWithShortLastChunk()
         {
@@ -71,7 +68,6 @@ namespace ValsaVex.Tests
             Assert.Throws<ArgumentNullException>(() => ((List<int>)null).PartitionToSize(4));
         }
 
-        // H5
         [Fact]
         public void PasswordChecker_CountsOptionalRulesOnceMandatoryRulesPass()
         {
@@ -111,7 +107,7 @@ namespace ValsaVex.Tests
             Assert.Throws<ArgumentNullException>(() => PasswordRuleSet.ContainsLowerAndUpper(null));
         }
 
-        // H6: one case per algorithm (each has its own hash size)
+        // One case per algorithm (each has its own hash size)
         [Theory]
         [InlineData(HashAlg.MD5, 16)]
         [InlineData(HashAlg.SHA384, 48)]
@@ -131,7 +127,6 @@ namespace ValsaVex.Tests
             Assert.Equal(HashValueHelper.ObtainHashValueText("x", algorithm, salt), HashValueHelper.ObtainHashValueText("x", algorithm, salt));
         }
 
-        // H7
         [Fact]
         public void SecurityTool_EncryptsWithTheDefaultDesKey()
         {
@@ -149,7 +144,7 @@ namespace ValsaVex.Tests
             }
         }
 
-        // H8: Parse(string) of a well-formed barcode reloads company and user from the database
+        // Parse(string) of a well-formed barcode reloads company and user from the database
         // (LoadData), so only its format check runs here.
         [Fact]
         public void UserLoginBarcode_ToStringOfParsedUser()
@@ -181,7 +176,6 @@ namespace ValsaVex.Tests
             Assert.Throws<ArgumentNullException>(() => UserLoginBarcode.Parse(new User { Id = 42, Username = "bob" }));
         }
 
-        // H9
         private static LabelInfo Label(string companyName = "Acme", string productName = "Widget")
         {
             return new LabelInfo { CompanyName = companyName, Barcode = "12345", ProductName = productName, Price = 9.5m, Category4Name = "Red" };
@@ -226,7 +220,6 @@ namespace ValsaVex.Tests
             Assert.Throws<ArgumentException>(() => new ZebraPrinter().GeneratePrintString(null));
         }
 
-        // H10
         public class XmlItem { public string Name { get; set; } public int Qty { get; set; } }
 
         [Fact]
@@ -243,7 +236,6 @@ namespace ValsaVex.Tests
             Assert.Throws<InvalidOperationException>(() => XmlSerializerHelper.Deserialize<XmlItem>(foreign));
         }
 
-        // H11
         [Fact]
         public void DateHelpers_GiveMonthAndDayBounds()
         {
@@ -259,7 +251,7 @@ namespace ValsaVex.Tests
             Assert.InRange((DateTimeOffset.UtcNow - now).TotalSeconds, 0, 5);
         }
 
-        // H12: MelbourneTimezone uses the Windows id "AUS Eastern Standard Time", which test.sh adds to
+        // MelbourneTimezone uses the Windows id "AUS Eastern Standard Time", which test.sh adds to
         // the tz database Mono reads (TZDIR).
         [Fact]
         public void TimezoneService_GivesTheHoursAheadOfMelbourne()
@@ -286,7 +278,7 @@ namespace ValsaVex.Tests
             Assert.True(detail.SupportsDaylightSavingTime);
         }
 
-        // H13: 26 bytes need version 2 at levels L/M, 3 at Q and 4 at H; a matrix of version 3 has
+        // 26 bytes need version 2 at levels L/M, 3 at Q and 4 at H; a matrix of version 3 has
         // 29 modules plus 4 quiet-zone modules each side.
         [Fact]
         public void QRCodeService_CreatesCodeAtLevelQ()
@@ -299,7 +291,6 @@ namespace ValsaVex.Tests
             }
         }
 
-        // H14
         [Fact]
         public void SmartCode_ParsesHeaderJsonBodyAndFooter()
         {
@@ -334,7 +325,6 @@ namespace ValsaVex.Tests
             Assert.Throws<ArgumentException>(() => SmartCode.Parse(""));
         }
 
-        // H15
         public enum Coded { [StringValue("code-a")] A = 1, B = 2 }
 
         [Fact]
@@ -353,7 +343,6 @@ namespace ValsaVex.Tests
             Assert.Equal(default(Coded), result);
         }
 
-        // H16
         [Fact]
         public void ThrowIfNull_ThrowsTheGivenExceptionWithItsArguments()
         {

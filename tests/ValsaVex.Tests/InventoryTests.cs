@@ -10,7 +10,7 @@ using GroupEntity = ValsaVex.Inventory.Entity.RefProductGroup;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// Jobs L23 (catalogue), L24 (product groups), L26 (stock and reservations) and L27 (bundles)
+    /// The product catalogue, product groups, stock and reservations, and bundles
     /// through InventoryDataManager, ProductManager, MaintenanceDataManager, StockList and
     /// BundleProductList against the SQL Server stand-in.
     /// </summary>
@@ -57,10 +57,10 @@ namespace ValsaVex.Tests
             return Stored(item.AccBarcode).ToProduct();
         }
 
-        // ---- L23 product catalogue ----
+        // ---- product catalogue ----
 
         [Fact]
-        public void L23_NewProduct_IsStoredWithBranchProfile_AndFoundBySearch()
+        public void NewProduct_IsStoredWithBranchProfile_AndFoundBySearch()
         {
             var t = U();
             Assert.True(new InventoryDataManager("tester").CatalogueListAddNewEntries(new List<AccTypeList> { NewProduct(t) }));
@@ -80,7 +80,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L23_BatchUpdate_AppliesNewerEntries_AndSkipsOlderOnes()
+        public void BatchUpdate_AppliesNewerEntries_AndSkipsOlderOnes()
         {
             var a = U(); var b = U();
             AddProduct(NewProduct(a));
@@ -102,7 +102,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L23_DuplicateBarcodeAndSupplierCode_AreRefused()
+        public void DuplicateBarcodeAndSupplierCode_AreRefused()
         {
             var t = U();
             AddProduct(NewProduct(t));
@@ -124,10 +124,10 @@ namespace ValsaVex.Tests
             Assert.NotNull(new MaintenanceDataManager("api").AddProductInformation(NewProduct("P" + t)));
         }
 
-        // ---- L24 product groups and categories ----
+        // ---- product groups and categories ----
 
         [Fact]
-        public void L24_ProductGroup_IsCreated_AndItsSpeedButtonProductsListed()
+        public void ProductGroup_IsCreated_AndItsSpeedButtonProductsListed()
         {
             var t = U();
             var created = new InventoryDataManager("tester").CreateProductGroupData(new GroupEntity
@@ -146,7 +146,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L24_GroupRename_MovesItsProducts_AndMasterRenameReachesGroupsAndProducts()
+        public void GroupRename_MovesItsProducts_AndMasterRenameReachesGroupsAndProducts()
         {
             var t = U();
             var group = new InventoryDataManager("tester").CreateProductGroupData(new GroupEntity { ProdGroup = "Old" + t, Cat0 = "M" + t });
@@ -168,7 +168,7 @@ namespace ValsaVex.Tests
             Assert.Equal("N" + t, p.Cat0);
         }
 
-        // ---- L26 stock, IMEI look-up and reservations ----
+        // ---- stock, IMEI look-up and reservations ----
 
         private static List<Stocks> SaveStock(string tag, string branch, int count, string imeiPrefix = null)
         {
@@ -182,7 +182,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L26_PhoneStock_IsFoundByImei()
+        public void PhoneStock_IsFoundByImei()
         {
             var t = U();
             var imei = "35" + DateTime.Now.Ticks.ToString().Substring(6);
@@ -196,7 +196,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L26_Reservation_MovesStockFromAvailableToReserved_AndBack()
+        public void Reservation_MovesStockFromAvailableToReserved_AndBack()
         {
             var t = U(); var branch = "Br" + t; var resNo = "R" + t;
             var rows = SaveStock(t, branch, 3);
@@ -223,10 +223,10 @@ namespace ValsaVex.Tests
             Assert.False(new InventoryDataManager().IsReservationNumberExists(resNo));
         }
 
-        // ---- L27 bundles ----
+        // ---- bundles ----
 
         [Fact]
-        public void L27_Bundle_LinksProducts_ReplacesThem_AndIsDeleted()
+        public void Bundle_LinksProducts_ReplacesThem_AndIsDeleted()
         {
             var t = U();
             var bundle = AddProduct(NewProduct("K" + t));

@@ -14,8 +14,8 @@ using GroupEntity = ValsaVex.Inventory.Entity.RefProductGroup;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// Jobs L25 (item groups), L28 (phone plans and commissions), L34 (docket printers) and L36
-    /// (POS device sync bookkeeping) through MaintenanceDataManager and MaintenanceManager against
+    /// Item groups, phone plans and commissions, docket printers and POS device sync bookkeeping
+    /// through MaintenanceDataManager and MaintenanceManager against
     /// the SQL Server stand-in.
     /// </summary>
     public class MaintenanceTests
@@ -27,10 +27,10 @@ namespace ValsaVex.Tests
 
         private static string U() { return Guid.NewGuid().ToString("N").Substring(0, 6); }
 
-        // ---- L25 variants: product items and item groups ----
+        // ---- variants: product items and item groups ----
 
         [Fact]
-        public void L25_ItemGroup_AllocatesItems_AndRemovalIsRecordedForSync()
+        public void ItemGroup_AllocatesItems_AndRemovalIsRecordedForSync()
         {
             var t = U(); var since = DateTimeOffset.UtcNow.AddSeconds(-1);
             var mdm = new MaintenanceDataManager("tester");
@@ -55,7 +55,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L25_NewPropertyCategory_AndEditedPropertyValue_ReachTheUtcSyncLists()
+        public void NewPropertyCategory_AndEditedPropertyValue_ReachTheUtcSyncLists()
         {
             var t = U();
             var value = new MaintenanceDataManager("tester").AddPropertyValue("Red" + t, true, 1);
@@ -73,10 +73,10 @@ namespace ValsaVex.Tests
             Assert.Single(new MaintenanceDataManager().GetProductPropertyListByCategoryPropertyName("Blue" + t));
         }
 
-        // ---- L28 phone plans, carriers and commissions ----
+        // ---- phone plans, carriers and commissions ----
 
         [Fact]
-        public void L28_PlanCategory_AndAddDed_AreAdded_DuplicatesRefused_AndTemplatesFound()
+        public void PlanCategory_AndAddDed_AreAdded_DuplicatesRefused_AndTemplatesFound()
         {
             var t = U();
             var mm = new MaintenanceManager(new User { Username = "tester" }, "Plans");
@@ -103,10 +103,10 @@ namespace ValsaVex.Tests
             Assert.Equal(category.Id, new PlanCategoryList().GetByPlanAndPhoneNames("Plan " + t, "Phone " + t).Id);
         }
 
-        // ---- L34 docket printer configuration ----
+        // ---- docket printer configuration ----
 
         [Fact]
-        public void L34_DocketPrinterConfiguration_IsCreatedReadBackAndDeleted_WithDeleteSummary()
+        public void DocketPrinterConfiguration_IsCreatedReadBackAndDeleted_WithDeleteSummary()
         {
             var t = U(); var since = DateTimeOffset.UtcNow.AddSeconds(-1);
             var mdm = new MaintenanceDataManager("tester");
@@ -145,14 +145,14 @@ namespace ValsaVex.Tests
                 Assert.Empty(db.DocketPrinterCategoryConfiguration.Where(c => c.ConfigurationID == id.ToString()));
                 Assert.Empty(db.DocketPrinterSubCategoryConfiguration.Where(c => c.ConfigurationID == id.ToString()));
             }
-            // L36: the POS devices learn of the deleted rows through the delete summary (1 + 2 + 2 rows).
+            // The POS devices learn of the deleted rows through the delete summary (1 + 2 + 2 rows).
             Assert.Equal(5, new MaintenanceDataManager().GetDeletedDataSummaryUTC(since).Count(d => d.DeletedObjectName.StartsWith("DocketPrint")));
         }
 
-        // ---- L36 POS device sync bookkeeping ----
+        // ---- POS device sync bookkeeping ----
 
         [Fact]
-        public void L36_SyncArea_IsDueUntilSynced_ThenOnlyAfterAChange()
+        public void SyncArea_IsDueUntilSynced_ThenOnlyAfterAChange()
         {
             var t = U(); var device = "Dev" + t; var area = "ProductgGroupList";
             var group = new InventoryDataManager("tester").CreateProductGroupData(new GroupEntity { ProdGroup = "SG" + t, Cat0 = "SC" + t });

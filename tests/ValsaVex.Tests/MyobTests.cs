@@ -23,7 +23,7 @@ using MyobTimesheetLine = MYOB.AccountRight.SDK.Contracts.Version2.Payroll.Times
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L12, L13 and the MYOB half of L15 (JOBS.md) against the SQL Server stand-in and the MYOB
+    /// The MYOB company-file connection, sales/purchase/payment export and timesheets against the SQL Server stand-in and the MYOB
     /// SDK stand-in's local store (app setting MYOB.LocalStore). Each test has its own company file,
     /// set up as its owner would at MYOB (tax code and accounts).
     /// </summary>
@@ -96,7 +96,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L12_CompanyFileConnectionIsSavedOnlyWhenItsLoginWorks()
+        public void CompanyFileConnectionIsSavedOnlyWhenItsLoginWorks()
         {
             Assert.Contains(CompanyServiceHelper.GetAllCompanyFiles(), c => c.Id == file.Id);
             var client = new MYOBClient();
@@ -117,7 +117,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L13_SalesAndTheirPaymentsReachTheCompanyFile()
+        public void SalesAndTheirPaymentsReachTheCompanyFile()
         {
             LinkGroup();
             var helper = new IntegrationHelper();
@@ -148,7 +148,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L13_PurchaseFromAnUnknownSupplierIsBilledToItsDefaultCard()
+        public void PurchaseFromAnUnknownSupplierIsBilledToItsDefaultCard()
         {
             LinkGroup();
             var helper = new IntegrationHelper();
@@ -164,7 +164,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L13_RejectedPaymentIsReported()
+        public void RejectedPaymentIsReported()
         {
             LinkGroup();
             var helper = new IntegrationHelper();
@@ -185,7 +185,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L15_MyobTimesheetsAreLoggedWithTheirMappedCategories()
+        public void MyobTimesheetsAreLoggedWithTheirMappedCategories()
         {
             var wage = Guid.NewGuid();
             new DbTokenRepository(group).InsertXeroTimeSheetCategories(new External.XeroNew.Data.XeroTimeSheetCategories { GroupName = group, TimeSheetCategory = "Base wage", EarningsRateID = wage.ToString(), EarningsRateName = "Base Hourly" });

@@ -12,7 +12,7 @@ using Xunit;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L3 (payments on invoices, SalesDataManager) and L33 (payment types, payment terms) against
+    /// Payments on invoices (SalesDataManager), payment types and payment terms against
     /// the SQL Server stand-in.
     /// </summary>
     public class PaymentTests
@@ -62,7 +62,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L3_take_edit_and_remove_payments_keeps_the_paid_total()
+        public void Take_edit_and_remove_payments_keeps_the_paid_total()
         {
             var location = SalesTests.NewLocation();
             var invoice = SalesTests.Manager().CreateSalesInvoiceWithItemsV2(SalesTests.Sale(location, DateTime.Today, SalesTests.Line("P1", 100m)));
@@ -111,7 +111,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L33_payment_types_by_name_and_group()
+        public void Payment_types_by_name_and_group()
         {
             var name = "PT" + Guid.NewGuid().ToString("N").Substring(0, 10);
             var maintenance = new MaintenanceDataManager("tester", SalesTests.Branch, "Maintenance", "");
@@ -141,7 +141,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L33_payment_term_due_dates()
+        public void Payment_term_due_dates()
         {
             var name = "Term" + Guid.NewGuid().ToString("N").Substring(0, 10);
             var terms = new PaymentTermList();

@@ -16,7 +16,7 @@ using Xunit;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L19 purchase orders (PurchasingManager) and L20 Brightstar order, pre-order and dispatch
+    /// Purchase orders (PurchasingManager) and Brightstar order, pre-order and dispatch
     /// notices (VsoManager), the notices read from Data/Brightstar/*.xml by the library's own
     /// External.Brightstar classes.
     /// </summary>
@@ -28,7 +28,7 @@ namespace ValsaVex.Tests
         {
             Database.EnsureCreated();
             DbFactory.Instance.ClientConnectionName = DbFactory.DefaultClientDbConnectionName;
-            Issue7Data.EnsureCompany();
+            BranchTestData.EnsureCompany();
         }
 
         private static PurchasingManager Purchasing()
@@ -54,10 +54,10 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L19_order_gets_a_branch_numbered_id_phone_and_accessory_lines_at_cost_plus_gst()
+        public void Order_gets_a_branch_numbered_id_phone_and_accessory_lines_at_cost_plus_gst()
         {
-            string u = Issue7Data.Tag(), supplier = "Supp " + u;
-            var branch = Issue7Data.NewBranch();
+            string u = BranchTestData.Tag(), supplier = "Supp " + u;
+            var branch = BranchTestData.NewBranch();
             AddCatalogue(supplier, "ACC" + u, "Case " + u, "PH" + u, "Phone " + u);
             var pm = Purchasing();
 
@@ -95,14 +95,14 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L19_unknown_branch_or_phone_code_is_refused_and_writes_nothing()
+        public void Unknown_branch_or_phone_code_is_refused_and_writes_nothing()
         {
-            string u = Issue7Data.Tag(), supplier = "Supp " + u;
-            var branch = Issue7Data.NewBranch();
+            string u = BranchTestData.Tag(), supplier = "Supp " + u;
+            var branch = BranchTestData.NewBranch();
             AddCatalogue(supplier, "ACC" + u, "Case " + u, "PH" + u, "Phone " + u);
             var pm = Purchasing();
 
-            Assert.Throws<ArgumentException>(() => pm.AddOrder(Issue7Data.NewCode(), "SO" + u, "PO" + u, supplier, "", "Open", "e"));
+            Assert.Throws<ArgumentException>(() => pm.AddOrder(BranchTestData.NewCode(), "SO" + u, "PO" + u, supplier, "", "Open", "e"));
             int id = pm.AddOrder(branch.PCode, "SO" + u, "PO" + u, supplier, "", "Open", "e");
             var error = Assert.Throws<InvalidOperationException>(() => pm.AddPhoneOrderDetails(id, new List<OrderLine> { Line("PH" + u, 1, 1m), Line("NOPE" + u, 1, 1m) }));
 
@@ -114,10 +114,10 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L19_dispatch_flag_follows_the_toggle_and_supplier_freight_is_added_then_updated()
+        public void Dispatch_flag_follows_the_toggle_and_supplier_freight_is_added_then_updated()
         {
-            string u = Issue7Data.Tag();
-            var branch = Issue7Data.NewBranch();
+            string u = BranchTestData.Tag();
+            var branch = BranchTestData.NewBranch();
             var pm = Purchasing();
             int id = pm.AddOrder(branch.PCode, "SO" + u, "PO" + u, "Supp " + u, "", "Open", "e");
             Func<bool> dispatched = () => { using (var db = Database.Client()) return db.Orders.Single(o => o.OrderId == id).IsDispatchValid; };
@@ -138,7 +138,7 @@ namespace ValsaVex.Tests
             }
         }
 
-        // ---- L20 Brightstar notices ----
+        // ---- Brightstar notices ----
 
         private static OrderHeader Notice(string file, string shipTo)
         {
@@ -154,9 +154,9 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L20_order_notice_with_known_codes_becomes_a_purchase_order_and_its_dispatch_notice_is_stored_and_marks_it()
+        public void Order_notice_with_known_codes_becomes_a_purchase_order_and_its_dispatch_notice_is_stored_and_marks_it()
         {
-            var branch = Issue7Data.NewBranch();
+            var branch = BranchTestData.NewBranch();
             AddCatalogue(VsoManager.DefaultSupplierName, "BS-CASE-X", "Phone X case", "BS-PHX-64", "Phone X 64GB");
             var order = Notice("Order.xml", branch.PCode);
             var vso = new VsoManager(User.CreateSystemUser(), "VSO");
@@ -201,9 +201,9 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L20_order_notice_with_an_unknown_code_is_kept_as_a_pre_order_and_bad_codes_are_refused()
+        public void Order_notice_with_an_unknown_code_is_kept_as_a_pre_order_and_bad_codes_are_refused()
         {
-            var branch = Issue7Data.NewBranch();
+            var branch = BranchTestData.NewBranch();
             var order = Notice("PreOrder.xml", branch.PCode);
             var vso = new VsoManager(User.CreateSystemUser(), "VSO");
             string[] invalid;
@@ -228,7 +228,7 @@ namespace ValsaVex.Tests
             order.BillToCode = "nobody";
             Assert.Throws<ArgumentException>(() => vso.AddPreOrder(order));
             order.BillToCode = DbFactory.DefaultClientDbConnectionName;
-            order.DeliverTo.ShipToCode = Issue7Data.NewCode();
+            order.DeliverTo.ShipToCode = BranchTestData.NewCode();
             Assert.Throws<ArgumentException>(() => vso.AddPreOrder(order));
         }
     }

@@ -54,7 +54,7 @@ namespace ValsaVex.Tests
     }
 
     /// <summary>
-    /// L46 (JOBS.md): hosted online payment through PxPayClient against the stand-in.
+    /// Hosted online payment through PxPayClient against the stand-in.
     /// The stand-in declines an amount whose cents are 51.
     /// </summary>
     public class PxPayTests : IClassFixture<PxPayHostFixture>

@@ -8,7 +8,7 @@ using Xunit;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L5 (JOBS.md): daily till reconciliation through MaintenanceDataManager against the SQL
+    /// Daily till reconciliation through MaintenanceDataManager against the SQL
     /// Server stand-in. Each test has its own branch (sale location) and day.
     /// </summary>
     public class ReconciliationTests
@@ -56,7 +56,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L5_open_count_cash_and_end_the_day_of_a_till()
+        public void Open_count_cash_and_end_the_day_of_a_till()
         {
             var location = SalesTests.NewLocation();
             var day = new DateTime(2020, 6, 3);
@@ -114,7 +114,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L5_daily_reconciliation_load_opens_the_till_day_once()
+        public void Daily_reconciliation_load_opens_the_till_day_once()
         {
             var location = SalesTests.NewLocation();
             var day = new DateTime(2020, 6, 10);

@@ -11,7 +11,7 @@ using Xunit;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L1, L2, L4 and L48 (JOBS.md): POS sales invoices through SalesManager / SalesDataManager against the
+    /// POS sales invoices through SalesManager / SalesDataManager against the
     /// SQL Server stand-in. Each test works on its own sale location.
     /// </summary>
     public class SalesTests
@@ -93,7 +93,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L1_create_refund_void_and_delete_an_invoice()
+        public void Create_refund_void_and_delete_an_invoice()
         {
             var manager = Manager();
             var location = NewLocation();
@@ -131,7 +131,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L2_lookups_by_number_and_date_range_with_lines_and_payments()
+        public void Lookups_by_number_and_date_range_with_lines_and_payments()
         {
             var manager = Manager();
             var location = NewLocation();
@@ -170,7 +170,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L2_product_sales_and_performance_reports_of_a_day()
+        public void Product_sales_and_performance_reports_of_a_day()
         {
             var manager = Manager();
             var location = NewLocation();
@@ -199,7 +199,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L4_sync_returns_what_changed_since_the_cutoff()
+        public void Sync_returns_what_changed_since_the_cutoff()
         {
             var manager = Manager();
             var location = NewLocation();
@@ -220,7 +220,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L4_sync_in_utc_returns_what_changed_since_the_cutoff()
+        public void Sync_in_utc_returns_what_changed_since_the_cutoff()
         {
             var manager = Manager();
             var location = NewLocation();
@@ -239,7 +239,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L48_ads_by_category_and_a_hit_through_the_tracker_url()
+        public void Ads_by_category_and_a_hit_through_the_tracker_url()
         {
             var title = "Ad " + Guid.NewGuid().ToString("N");
             Guid banner = Guid.NewGuid(), shop = Guid.NewGuid();

@@ -10,7 +10,7 @@ using Xunit;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L14 timesheets (scans, leave, totals, two-week report) and L16 timesheet reference codes,
+    /// Timesheets (scans, leave, totals, two-week report) and timesheet reference codes,
     /// through TimeSheetManager / TimeSheetDataManager / MaintenanceManager against the stand-in.
     /// </summary>
     public class TimesheetTests
@@ -42,7 +42,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L14_scans_alternate_in_and_out_and_price_the_closed_entry_at_the_ordinary_rate()
+        public void Scans_alternate_in_and_out_and_price_the_closed_entry_at_the_ordinary_rate()
         {
             string emp = Unique("emp"), branch = Unique("br");
             using (var db = Database.Client())
@@ -71,7 +71,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L14_leave_request_is_stored_under_its_category_and_is_not_closed_by_a_scan()
+        public void Leave_request_is_stored_under_its_category_and_is_not_closed_by_a_scan()
         {
             string emp = Unique("emp"), branch = Unique("br");
             var mgr = new TimeSheetManager();
@@ -90,7 +90,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L14_two_week_report_gives_fourteen_days_of_closed_hours_per_employee_and_branch()
+        public void Two_week_report_gives_fourteen_days_of_closed_hours_per_employee_and_branch()
         {
             string emp = Unique("emp"), other = Unique("emp"), branch = Unique("br"), elsewhere = Unique("br");
             var mgr = new TimeSheetManager();
@@ -124,10 +124,10 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L14_day_summary_per_branch_totals_closed_minutes_and_shows_the_current_status()
+        public void Day_summary_per_branch_totals_closed_minutes_and_shows_the_current_status()
         {
-            Issue7Data.EnsureCompany();
-            var branch = Issue7Data.NewBranch();
+            BranchTestData.EnsureCompany();
+            var branch = BranchTestData.NewBranch();
             string worker = Unique("Worker "), starter = Unique("Starter ");
             foreach (var name in new[] { worker, starter })
                 new MaintenanceManager().AddNewBranchInformation(new ValsaVex.Data.SalesRepList { Name = name, PCode = branch.PCode, Discontinued = false, Address = "2 Side St", Email = name + "@mail.test", Mobile = "0411", HPhone = "0299", Suburb = "Town" });
@@ -156,7 +156,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L16_reference_codes_are_added_listed_when_active_and_deleted()
+        public void Reference_codes_are_added_listed_when_active_and_deleted()
         {
             var mgr = new MaintenanceManager();
             var active = mgr.AddTimesheetReferenceEntry(new TimeSheetReferences { Name = Unique("ref"), Description = "job", Active = true, CreatedBy = "t", CreatedDate = DateTime.Now });

@@ -18,7 +18,7 @@ using XeroTimesheetLine = Xero.Api.Payroll.Australia.Model.TimesheetLine;
 namespace ValsaVex.Tests
 {
     /// <summary>
-    /// L9-L11 and the Xero half of L15 (JOBS.md) against the SQL Server stand-in and the Xero SDK
+    /// Xero export of sales, credit notes, purchases, payments and journals, token renewal, account mappings and timesheets against the SQL Server stand-in and the Xero SDK
     /// stand-in's local store (app setting Xero.LocalStore). Each test connects its own accounting
     /// group to its own organisation.
     /// </summary>
@@ -89,7 +89,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L10_TokensPerGroupRenewedForTheWholeOrganisationAndDisconnect()
+        public void TokensPerGroupRenewedForTheWholeOrganisationAndDisconnect()
         {
             var other = "XG" + Stage.Unique();
             var store = new DbTokenStore();
@@ -117,7 +117,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L11_AccountMappingsOfAGroupAndPaymentMappingPerBranchAndPayType()
+        public void AccountMappingsOfAGroupAndPaymentMappingPerBranchAndPayType()
         {
             var manager = new AccountingManager();
             var mapping = new XeroAccountMapping { Name = "Handsets", Sale = Account("201", "Handset sales"), Asset = Account("631", "Handset stock"), Cost = Account("311", "Handset cost") };
@@ -145,7 +145,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L9_SalesCreditNotesPurchasesPaymentsAndJournalsReachXero()
+        public void SalesCreditNotesPurchasesPaymentsAndJournalsReachXero()
         {
             Connect();
             AccessoriesMapping();
@@ -192,7 +192,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L9_RejectedDocumentsAreReportedAndTheRestSent()
+        public void RejectedDocumentsAreReportedAndTheRestSent()
         {
             Connect();
             AccessoriesMapping();
@@ -222,7 +222,7 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
-        public void L15_XeroTimesheetsAreLoggedWithTheirMappedCategories()
+        public void XeroTimesheetsAreLoggedWithTheirMappedCategories()
         {
             var repo = new DbTokenRepository(group);
             var ordinary = Guid.NewGuid();

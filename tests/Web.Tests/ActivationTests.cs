@@ -15,7 +15,7 @@ using Xunit;
 namespace Web.Tests
 {
     /// <summary>
-    /// W3: the verification link and the account activation, which provisions the client database
+    /// The verification link and the account activation, which provisions the client database
     /// (the task stand-in starts ConfigureClient.exe beside this assembly, with this assembly's settings).
     /// </summary>
     public class ActivationTests
@@ -94,7 +94,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W3_TheVerificationLinkShowsTheAccount_AndSettingThePasswordProvisionsTheClient()
+        public void TheVerificationLinkShowsTheAccount_AndSettingThePasswordProvisionsTheClient()
         {
             string code = RegistrationTests.Unique("ac"), email = code + "@example.com";
             RegistrationTests.SignUp(code, email);

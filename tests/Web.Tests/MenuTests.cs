@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Web.Tests
 {
-    /// <summary>L37: a main menu's sub menus as a signed-in page gets them (session of the login, site's global resources).</summary>
+    /// <summary>A main menu's sub menus as a signed-in page gets them (session of the login, site's global resources).</summary>
     public class MenuTests
     {
         public MenuTests()
@@ -28,7 +28,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void L37_sub_menus_of_a_main_menu_come_with_their_texts_and_session_links()
+        public void Sub_menus_of_a_main_menu_come_with_their_texts_and_session_links()
         {
             string id = RegistrationTests.Unique("m");
             int main = new Random().Next(1000, 100000000) * 10;

@@ -15,7 +15,7 @@ using Xunit;
 namespace Web.Tests
 {
     /// <summary>
-    /// W8-W10: forgot password, change password and the app user's reset. The company is "client":
+    /// Forgot password, change password and the app user's reset. The company is "client":
     /// its database is reached through the connection string of that name, as activation writes it.
     /// </summary>
     public class PasswordTests
@@ -70,7 +70,7 @@ namespace Web.Tests
             }
         }
 
-        /// <summary>W8: the reset mail for the user; returns the key of its link.</summary>
+        /// <summary>The reset mail for the user; returns the key of its link.</summary>
         private static string ForgotPassword(string email)
         {
             var controller = Site.Prepare(new UserManagementController(), "ForgotPassword");
@@ -84,7 +84,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W8_ForgotPassword_MailsTheResetLink_AndRefusesAnUnknownEmail()
+        public void ForgotPassword_MailsTheResetLink_AndRefusesAnUnknownEmail()
         {
             string email;
             NewUser(out email);
@@ -97,7 +97,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W9_ChangePassword_FromTheMailedLink_StoresTheNewPassword_Once()
+        public void ChangePassword_FromTheMailedLink_StoresTheNewPassword_Once()
         {
             string email;
             string userId = NewUser(out email);
@@ -121,7 +121,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W9_ChangePassword_RefusesAnEmptyOrMalformedKey()
+        public void ChangePassword_RefusesAnEmptyOrMalformedKey()
         {
             var controller = Site.Prepare(new UserManagementController(), "ChangePassword");
             Assert.Equal("Invalid Password reset request, Can't continue.", ((PasswordResetDetails)((ViewResult)controller.ChangePassword("", false)).Model).ErrorMsg);
@@ -152,7 +152,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W10_AppUsersResetMail_LinksToTheForm_ThatStoresTheNewPassword_Once()
+        public void AppUsersResetMail_LinksToTheForm_ThatStoresTheNewPassword_Once()
         {
             string email;
             string userId = NewUser(out email);

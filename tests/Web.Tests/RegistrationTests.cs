@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Web.Tests
 {
-    /// <summary>W1, W2, W4-W7: company sign-up, the checks while typing and the resend of the verification mail.</summary>
+    /// <summary>Company sign-up, the checks while typing and the resend of the verification mail.</summary>
     public class RegistrationTests
     {
         public RegistrationTests()
@@ -53,7 +53,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W1_TimesheetSignUp_StoresThePendingRegistration_AndMailsTheVerificationLink()
+        public void TimesheetSignUp_StoresThePendingRegistration_AndMailsTheVerificationLink()
         {
             string code = Unique("ts"), email = code + "@example.com";
             var controller = Site.Prepare(new TimesheetAppRegistrationController(), "Register");
@@ -77,7 +77,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W1_SignUp_WithABadEmailOrATakenShortName_KeepsTheInputAndStoresNothing()
+        public void SignUp_WithABadEmailOrATakenShortName_KeepsTheInputAndStoresNothing()
         {
             string code = Unique("ts");
             var controller = Site.Prepare(new TimesheetAppRegistrationController(), "Register");
@@ -99,7 +99,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W2_SalesAppSignUp_StoresASalesAppRegistration_AndMailsTheAppLink()
+        public void SalesAppSignUp_StoresASalesAppRegistration_AndMailsTheAppLink()
         {
             string code = Unique("sa"), email = code + "@example.com";
             var controller = Site.Prepare(new SalesAppRegistrationController(), "Register");
@@ -116,7 +116,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W4_CompanyShortNameExist_AnswersTrueForAFreeName_AndTheMessageForATakenOne()
+        public void CompanyShortNameExist_AnswersTrueForAFreeName_AndTheMessageForATakenOne()
         {
             string code = Unique("sn");
             var controller = Site.Prepare(new CompanyValidationController(), "CompanyShortNameExist");
@@ -127,7 +127,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W5_IsValidEmail_AnswersWhetherTheAddressIsWellFormed()
+        public void IsValidEmail_AnswersWhetherTheAddressIsWellFormed()
         {
             var controller = Site.Prepare(new CompanyValidationController(), "IsValidEmail");
             Assert.Equal(true, controller.IsValidEmail("ann.lee@example.com").Data);
@@ -136,7 +136,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W6_GetCountry_SuggestsTheCountriesContainingTheTyped_Text_InOrder()
+        public void GetCountry_SuggestsTheCountriesContainingTheTyped_Text_InOrder()
         {
             var controller = Site.Prepare(new CompanyValidationController(), "GetCountry");
             string json = new JavaScriptSerializer().Serialize(controller.GetCountry("ind").Data);
@@ -144,7 +144,7 @@ namespace Web.Tests
         }
 
         [Fact]
-        public void W7_ResendActivationEmail_MailsThePendingCompanyAgain_AndRefusesAWrongEmail()
+        public void ResendActivationEmail_MailsThePendingCompanyAgain_AndRefusesAWrongEmail()
         {
             string code = Unique("rs"), email = code + "@example.com";
             SignUp(code, email);

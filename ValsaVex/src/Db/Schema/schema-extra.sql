@@ -109,7 +109,7 @@ SELECT CONVERT(varchar(max), d.Invoice) AS Invoice, d.GST, d.SalesTax, d.SalePri
 GO
 -- ===================== end of the Reporting views ============================================
 -- =============================================================================================
--- Daily till reconciliation (L5): dbo.usp_cp_DailyRec_CreateLoad
+-- Daily till reconciliation: dbo.usp_cp_DailyRec_CreateLoad
 -- Called by MaintenanceDataManager.DailyReconciliationLoad (CommandType.StoredProcedure, every
 -- argument as text): opens the reconciliation of a branch's till for a day and loads it, as
 -- DailyReconciliationUpdateReconciliationCollection does through LINQ:
@@ -197,7 +197,7 @@ END
 GO
 -- ===================== end of dbo.usp_cp_DailyRec_CreateLoad =================================
 -- =============================================================================================
--- Product sales report (L2): dbo.sp_Api_Report_SalesProductDaterange
+-- Product sales report: dbo.sp_Api_Report_SalesProductDaterange
 -- Called by SalesDataManager.GetProductSalesBySaleDateRange as
 --   sp_Api_Report_SalesProductDaterange @pStartDate=..., @pEndDate=..., @Branch=..., @pShowDailyRec=0
 -- with both dates as 'MM-dd-yyyy HH:mm' text and @Branch a comma-separated list of branch codes
