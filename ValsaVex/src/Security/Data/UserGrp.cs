@@ -68,8 +68,7 @@ namespace ValsaVex.Security.Data
 
         /// <summary>
         /// Not marked IsDbGenerated, so LINQ to SQL sends the property value on insert and the
-        /// getdate() default never applies. An unset value is DateTime.MinValue, which is below the
-        /// datetime minimum of 1753, and the insert fails.
+        /// getdate() default never applies; an unset value is the time the object was made.
         /// </summary>
         [Column(Name="createddate", DbType="datetime  not null default(getdate())", UpdateCheck = UpdateCheck.Never)]
         public DateTime CreatedDate { get; set; } = DateTime.Now;
