@@ -4,7 +4,6 @@ using System.Data.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Web;
@@ -39,13 +38,12 @@ namespace ValsaVex.Tests
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });
-            process.OutputDataReceived += (s, e) => { };
+            // Waits for the host's "listening" line: a connection made while HttpListener.Start
+            // runs can crash the host on Linux.
+            var listening = new ManualResetEventSlim();
+            process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains(" listening on ")) listening.Set(); };
             process.BeginOutputReadLine();
-            for (var i = 0; ; i++)
-            {
-                try { using (new TcpClient(url.Host, url.Port)) break; }
-                catch (SocketException) { if (i > 150 || process.HasExited) throw; Thread.Sleep(100); }
-            }
+            if (!listening.Wait(15000)) throw new InvalidOperationException("the stand-in host did not start");
         }
 
         public void Dispose()
