@@ -183,6 +183,15 @@ namespace Web.Tests
             Assert.False(((IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(form)).Model).PasswordResetSuccessful);
             Assert.Equal("old", Password(userId));
 
+            // the request's key sets no other user's password
+            string otherEmail;
+            string otherId = NewUser(out otherEmail);
+            controller = Site.Prepare(new UserManagementController(), "UserRequestForPasswordChange");
+            form.UserName = otherId;
+            Assert.False(((IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(form)).Model).PasswordResetSuccessful);
+            Assert.Equal("old", Password(otherId));
+            form.UserName = userId;
+
             controller = Site.Prepare(new UserManagementController(), "UserRequestForPasswordChange");
             var done = (IOSUserPasswordResetRequest)((ViewResult)controller.UserRequestForPasswordChange(form)).Model;
             Assert.True(done.PasswordResetSuccessful, done.ErrorMsg);

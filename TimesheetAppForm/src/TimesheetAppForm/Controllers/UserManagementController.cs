@@ -160,7 +160,8 @@ namespace TimesheetAppForm.Controllers
             PasswordResetInfo info = new PasswordResetInfo(clientLogincode, password, userToken);
             UserAccountManagerConsumer um = new  UserAccountManagerConsumer(HelperClass.GetClientIP());
            PasswordResetDetails IsValid= um.ValidatePasswordResetRequest(info);
-            if (IsValid == null || !string.IsNullOrEmpty(IsValid.ErrorMsg))
+            if (IsValid == null || !string.IsNullOrEmpty(IsValid.ErrorMsg)
+                || !string.Equals(userName, (IsValid.UserName ?? "").Trim(), StringComparison.OrdinalIgnoreCase))
             {
                 IOSUserPasswordReq.ErrorMsg = (IsValid != null && !string.IsNullOrEmpty(IsValid.ErrorMsg))
                     ? IsValid.ErrorMsg
