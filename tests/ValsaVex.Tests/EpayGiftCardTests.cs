@@ -305,6 +305,12 @@ namespace ValsaVex.Tests
 
             Assert.Equal("Dealer code not found. Can't continue.", client.Process(card, barcode, "NOBRANCH" + Stage.Unique(4), session).responseError);
             Assert.StartsWith("Erorr : Selected Barcode", client.Process(card, "NOPRODUCT" + Stage.Unique(4), branch, session).responseError);
+
+            // A balance check or undo is not sent and comes back as a failed response.
+            var balance = client.Process(card, barcode, branch, session, RequestType.CheckBalance);
+            Assert.True(balance.hasError());
+            Assert.StartsWith("Gift card 20 balance check failed, for Card No:" + card, balance.responseErrDescription);
+            Assert.True(client.Process(card, barcode, branch, session, RequestType.Undo).hasError());
         }
 
         [Fact]

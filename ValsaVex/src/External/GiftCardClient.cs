@@ -134,7 +134,7 @@ namespace ValsaVex.External
             // becomes 20.00. Both the formatting and the parse use the current culture, so the
             // round trip matches. The amount is later sent as price.ToString(), so "25.50".
             price = Convert.ToDecimal(String.Format("{0:0.00}", price));
-            GiftCardResponse response = null;
+            GiftCardResponse response = new GiftCardResponse();
 
             try
             {
