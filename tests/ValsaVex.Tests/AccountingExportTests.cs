@@ -75,6 +75,35 @@ namespace ValsaVex.Tests
         }
 
         [Fact]
+        public void Carrier_revenue_without_a_received_date_is_marked_extracted()
+        {
+            var day = new DateTime(2021, 9, 3);
+            var plan = Line("PL" + Guid.NewGuid().ToString("N").Substring(0, 8), 0m, 10m);
+            plan.Invoice = 7330001; plan.Carrier = "Telco"; plan.PlanType = "Plan 50";
+            plan.RebateRecAmt = 40m; plan.RebateDate = null; plan.IsRebateRecAmtExtracted = (int)ExtractStatus.Awaiting;
+            using (var db = Database.Client())
+            {
+                db.SaleDetails.InsertOnSubmit(plan);
+                db.SubmitChanges();
+            }
+            var detail = SaleDetailsSelector.CreateInvoiceDetail(plan);
+            ((PhonePlanSale)detail.Item).PhonePlan.Carrier.PaymentType = new ValsaVex.Maintenance.Payment { Id = 1, Name = "Telco" };
+            var invoice = new Invoice { DatedOn = day.AddHours(11), Branch = new ValsaVex.Branch { Code = BranchCode.ToString(), Name = "Branch" } };
+            invoice.Details.Add(detail);
+
+            var revenue = new CarrierRevenuePaymentSummary(new System.Collections.Generic.List<Invoice> { invoice });
+            var batch = revenue.ToList(ExtractStatus.Awaiting);
+            Assert.Equal(40m, batch.Single().Payments.Single().Amount);
+            Assert.Equal(day, batch.Single().Payments.Single().Date);
+
+            revenue.UpdateExtractStatus(batch, ExtractStatus.Extracted);
+            using (var db = Database.Client())
+            {
+                Assert.Equal((int)ExtractStatus.Extracted, db.SaleDetails.Single(d => d.Code == plan.Code).IsRebateRecAmtExtracted);
+            }
+        }
+
+        [Fact]
         public void Purchase_batch_bills_the_suppliers_master()
         {
             var u = Guid.NewGuid().ToString("N").Substring(0, 8);

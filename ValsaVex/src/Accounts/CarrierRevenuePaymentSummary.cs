@@ -126,24 +126,25 @@ namespace ValsaVex.Accounts
                         {
                             // A field is flagged only when its amount is positive and its received
                             // date falls on the payment's calendar day. For example, a commission
-                            // received on 3 March at 14:05 matches a payment dated 3 March. Fields
-                            // that fail either test keep their status.
+                            // received on 3 March at 14:05 matches a payment dated 3 March. With no
+                            // received date, the invoice date is used, as when the payment was built.
+                            // Fields that fail either test keep their status.
                             var saleDetail = paymentSaleDetails[d];
 
                             //Update the rebate extract field
-                            if (saleDetail.RebateDate.HasValue && saleDetail.RebateDate.Value.Date == payment.Date.Date && saleDetail.RebateRecAmt > decimal.Zero)
+                            if ((saleDetail.RebateDate.HasValue ? saleDetail.RebateDate.Value.Date : invoice.DatedOn.Date) == payment.Date.Date && saleDetail.RebateRecAmt > decimal.Zero)
                                 saleDetail.IsRebateRecAmtExtracted = statusValue;
-                            if (saleDetail.CommDate.HasValue && saleDetail.CommDate.Value.Date == payment.Date.Date && saleDetail.CommRecAmt > decimal.Zero)
+                            if ((saleDetail.CommDate.HasValue ? saleDetail.CommDate.Value.Date : invoice.DatedOn.Date) == payment.Date.Date && saleDetail.CommRecAmt > decimal.Zero)
                                 saleDetail.IsCommissionRecAmtExtracted = statusValue;
-                            if (saleDetail.Bonus1ReceiveDate.HasValue && saleDetail.Bonus1ReceiveDate.Value.Date == payment.Date.Date && saleDetail.BonusRecAmt1 > decimal.Zero)
+                            if ((saleDetail.Bonus1ReceiveDate.HasValue ? saleDetail.Bonus1ReceiveDate.Value.Date : invoice.DatedOn.Date) == payment.Date.Date && saleDetail.BonusRecAmt1 > decimal.Zero)
                                 saleDetail.IsBonus1RecAmtExtracted = statusValue;
-                            if (saleDetail.Bonus2ReceiveDate.HasValue && saleDetail.Bonus2ReceiveDate.Value.Date == payment.Date.Date && saleDetail.BonusRecAmt2 > decimal.Zero)
+                            if ((saleDetail.Bonus2ReceiveDate.HasValue ? saleDetail.Bonus2ReceiveDate.Value.Date : invoice.DatedOn.Date) == payment.Date.Date && saleDetail.BonusRecAmt2 > decimal.Zero)
                                 saleDetail.IsBonus2RecAmtExtracted = statusValue;
-                            if (saleDetail.AddDedDate1.HasValue && saleDetail.AddDedDate1.Value.Date == payment.Date.Date && saleDetail.AddDedRecAmt1 > decimal.Zero)
+                            if ((saleDetail.AddDedDate1.HasValue ? saleDetail.AddDedDate1.Value.Date : invoice.DatedOn.Date) == payment.Date.Date && saleDetail.AddDedRecAmt1 > decimal.Zero)
                                 saleDetail.IsAddDed1RecAmtExtracted = statusValue;
-                            if (saleDetail.AddDedDate2.HasValue && saleDetail.AddDedDate2.Value.Date == payment.Date.Date && saleDetail.AddDedRecAmt2 > decimal.Zero)
+                            if ((saleDetail.AddDedDate2.HasValue ? saleDetail.AddDedDate2.Value.Date : invoice.DatedOn.Date) == payment.Date.Date && saleDetail.AddDedRecAmt2 > decimal.Zero)
                                 saleDetail.IsAddDed2RecAmtExtracted = statusValue;
-                            if (saleDetail.AddDedDate3.HasValue && saleDetail.AddDedDate3.Value.Date == payment.Date.Date && saleDetail.AddDedRecAmt3 > decimal.Zero)
+                            if ((saleDetail.AddDedDate3.HasValue ? saleDetail.AddDedDate3.Value.Date : invoice.DatedOn.Date) == payment.Date.Date && saleDetail.AddDedRecAmt3 > decimal.Zero)
                                 saleDetail.IsAddDed3RecAmtExtracted = statusValue;
                         }
                     }
