@@ -9,6 +9,9 @@ using System.Xml.Linq;
 using TimesheetAppForm.Controllers;
 using TimesheetAppForm.Models.CompanyRegistration.Model;
 using ValsaVex.Db;
+using ValsaVex.Security.Data;
+using ValsaVex.Tool.CompanyRegistration.Entity;
+using ValsaVex.Tool.ConfigureNewClients;
 using ValsaVex.Tests;
 using Xunit;
 
@@ -164,6 +167,33 @@ namespace Web.Tests
             {
                 Assert.False(db.PendingUserValidation.Single(x => x.LoginCode == code).IsActivated);
                 Assert.Equal("secret1", db.UsrMain.Single(x => x.LoginCode == other).Psw);
+            }
+        }
+
+        [Fact]
+        public void Provisioning_PicksTheDatabaseServerWithTheFewestClients()
+        {
+            string code = RegistrationTests.Unique("lb"), busy = RegistrationTests.Unique("lc"), idle = RegistrationTests.Unique("idle");
+            using (var db = Database.Central())
+            {
+                string seeded = db.ServerDetails.Where(x => x.IsDBServer && x.isEnabled && x.IndustryCode == "ios").OrderBy(x => x.Id).First().SqlDataSource;
+                db.ExecuteCommand("INSERT INTO dbo.ServerDetails (ServerIP, IsDBServer, SqlInstanceName, SqlDataSource, SqlRptServAdd, SqlRptClientDir, IndustryCode, ServerTempFolder, ServerDBFolder, ServerFileIP, isEnabled, ApiBaseUri) VALUES ('127.0.0.1', 1, '', {0}, '', '', 'ios', '', '', '127.0.0.1', 1, '')", idle);
+                db.WebUsers.InsertOnSubmit(new WebUsers { LoginCode = busy, IndustryCode = "ios", DBId = seeded, ServAdd = "x", ApiBaseUri = "", UsingSQLServer = true, UpdateSql = true, WebUserGuid = Guid.NewGuid() });
+                db.WebUsers.InsertOnSubmit(new WebUsers { LoginCode = code, IndustryCode = "ios", ApiBaseUri = "", UsingSQLServer = true, UpdateSql = true, WebUserGuid = Guid.NewGuid() });
+                db.SubmitChanges();
+            }
+            try
+            {
+                var config = new ConfigureNewClientDataManager().ConfigureClient(code, RegistrationType.iOSSalesApp);
+                Assert.Equal(idle, config.DBDataSource);
+            }
+            finally
+            {
+                using (var db = Database.Central())
+                {
+                    db.ExecuteCommand("DELETE FROM dbo.ServerDetails WHERE SqlDataSource = {0}", idle);
+                    db.ExecuteCommand("DELETE FROM dbo.WebUsers WHERE LoginCode IN ({0}, {1})", code, busy);
+                }
             }
         }
 

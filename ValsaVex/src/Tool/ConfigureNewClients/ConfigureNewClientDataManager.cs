@@ -1083,7 +1083,7 @@ namespace ValsaVex.Tool.ConfigureNewClients
                                         DbServerIp = serv.ServerFileIP,
                                         MyCount = tmpSet.Count()
                                     }
-                                  ).OrderBy(sd => sd.Id).ThenBy(sd => sd.MyCount).ToList().FirstOrDefault();
+                                  ).OrderBy(sd => sd.MyCount).ThenBy(sd => sd.Id).ToList().FirstOrDefault();
                 }
                 else if (oConfig.RegType == RegistrationType.iOSSalesApp)
                 {
@@ -1104,7 +1104,7 @@ namespace ValsaVex.Tool.ConfigureNewClients
                                         DbServerIp = serv.ServerFileIP,
                                         MyCount = tmpSet.Count()
                                     }
-                                              ).OrderBy(sd => sd.Id).ThenBy(sd => sd.MyCount).ToList().FirstOrDefault();
+                                              ).OrderBy(sd => sd.MyCount).ThenBy(sd => sd.Id).ToList().FirstOrDefault();
                 }
                 else if (oConfig.RegType == RegistrationType.WebApp)
                 {
@@ -1125,7 +1125,7 @@ namespace ValsaVex.Tool.ConfigureNewClients
                                         DbServerIp = serv.ServerFileIP,
                                         MyCount = tmpSet.Count()
                                     }
-                                              ).OrderBy(sd => sd.Id).ThenBy(sd => sd.MyCount).ToList().FirstOrDefault();
+                                              ).OrderBy(sd => sd.MyCount).ThenBy(sd => sd.Id).ToList().FirstOrDefault();
                 }
 
                 if (dbDetails == null)
