@@ -77,6 +77,14 @@ namespace ValsaVex.Tests
             Assert.Equal("B" + t, p1.Code);
             Assert.Equal("S" + t, p1.SupplierCode);
             Assert.Equal(10m, p1.SalePrice);
+
+            // A catalogue row with no LastModified is left out of the change list instead of failing it.
+            using (var db = Database.Client())
+            {
+                db.AccTypeLists.Single(a => a.AccBarcode == "B" + t).LastModified = null;
+                db.SubmitChanges();
+            }
+            Assert.DoesNotContain(new MaintenanceDataManager().GetProductCatalogueListByDatemodified(DateTime.Today.AddDays(-1)), a => a.AccBarcode == "B" + t);
         }
 
         [Fact]
@@ -99,6 +107,13 @@ namespace ValsaVex.Tests
             using (var db = Database.Client())
                 Assert.All(db.AccTypeProfiles.Where(p => p.AccType == "Prod " + a).GroupBy(p => p.BranchProfileID).ToList(), g => Assert.Single(g));
             Assert.Equal(1, new InventoryDataManager().GetCatalogueProfileByBranchCodeandTypeName(branchProfileId.ToString(), "Prod " + a).MinStock);
+
+            // A single update to a type no branch has a profile for yet gives each branch one.
+            var single = Stored("B" + b); single.Type = "Renamed " + b;
+            Assert.True(new InventoryDataManager("tester").CatalogueListForUpdateSingle(single));
+            var added = new InventoryDataManager().GetCatalogueProfileByBranchCodeandTypeName(branchProfileId.ToString(), "Renamed " + b);
+            Assert.Equal(1, added.MinStock);
+            Assert.Equal(5, added.MaxStock);
         }
 
         [Fact]
@@ -193,6 +208,12 @@ namespace ValsaVex.Tests
             Assert.IsType<PhoneStock>(phone);
             Assert.Equal("Phone " + t, phone.Name);
             Assert.Equal(2, new InventoryDataManager("tester").StockCountByBarCode("B" + t));
+
+            // Accessory stock of the same supplier is not listed among its phones.
+            SaveStock(t, "Br" + t, 1);
+            var phones = new StockList().FindPhonesBySupplierName("Sup" + t);
+            Assert.Equal(2, phones.Count);
+            Assert.All(phones, p => Assert.IsType<PhoneStock>(p));
         }
 
         [Fact]

@@ -228,8 +228,9 @@ namespace ValsaVex.Inventory
                                         newProfile.BranchProfileID = brancheId.ToString();
                                         newProfile.AccType = cataloguetype;
                                         newProfile.Discontinued = false;
-                                        newProfile.MaxStock = 1;
-                                        newProfile.MinStock = 5;
+                                        newProfile.MaxStock = 5;
+                                        newProfile.MinStock = 1;
+                                        context.AccTypeProfiles.InsertOnSubmit(newProfile);
                                     }
                                 }
                             }

@@ -77,13 +77,13 @@ namespace ValsaVex.Inventory
         }
 
         /// <summary>
-        /// Only the supplier filter is applied, so rows without an IMEI come back as ProductStock.
+        /// Only phone rows of the supplier are returned; a phone row without an IMEI comes back as ProductStock.
         /// </summary>
         public IList<Stock> FindPhonesBySupplierName(string supppliername)
         {
             using (DataManager.CreateNoLockTransaction())
             {
-                List<Stocks> stocks = StockRepository.AsQueryable().Where(StocksPredicate.SupplierNameIs(supppliername)).ToList();
+                List<Stocks> stocks = StockRepository.AsQueryable().Where(StocksPredicate.SupplierNameIs(supppliername)).Where(StocksPredicate.IsPhone()).ToList();
 
                 if (stocks == null || stocks.Count <= 0)
                     return new List<Stock>();

@@ -354,7 +354,7 @@ namespace ValsaVex.Maintenance
             IEnumerable<AccTypeList> productCatalogue = ClientContext.AccTypeLists.AsEnumerable<AccTypeList>();
             if (datemodified.HasValue)
             {
-                productCatalogue = productCatalogue.Where(i => i.LastModified.Value >= datemodified.Value);
+                productCatalogue = productCatalogue.Where(i => i.LastModified >= datemodified.Value);
             }
             return productCatalogue.ToList();
         }
