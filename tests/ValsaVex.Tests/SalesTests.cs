@@ -107,6 +107,18 @@ namespace ValsaVex.Tests
             Assert.Equal(new[] { "A1", "B2" }, created.SaleDetails.Select(d => d.Barcode).OrderBy(b => b).ToArray());
             Assert.Single(created.SaleDetails.Single(d => d.Barcode == "A1").SalesSubLineList);
 
+            // A line that was never refunded has no RfndCode: 0 and no e-pay transaction to refund.
+            var plain = created.SaleDetails.Single(d => d.Barcode == "B2").ItemCode;
+            Assert.Equal(0, new SalesDataManager().GetPurchaseInvoiceDetailId(plain));
+            Assert.Equal(string.Empty, manager.GetEpayTransactionIdForRefund(plain));
+
+            // The discount on a measured line: over the whole quantity for the total, on one unit for the price.
+            var measured = Line("M1", 10m);
+            measured.MeasuredQty = 3;
+            measured.Discount = 15;
+            Assert.Equal(4.50m, measured.SalesTotalWithDiscountCalculation());
+            Assert.Equal(-8.50m, measured.SalepriceWithDiscountValue());
+
             var sold = created.SaleDetails.Single(d => d.Barcode == "A1");
             var refundLine = Line("A1", -20m, "Case");
             refundLine.RefundDetailCode = sold.ItemCode;

@@ -476,8 +476,8 @@ namespace ValsaVex.Sales
 
         public int GetPurchaseInvoiceDetailId(int id)
         {
-            // Returns the line's RfndCode, or 0 when no line has this code.
-            return ClientContext.SaleDetails.Where(d => d.Code == id).Select(d => d.RfndCode.Value).SingleOrDefault();
+            // Returns the line's RfndCode, or 0 when the line has none or no line has this code.
+            return ClientContext.SaleDetails.Where(d => d.Code == id).Select(d => d.RfndCode ?? 0).SingleOrDefault();
         }
 
     }

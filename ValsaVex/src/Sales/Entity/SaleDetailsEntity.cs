@@ -163,10 +163,10 @@ namespace ValsaVex.Sales.Entity
         /// <returns></returns>
         public decimal SalepriceWithDiscountValue()
         {
-            // Uses the unit SalePrice but the discount amount over the whole measured quantity.
-            decimal discountvalue = SalesTotalWithDiscountCalculation();
-            // Negates the price and adds the discount. Example: price 10.00, quantity 3 and
-            // discount 15 give −10.00 + 4.50 = −5.50.
+            // Uses the unit SalePrice and the discount amount on that one unit.
+            decimal discountvalue = SalePrice * ((Discount.HasValue ? Discount.Value : 0)/100);
+            // Negates the price and adds the discount. Example: price 10.00 and discount 15 give
+            // −10.00 + 1.50 = −8.50, whatever the measured quantity.
             return decimal.Parse((SalePrice*-1 + discountvalue).ToString("#.00"));
         }
 
