@@ -335,6 +335,15 @@ namespace ValsaVex.Tests
             Assert.DoesNotContain("own" + key, shown);
             Assert.Contains("own" + key, kept);
             Assert.DoesNotContain("pub" + key, kept);
+
+            // A payment provider without a surcharge rate is read.
+            using (var central = Database.Central())
+            {
+                central.ExecuteCommand("INSERT INTO tblOnlinePaymentProviders (SystemType, Name, Key1, IsCompany, AccessUrl) VALUES ({0}, 'Pay', 'k1', 0, '')", "pp" + key);
+            }
+            var provider = auth.OnlinePaymentProviderByName("pp" + key);
+            Assert.Equal("Pay", provider.Name);
+            Assert.Null(provider.SurchargeRate);
             Assert.Equal("127.0.0.1", GlobalAppSettings.SmtpEmailServerAddress);
         }
 

@@ -91,7 +91,7 @@ namespace ValsaVex.Security.Data
          [Column(Name = "SurchargeRate",
             DbType = "decimal(19,6) NULL",
             UpdateCheck = UpdateCheck.Never)]
-         public decimal SurchargeRate { get; set; }
+         public decimal? SurchargeRate { get; set; }
 
          [Column(Name = "AccessUrl",
            DbType = "nvarchar(200) not null default('')",
