@@ -81,6 +81,15 @@ namespace ValsaVex.Tests
             Assert.True(result[0].Code > 0);
             Assert.Equal("New" + u, Crm().SearchCustomerId(result[0].Code).Name);
             Assert.Equal("Renamed" + u, Crm().SearchCustomerId(known).Name);
+
+            // A code with no stored row is skipped; the records after it are still updated.
+            var skipped = new CustomerDataManager().SyncCustomerList(new List<Customers>
+            {
+                new Customers { Code = int.MaxValue, Name = "Ghost" + u, Surname = "Three", ModifiedDate = DateTime.Now, DateCreatedSecondary = DateTime.Now },
+                new Customers { Code = known, Name = "Again" + u, Surname = "One", ModifiedDate = DateTime.Now, DateCreatedSecondary = DateTime.Now },
+            });
+            Assert.Equal(known, skipped.Single().Code);
+            Assert.Equal("Again" + u, Crm().SearchCustomerId(known).Name);
         }
 
         [Fact]

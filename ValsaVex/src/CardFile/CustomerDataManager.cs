@@ -820,9 +820,11 @@ namespace ValsaVex.CardFile
 
                 foreach (var citem in customerlocalstoreid_non_zero)
                 {
-                    // GetCustomer returns null for a code with no stored row. The next assignment
-                    // then throws, which stops the loop through the catch below.
+                    // GetCustomer returns null for a code with no stored row. Such a record is
+                    // skipped, like codes below zero, and the loop goes on with the next one.
                     var vnewcust = GetCustomer(citem.Code);
+                    if (vnewcust == null)
+                        continue;
                     //update the store local record with input values
 
                     vnewcust.Title = string.IsNullOrWhiteSpace(citem.Title) ? string.Empty : citem.Title;
