@@ -117,6 +117,8 @@ namespace ValsaVex.Tests
             Assert.True(saved.ID > 0);
             using (var db = Database.Client())
             {
+                // The amount, branch, quantity and weight columns allow NULL, and such a row is read.
+                db.ExecuteCommand("UPDATE WReturns SET GstfreeAmt = NULL, OrigBranchCode = NULL, Quantity = NULL, WeightIn = NULL, WeightOut = NULL WHERE ID = {0}", saved.ID);
                 Assert.Equal("JOB" + u, db.WReturns.Single(r => r.ID == saved.ID).JobNumber);
                 Assert.Equal(new[] { "Screen", "Seal" }, db.WParts.Where(p => p.RepairID == saved.ID).Select(p => p.PartReplaced).OrderBy(p => p));
             }

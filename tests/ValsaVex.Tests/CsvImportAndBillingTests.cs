@@ -207,6 +207,13 @@ namespace ValsaVex.Tests
             }
             Assert.Empty(note._refplantemplateNewTemplateaddList);
             Assert.Equal(new[] { "VF-RED-40-" + u }, note._refPlantemplateCommissionModified.Select(t => t.PlanTemplateCode).ToArray());
+
+            // A long plan category with a word shorter than three letters keeps that word whole.
+            string w = U();
+            note = new CompleteNotification();
+            VodafonePlanTemplateHelper.ImportVodaFoneTemplate(Copy("VodafonePlanTemplate.csv", w, t => t.Replace(",Postpaid,", ",4G Mobile Broadband,")), Client, ref note);
+            using (var db = Database.Client())
+                Assert.Equal("4GMobBro", db.PlanTemplates.Single(t => t.PlanTemplateCode == "VF-RED-40-" + w).PlanCat);
         }
 
         [Fact]
@@ -305,13 +312,16 @@ namespace ValsaVex.Tests
         {
             string u = U();
             var plan = new PlanTemplates { PhType = "Sim Only", PlanType = "L31 plan " + u, Carrier = "L31", PlanTemplateCode = "L31-" + u, CommissionId = "TAG40-" + u, ContractPeriod = 24, Commission = 10m };
+            // Bonus2Id NULL means the bonus must be zero.
+            var bonus = new PlanTemplates { PhType = "Sim Only", PlanType = "L31 bonus " + u, Carrier = "L31", PlanTemplateCode = "L31B-" + u, Bonus2Id = "NULL", ContractPeriod = 24, Bonus2 = 5m };
             using (var db = Database.Client())
             {
-                db.PlanTemplates.InsertOnSubmit(plan);
+                db.PlanTemplates.InsertAllOnSubmit(new[] { plan, bonus });
                 db.SubmitChanges();
             }
 
-            ImportPool.PlanTemplateImport(Client, Copy("PlanTemplateImport.csv", u), ColumnMappingPool.GetColumnMappingListOfPlanTemplateImport(), "tester", DateTime.Today);
+            // A line whose amount does not parse is left out, and the other lines still land.
+            ImportPool.PlanTemplateImport(Client, Copy("PlanTemplateImport.csv", u, t => t.TrimEnd() + "\nC300-" + u + ",Commission,Bad,TAG300-" + u + ",Y,2024-01-01,,1E2,Standard,24,Consumer,Red,,\n"), ColumnMappingPool.GetColumnMappingListOfPlanTemplateImport(), "tester", DateTime.Today);
 
             using (var db = Database.Client())
             {
@@ -323,21 +333,26 @@ namespace ValsaVex.Tests
                 var c200 = db.PlanTemplateImport.Single(r => r.CODE == "C200-" + u);
                 Assert.Equal("0", c200.ATTRIBUTE3); // "24 months" is not a number
                 Assert.Equal(new DateTime(2030, 12, 31), c200.ENDDATE);
+                Assert.Null(db.PlanTemplateImport.SingleOrDefault(r => r.CODE == "C300-" + u));
             }
 
             // The preview proposes the imported commission for the plan whose CommissionId is the
             // TAG (same 24-month term) and saves nothing; Update then applies it.
-            var proposed = PlanTemplateImportHelper.RemValueNeedUpdateInPlanTemplate(Client, DateTime.Today, false, "tester").Single(p => p.Code == plan.Code);
+            var previews = PlanTemplateImportHelper.RemValueNeedUpdateInPlanTemplate(Client, DateTime.Today, false, "tester");
+            var proposed = previews.Single(p => p.Code == plan.Code);
             Assert.Equal(49.50m, proposed.CommissionUpdatingAmount);
+            var zeroed = previews.Single(p => p.Code == bonus.Code);
+            Assert.Equal(0m, zeroed.Bonus2UpdatingAmount);
             using (var db = Database.Client()) Assert.Equal(10m, db.PlanTemplates.Single(p => p.Code == plan.Code).Commission);
 
-            PlanTemplateImportHelper.Update(Client, new List<PlanTemplates> { proposed }, "tester");
+            PlanTemplateImportHelper.Update(Client, new List<PlanTemplates> { proposed, zeroed }, "tester");
 
             using (var db = Database.Client())
             {
                 var stored = db.PlanTemplates.Single(p => p.Code == plan.Code);
                 Assert.Equal(49.50m, stored.Commission);
                 Assert.Equal("tester", stored.UpdatedBy);
+                Assert.Equal(0m, db.PlanTemplates.Single(p => p.Code == bonus.Code).Bonus2);
             }
         }
 

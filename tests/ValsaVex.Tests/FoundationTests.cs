@@ -339,11 +339,12 @@ namespace ValsaVex.Tests
             // A payment provider without a surcharge rate is read.
             using (var central = Database.Central())
             {
-                central.ExecuteCommand("INSERT INTO tblOnlinePaymentProviders (SystemType, Name, Key1, IsCompany, AccessUrl) VALUES ({0}, 'Pay', 'k1', 0, '')", "pp" + key);
+                central.ExecuteCommand("INSERT INTO tblOnlinePaymentProviders (SystemType, Name, Key1, AccessUrl) VALUES ({0}, 'Pay', 'k1', '')", "pp" + key);
             }
             var provider = auth.OnlinePaymentProviderByName("pp" + key);
             Assert.Equal("Pay", provider.Name);
             Assert.Null(provider.SurchargeRate);
+            Assert.Null(provider.IsCompany);
             Assert.Equal("127.0.0.1", GlobalAppSettings.SmtpEmailServerAddress);
         }
 

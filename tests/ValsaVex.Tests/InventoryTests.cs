@@ -108,6 +108,11 @@ namespace ValsaVex.Tests
                 Assert.All(db.AccTypeProfiles.Where(p => p.AccType == "Prod " + a).GroupBy(p => p.BranchProfileID).ToList(), g => Assert.Single(g));
             Assert.Equal(1, new InventoryDataManager().GetCatalogueProfileByBranchCodeandTypeName(branchProfileId.ToString(), "Prod " + a).MinStock);
 
+            // A batch update stores a changed type.
+            newer.Type = "Batch " + a; newer.LastModified = DateTime.Now.AddMinutes(15);
+            Assert.True(new InventoryDataManager("tester").CatalogueListForUpdate(new List<AccTypeList> { newer }));
+            Assert.Equal("Batch " + a, Stored("B" + a).Type);
+
             // A single update to a type no branch has a profile for yet gives each branch one.
             var single = Stored("B" + b); single.Type = "Renamed " + b;
             Assert.True(new InventoryDataManager("tester").CatalogueListForUpdateSingle(single));
@@ -242,6 +247,19 @@ namespace ValsaVex.Tests
             Assert.Equal(3, counts.TotalStockCount);
             Assert.Equal(0, counts.ReservedQuantity);
             Assert.False(new InventoryDataManager().IsReservationNumberExists(resNo));
+
+            // A sale for the reservation takes its stock at the retail price, with two units of a service item.
+            new InventoryDataManager("tester").ReserveStockbyProposedList(rows.Take(2).ToList(), resNo, "int", "note", "rep");
+            var service = NewProduct("S" + t, price: 25m); service.ByPassStk = true;
+            AddProduct(service);
+            using (var db = Database.Client())
+                if (!db.SaleStatus.Any(s => s.StatusDescrip.Contains("Online")))
+                    db.ExecuteCommand("INSERT INTO SaleStatus (ID, StatusDescrip, Deleted) VALUES (90, 'Online Order', 0)");
+            var services = new List<ValsaVex.Data.NoneStockServiceList> { new ValsaVex.Data.NoneStockServiceList { BarCode = "BS" + t, Qty = 2 } };
+            var branchInfo = new ValsaVex.Data.SalesRepList { PCode = new Random().Next(1000, 9999).ToString(), Name = branch };
+            var sale = Assert.Single(new InventoryDataManager("tester").CreateSalesInvoiceCollection(branchInfo, new ValsaVex.CardFile.Data.Customers { Code = 1 }, "rep", resNo, services));
+            Assert.Equal(70m, sale.TotalSalePrice);
+            Assert.Empty(new InventoryDataManager().getStockAllocationByReservationNumber(resNo));
         }
 
         // ---- bundles ----

@@ -71,6 +71,12 @@ namespace ValsaVex.Tests
             Assert.Contains(changed, p => p.Code == value.Code && p.ShortName == "Blue" + t && !p.Active);
             Assert.Contains(new MaintenanceDataManager().GetProductPropertyCategoryListUTC(since), c => c.Code == category.Code);
             Assert.Single(new MaintenanceDataManager().GetProductPropertyListByCategoryPropertyName("Blue" + t));
+
+            // A barcode's category is a duplicate only when its name is equal, not when it is part of another name.
+            var now = DateTime.Now;
+            Assert.NotNull(new MaintenanceDataManager("tester").AddProductBarcodeCategory(new ProductBarcodeAllocation { BarCode = "BC" + t, CategoryName = "Dark Red" + t, CreateDate = now, ModifiedDate = now }));
+            Assert.False(new MaintenanceDataManager().GetCategoryNameAllocationForTheBarcodeValidated(new ProductBarcodeAllocation { BarCode = "BC" + t, CategoryName = "Red" + t }));
+            Assert.True(new MaintenanceDataManager().GetCategoryNameAllocationForTheBarcodeValidated(new ProductBarcodeAllocation { BarCode = "BC" + t, CategoryName = "Dark Red" + t }));
         }
 
         // ---- phone plans, carriers and commissions ----

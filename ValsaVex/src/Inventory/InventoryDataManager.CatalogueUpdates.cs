@@ -290,6 +290,7 @@ namespace ValsaVex.Inventory
                         if (updatedone.LastModified > oldEntry.LastModified)
                         {
                             var cataloguetype = updatedone.Type.Trim();
+                            oldEntry.Type = cataloguetype;
                             oldEntry.LastModified = DateTime.Now;
                             oldEntry.SupProdCode = updatedone.SupProdCode;
                             oldEntry.Description = updatedone.Description;
@@ -476,7 +477,7 @@ namespace ValsaVex.Inventory
                 {
                     salecontroller.InternalRef =items.ReservationInternalnote.ToString();
                 }
-                totalSaleprice = totalSaleprice + items.PriceCost;
+                totalSaleprice = totalSaleprice + items.PriceRrp;
                 // One sale detail line is added for each reserved stock row.
                 salecontroller.SaleDetails.Add(
                     new ValsaVex.Sales.Data.SaleDetails
@@ -495,7 +496,8 @@ namespace ValsaVex.Inventory
                         PurchDate = items.PurDate,
                         ToRepDate = DateTime.UtcNow.Date,
                         Notes = (items.Reservationnote).Trim(),
-                        StatusId = onlineOrderStatus.Id
+                        StatusId = onlineOrderStatus.Id,
+                        SalesubDetails = new System.Data.Linq.EntitySet<ValsaVex.Sales.Data.SalesSubDetails>()
                     }
                     );
             }
@@ -510,7 +512,7 @@ namespace ValsaVex.Inventory
                     {
                         // The stock rows found here are deleted below in the same submit as the
                         // sale insert.
-                        var stocklist = ctx.Stocks.Where(u => u.ReservationNumber == salecontroller.InternalRef).ToList();
+                        var stocklist = ctx.Stocks.Where(u => u.ReservationNumber == reservationnumber.Trim()).ToList();
                         var loglists = new List<LogFile>();
                         foreach(var items in stocklist)
                         {
@@ -563,9 +565,11 @@ namespace ValsaVex.Inventory
                                 // returns null.
                                 var item = ctx.AccTypeLists.Where(u => u.AccBarcode == BarCode).Where(u => u.ByPassStk == true).SingleOrDefault();
                                 // One detail line and one log row are added per unit: Qty 3 gives
-                                // three detail lines and three log rows.
+                                // three detail lines and three log rows, and three prices in the
+                                // total.
                                 for (int x = 0; x < quantity; x++)
                                 {
+                                    salecontroller.TotalSalePrice += item.AccSalePrice;
                                     salecontroller.SaleDetails.Add(
                                         new ValsaVex.Sales.Data.SaleDetails
                                         {
@@ -584,7 +588,8 @@ namespace ValsaVex.Inventory
                                             ToRepDate = DateTime.UtcNow.Date,
                                             Notes = salecontroller.InternalRef,
                                             StatusId = onlineOrderStatus.Id,
-                                            NotStockInd=true
+                                            NotStockInd=true,
+                                            SalesubDetails = new System.Data.Linq.EntitySet<ValsaVex.Sales.Data.SalesSubDetails>()
                                         }
                                     );
                                     loglists.Add(new LogFile

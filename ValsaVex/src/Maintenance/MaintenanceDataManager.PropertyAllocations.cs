@@ -200,10 +200,9 @@ namespace ValsaVex.Maintenance
             // The allocation being checked is excluded by its own Code, so an edit that keeps its
             // category does not match itself.
             List<ProductBarcodeAllocation> productbarcodeallocation = currentcontext.ProductBarcodeAllocation.Where(ProductBarcodeAllocationPredicate.BarCodeIs(currentproductallocation.BarCode)).Where(ProductBarcodeAllocationPredicate.IsIdNotEquals(currentproductallocation.Code)).ToList();
-            // Contains is an in-memory, case-sensitive substring test, not an equality check. For
-            // example, catName "Red" counts as a match against an existing "Dark Red" on the same
-            // barcode. A null catName or a null CategoryName on another row throws.
-            if (productbarcodeallocation != null && productbarcodeallocation.Count > 0 && productbarcodeallocation.Count(o => o.CategoryName.Contains(catName)) > 0) { return true; }
+            // An in-memory, case-sensitive equality test: catName "Red" does not match an existing
+            // "Dark Red" on the same barcode.
+            if (productbarcodeallocation != null && productbarcodeallocation.Count > 0 && productbarcodeallocation.Count(o => o.CategoryName == catName) > 0) { return true; }
             return false;
         }
 

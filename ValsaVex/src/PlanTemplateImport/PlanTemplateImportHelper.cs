@@ -106,7 +106,6 @@ namespace ValsaVex.PlanTemplateImport
                             //add createdate
                             planTemplate.CreateDate = DateTime.Now;
                             planTemplate.Actived = true;
-                            dbContext.PlanTemplateImport.InsertOnSubmit(planTemplate);
                             isSubmit = true;
                         }
 
@@ -708,7 +707,7 @@ namespace ValsaVex.PlanTemplateImport
                                     objPlanTemplate.Bonus2UpdatingAmount = 0;
                                 }
 
-
+                                objPlanTemplate.Bonus2Modified = true;
                             }
 
                         }

@@ -1086,10 +1086,8 @@ namespace ValsaVex.Tool
                                             // A PlanCat longer than 10 characters is reduced to
                                             // the first three letters of each space-separated
                                             // word, then cut to 10. For example, "Business Mobile
-                                            // Plan" becomes "BusMobPla". Every word needs at least
-                                            // three characters, otherwise Substring throws. Two
-                                            // spaces in a row produce an empty word, with the same
-                                            // result.
+                                            // Plan" becomes "BusMobPla". A shorter word, or the
+                                            // empty word between two spaces, is kept whole.
                                             if (values[item.ColunmnIndex].Length > item.DbColumnLength)
                                             {
                                                 //if the plancat length exceed : then split them all up base on deliminator and replace them with their three
@@ -1099,7 +1097,7 @@ namespace ValsaVex.Tool
                                                 for (int arrBreaker = 0; arrBreaker < _tempValueHolder.Length; arrBreaker++)
                                                 {
                                                     string splitter = _tempValueHolder[arrBreaker];
-                                                    _tempHolder += splitter.Substring(0, 3);
+                                                    _tempHolder += splitter.Substring(0, Math.Min(3, splitter.Length));
                                                 }
 
                                                 if (_tempHolder.Length > item.DbColumnLength)

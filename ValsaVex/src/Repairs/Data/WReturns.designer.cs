@@ -206,7 +206,7 @@ namespace ValsaVex.Repairs.Data
 		public string TrfFromBranch { get; set; }
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="GstfreeAmt", DbType="money null", UpdateCheck=UpdateCheck.Never)]
-		public decimal GstfreeAmt { get; set; }
+		public System.Nullable<decimal> GstfreeAmt { get; set; }
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="SaleId", DbType="int not null", UpdateCheck=UpdateCheck.Never)]
 		public System.Nullable<int> SaleId { get; set; }
@@ -224,16 +224,16 @@ namespace ValsaVex.Repairs.Data
 		public System.Nullable<decimal> SalesTax { get; set; }
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="OrigBranchCode", DbType="smallint null", UpdateCheck=UpdateCheck.Never)]
-		public short OrigBranchCode { get; set; }
+		public System.Nullable<short> OrigBranchCode { get; set; }
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="Quantity", DbType="int null", UpdateCheck=UpdateCheck.Never)]
-		public int Quantity { get; set; }
+		public System.Nullable<int> Quantity { get; set; }
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="WeightIn", DbType="real null", UpdateCheck=UpdateCheck.Never)]
-		public float WeightIn { get; set; }
+		public System.Nullable<float> WeightIn { get; set; }
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="WeightOut", DbType="real null", UpdateCheck=UpdateCheck.Never)]
-		public float WeightOut { get; set; }
+		public System.Nullable<float> WeightOut { get; set; }
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="DateModified", DbType="smalldatetime null", UpdateCheck=UpdateCheck.Never)]
 		public System.Nullable<System.DateTime> DateModified { get; set; }

@@ -71,7 +71,7 @@ namespace ValsaVex.Security.Data
          [Column(Name = "IsCompany",
             DbType = "bit NULL",
             UpdateCheck = UpdateCheck.Never)]
-         public bool IsCompany { get; set; }
+         public bool? IsCompany { get; set; }
 
          [Column(Name = "SurchargeActive",
             DbType = "bit NULL",
